@@ -1,0 +1,5 @@
+public enum AppType
+{
+    PUBLIC = 0,
+    VIP = 1,
+}

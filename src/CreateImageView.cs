@@ -1,0 +1,66 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+public class CreateImageView : MonoBehaviour
+{
+    public RawImage ShowImage;
+    public Text Title;
+    private RenderTexture RTexture;
+    private UnityAction<Texture2D> CallBack;
+    public static void Creat(Texture2D _Texture, string _title, UnityAction<Texture2D> _callback)
+    {
+        if (_callback != null)
+        {
+            if (Init == null)
+            {
+                GameObject Camera = (GameObject)GameObject.Instantiate(Resources.Load("CreateImageCamera"));
+                Camera.GetComponent<CreateImageView>().ShowImage.texture = _Texture;
+                Camera.GetComponent<CreateImageView>().Title.text = _title;
+                Camera.GetComponent<CreateImageView>().CallBack = _callback;
+            }
+            else
+            {
+                Init.Title.text = _title;
+                Init.ShowImage.texture = _Texture;
+                Init.CallBack = _callback;
+                Init.StartCoroutine("IGetRTexture");
+            }
+        }
+
+    }
+
+    public static CreateImageView Init;
+    void Awake()
+    {
+        if (Init == null)
+        {
+            Init = this;
+            RTexture = this.GetComponent<Camera>().targetTexture;
+        }
+    }
+    // Use this for initialization
+    void Start()
+    {
+        StartCoroutine("IGetRTexture");
+    }
+
+    IEnumerator IGetRTexture()
+    {
+        yield return new WaitForEndOfFrame();
+        yield return new WaitForEndOfFrame();
+        RenderTexture.active = RTexture;
+        Texture2D _Texture2D = null;
+        int h = RTexture.height;
+        int w = RTexture.width;
+        _Texture2D = new Texture2D(w, h, TextureFormat.RGB24, false);
+        _Texture2D.ReadPixels(new Rect(0, 0, w, h), 0, 0);
+
+        RenderTexture.active = null;
+        _Texture2D.filterMode = FilterMode.Point;
+        _Texture2D.Apply();
+        CallBack(_Texture2D);
+        Destroy(Init.gameObject);
+    }
+}

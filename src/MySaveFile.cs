@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct MySaveFile
+{
+    public byte[] Image;
+
+    public string Xml;
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+using System.Collections;
+using DG.Tweening;
+using UnityEngine.Events;
+
+public class PhoneShare : MonoBehaviour
+{
+    public RectTransform Windows;
+
+    public UnityAction<string> CallBack;
+
+    public static void Show(UnityAction<string> callback)
+    {
+        GameObject go = Instantiate(Resources.Load("Share/PhoneShareCanvas")) as GameObject;
+        go.GetComponent<PhoneShare>().CallBack = callback;
+    }
+
+    void Start()
+    {
+        StartCoroutine(IStart());
+    }
+
+    IEnumerator IStart()
+    {
+        yield return null;
+        Windows.DOAnchorPosY(0, 0.3f);
+    }
+
+    public void Button_Click(GameObject Btn)
+    {
+        if (CallBack != null)
+        {
+            CallBack(Btn.name);
+            Destroy(this.gameObject);
+        }
+    }
+
+    public void Close()
+    {
+       Windows.DOAnchorPosY(700, 0.3f).OnComplete(() => Destroy(this.gameObject));
+    }
+
+
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TextFormat : MonoBehaviour {
+
+	// Use this for initialization
+
+    public Text Placeholder;
+    private Text FormatText;
+	void Start () {
+        FormatText = GetComponent<Text>();
+        FormatText.enabled = Placeholder.enabled;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        bool flag = Placeholder.enabled;
+        FormatText.enabled = flag;
+        if (flag)
+        {
+            FormatText.enabled = Placeholder.enabled;
+        }
+	}
+}

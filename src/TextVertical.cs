@@ -1,0 +1,25 @@
+using UnityEngine.UI;
+using UnityEngine;
+
+public class TextVertical : MonoBehaviour {
+	void Start(){
+		SetVerticalText (GetComponent<Text> ().text);
+	}
+	public void SetVerticalText(string text)
+	{
+		string nText = string.Empty;
+		for (int i = 0; i < GetComponent<Text>().text.Length; i++)
+		{
+			if (i != GetComponent<Text>().text.Length - 1)
+			{
+				nText =nText + GetComponent<Text>().text.Substring(i,1) + "\n";
+			}
+			else
+			{
+				nText += GetComponent<Text>().text.Substring(i,1);//最后一个不用换行
+			}
+		}
+		GetComponent<Text>().text= nText;
+	}
+
+}

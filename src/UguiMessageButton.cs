@@ -1,0 +1,5 @@
+public enum UguiMessageButton
+{
+    Ok = 0,
+    Canel = 1,
+}

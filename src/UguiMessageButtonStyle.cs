@@ -1,0 +1,5 @@
+public enum UguiMessageButtonStyle
+{
+    OkAndCanel = 0,
+    Ok = 1,
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Threading;
+using UnityEngine;
+
+internal class WaitForThreadedTask : CustomYieldInstruction
+{
+    private bool isRunning;
+
+    public WaitForThreadedTask(Action task, ThreadPriority priority = ThreadPriority.Normal)
+    {
+        isRunning = true;
+        ThreadPool.QueueUserWorkItem((o) =>
+        {
+            task();
+            isRunning = false;
+        });
+    }
+
+    public override bool keepWaiting
+    {
+        get
+        {
+            return isRunning;
+        }
+    }
+}
