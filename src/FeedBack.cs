@@ -42,7 +42,7 @@ public class FeedBack : MonoBehaviour {
 
         Debug.Log(Title + ":" + Content + ":" + UserID);
 
-        WWW NetWorkObject = new WWW(LoginController.NetworkApi, message);
+        WWW NetWorkObject = new WWW(GlobalClass.NetworkApi, message);
         yield return NetWorkObject;
         UguiWaitingBox.Close();
 

@@ -285,7 +285,7 @@ public class ItemOrderController : MonoBehaviour
     {
         UguiMessageBox.Show("提示", "您确定要从列表中删除该产品吗？", UguiMessageButtonStyle.OkAndCanel, (UguiMessageButton Ubtn) =>
         {
-            if (Ubtn == UguiMessageButton.OK)
+            if (Ubtn == UguiMessageButton.Ok)
             {
                 Btn.transform.parent.parent.parent = null;
                 Destroy(Btn.transform.parent.parent.gameObject);
@@ -311,7 +311,7 @@ public class ItemOrderController : MonoBehaviour
                         AddressText.text = "姓名：" + NameInput.text + "    联系电话：" + PhoneInput.text + "\n地址：" + AddressInput.text;
                         AddressEdit.SetActive(false);
                         AddressInformation.SetActive(true);
-                        if (Ubtn == UguiMessageButton.OK)
+                        if (Ubtn == UguiMessageButton.Ok)
                         {
                            StartCoroutine(AddCustomer(CustomerName, CustomerPhone, CustomerAddress));
                         }
@@ -368,7 +368,7 @@ public class ItemOrderController : MonoBehaviour
         {
             UguiMessageBox.Show("提示", "添加失败，是否重试？", UguiMessageButtonStyle.OkAndCanel, (UguiMessageButton Ubtn) =>
             {
-                if (Ubtn == UguiMessageButton.OK)
+                if (Ubtn == UguiMessageButton.Ok)
                 {
                     StartCoroutine(AddCustomer(cName, cPhone, cAddress));
                 }
@@ -414,7 +414,7 @@ public class ItemOrderController : MonoBehaviour
                 {
                     UguiMessageBox.Show("提示", "该订单合计为‘0’，确定要提交吗？", UguiMessageButtonStyle.OkAndCanel, (UguiMessageButton Ubtn) =>
                     {
-                        if (Ubtn == UguiMessageButton.OK)
+                        if (Ubtn == UguiMessageButton.Ok)
                         {
                             SumbitNetWork();
                         }
@@ -495,7 +495,7 @@ public class ItemOrderController : MonoBehaviour
                                 UguiMessageButtonStyle.OkAndCanel, 
                                 (UguiMessageButton Ubtn) =>
                                 {
-                                    if (Ubtn == UguiMessageButton.OK)
+                                    if (Ubtn == UguiMessageButton.Ok)
                                     {
                                         WWWForm messages = new WWWForm();
                                         OId = GlobalClass.DESEnCodePHP(Result[1], "DES_KEY_PLACEHOLDER");

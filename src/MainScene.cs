@@ -10,7 +10,7 @@ public class MainScene : MonoBehaviour
     void Start()
     {
         pw.SetUserName(UserDataHelper.User_Name);
-        if (UserDataHelper.appType == UserAppType.CMS)
+        if (UserDataHelper.appType == AppType.PUBLIC)
         {
             ProductMenu.name = "Product";
             ProductMenu.Find("Text").GetComponent<Text>().text = "产品中心";

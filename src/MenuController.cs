@@ -58,7 +58,7 @@ public class MenuController : MonoBehaviour
         ApplicationController.CreatApplicationController();
         UserName.text = "当前账号:" + UserDataHelper.User_Name;
 
-        if (UserDataHelper.appType == UserAppType.CMS)
+        if (UserDataHelper.appType == AppType.PUBLIC)
         {
             ProductTog.SetActive(true);
             ShopTog.SetActive(false);

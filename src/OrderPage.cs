@@ -124,7 +124,7 @@ public class OrderPage : PageListBase
     {
         UguiMessageBox.Show("提示", "您确定要删除该订单吗？", UguiMessageButtonStyle.OkAndCanel, delegate (UguiMessageButton Ubtn)
           {
-              if (Ubtn == UguiMessageButton.OK)
+              if (Ubtn == UguiMessageButton.Ok)
               {
                   DeleteNetOrder(Item);
               }

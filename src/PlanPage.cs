@@ -132,7 +132,7 @@ public class PlanPage : PageListBase
     {
         UguiMessageBox.Show("提示", "您确定要删除该方案吗", UguiMessageButtonStyle.OkAndCanel, delegate (UguiMessageButton Ubtn)
          {
-             if (Ubtn == UguiMessageButton.OK)
+             if (Ubtn == UguiMessageButton.Ok)
              {
                  string Plan_Name = Item.name.Split('*')[1];
                  int index = GetIndexInItems(Item);

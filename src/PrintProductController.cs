@@ -30,7 +30,7 @@ public class PrintProductController : MonoBehaviour
         }
     }
 
-    public static void Show(string url, string number, string brand, string size, UnityAction<Texture2D> _callback)
+    public static void Show(string url, string number, string brand, string size, UnityAction<Texture2D> _callback = null)
     {
         GameObject TsimpleText = GameObject.Instantiate(Resources.Load("PrientProductCanvas")) as GameObject;
         TsimpleText.name = "PrientProductCanvas";

@@ -342,7 +342,7 @@ public class ProductController : MonoBehaviour
     {
         UguiMessageBox.Show("提示", "您确定要删除该产品" + tog.transform.Find("MainPanel/ProductName").GetComponent<Text>().text + "吗", UguiMessageButtonStyle.OkAndCanel, new UguiMessageBox.MessageBoxButtonEventArgs((ubtn) =>
         {
-            if (ubtn == UguiMessageButton.BtnOk)
+            if (ubtn == UguiMessageButton.Ok)
             {
                 StartCoroutine(DeleteUserProductByNetwork(tog.name, tog.gameObject));
             }

@@ -36,7 +36,7 @@ public class QRBindingHardwareView : MonoBehaviour
     }
     private void Awake()
     {
-        QRText = GlobalClass.NetworkUrl + "/app/index.php/yaocode/?uuid=" + DevId + "&brandid=" + DESTool.DESCodePHP(UserDataHelper.AppBrand, "YOUR_DES_KEY");
+        QRText = GlobalClass.NetworkUrl + "/app/index.php/yaocode/?uuid=" + DevId + "&brandid=" + GlobalClass.DESEnCodePHP(UserDataHelper.AppBrand, "YOUR_DES_KEY");
         Debug.Log(DevId);
         ValidationBindingHardware();
     }

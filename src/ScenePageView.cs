@@ -124,7 +124,7 @@ public class ScenePageView : PageListBase
             if (_Item.Data.Type == 0)
                 LoadScene(Item);
         }
-        else if (_Item.State == SceneItem.ItemState.None || _Item.State == SceneItem.ItemState.NoDownLoad)
+        else if (_Item.State == SceneItem.ItemState.Update || _Item.State == SceneItem.ItemState.NoDownLoad)
         {
             LoadSceneFile(Item);
         }

@@ -35,7 +35,7 @@ public class Server : MonoBehaviour
         {
             UI.SetActive(true);
             string Text = Resources.Load<TextAsset>("TextAssets/Url").text;
-            string urls = DESTool.DESUNCodePHP(Text,Key);
+            string urls = GlobalClass.DESCodePHP(Text,Key);
             URLS = urls.Split(new char[] { '*' });
 
             GetURL();
@@ -46,7 +46,7 @@ public class Server : MonoBehaviour
             try
             {
                 string urlsTmp = System.IO.File.ReadAllText(FilePath);
-                string urls = DESTool.DESUNCodePHP(urlsTmp,GlobalClass.MD5Encrypt(UserDataHelper.AppBrand).Substring(0, 8).ToUpper());
+                string urls = GlobalClass.DESCodePHP(urlsTmp,GlobalClass.MD5Encrypt(UserDataHelper.AppBrand).Substring(0, 8).ToUpper());
                 string[] url = urls.Split(new char[] { '*' });
 
                 GlobalClass.NetworkUrl = url[0];
@@ -58,7 +58,7 @@ public class Server : MonoBehaviour
             {
                 UI.SetActive(true);
                 string Text = Resources.Load<TextAsset>("TextAssets/Url").text;
-                string Url = DESTool.DESUNCodePHP(Text,Key);
+                string Url = GlobalClass.DESCodePHP(Text,Key);
                 URLS = Url.Split(new char[] { '*' });
                 GetURL();
             }
@@ -79,7 +79,7 @@ public class Server : MonoBehaviour
     {
         Debug.Log(i);
         WWWForm message = new WWWForm();
-       message.AddField("AppName",DESTool.DESCodePHP(UserDataHelper.AppBrand + "*PDB*" + GetTimeStamp(),PostKey));
+       message.AddField("AppName",GlobalClass.DESEnCodePHP(UserDataHelper.AppBrand + "*PDB*" + GetTimeStamp(),PostKey));
 
         WWW NetWorkObject = new WWW(URLS[i] + "/appDomain/index.php?m=index&a=index", message);
         yield return NetWorkObject;
@@ -93,7 +93,7 @@ public class Server : MonoBehaviour
             {
                 case "1":
                     //获取到请求的域名
-                    string[] urls = DESTool.DESUNCodePHP(result[1],GlobalClass.MD5Encrypt(UserDataHelper.AppBrand).Substring(0, 8).ToUpper()).Split(new char[] { '*' });
+                    string[] urls = GlobalClass.DESCodePHP(result[1],GlobalClass.MD5Encrypt(UserDataHelper.AppBrand).Substring(0, 8).ToUpper()).Split(new char[] { '*' });
                     GlobalClass.NetworkUrl = urls[0];
                     GlobalClass.AppUpdateUrl = urls[1];
                     GlobalClass.DownURLReplace = urls[2];

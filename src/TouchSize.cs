@@ -23,11 +23,11 @@ public class TouchSize : MonoBehaviour,IDragHandler
     {
         if (eventData.delta.x < 0 || eventData.delta.y > 0)
         {
-            ModeRect.GetComponent<ModeBase>().ChangeSize("minus");
+            ModeRect.GetComponent<ModeBase>().ChangeSize(ModeRect.GetComponent<ModeBase>().Scale - 0.05f);
         }
         else if (eventData.delta.x > 0 || eventData.delta.y < 0)
         {
-            ModeRect.GetComponent<ModeBase>().ChangeSize("add");
+            ModeRect.GetComponent<ModeBase>().ChangeSize(ModeRect.GetComponent<ModeBase>().Scale + 0.05f);
         }
     }
     #endregion

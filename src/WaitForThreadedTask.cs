@@ -6,7 +6,7 @@ internal class WaitForThreadedTask : CustomYieldInstruction
 {
     private bool isRunning;
 
-    public WaitForThreadedTask(Action task, ThreadPriority priority = ThreadPriority.Normal)
+    public WaitForThreadedTask(Action task, System.Threading.ThreadPriority priority = System.Threading.ThreadPriority.Normal)
     {
         isRunning = true;
         ThreadPool.QueueUserWorkItem((o) =>
