@@ -28,7 +28,7 @@ namespace Player
                 else if (w[0] == "wait") return float.Parse(Arg(w, 1), CultureInfo.InvariantCulture);
                 else if (w[0] == "tree") Tree(w.Count > 1 ? Find(w[1]) : null);
                 else if (w[0] == "set") Set(Find(Arg(w, 1)), string.Join(" ", w.Skip(2)));
-                else if (w[0] == "click") { if (!UIInput.Click(Find(Arg(w, 1)))) throw new Bad("nothing handles a click at " + w[1]); }
+                else if (w[0] == "click") { if (!UIInput.Click(Find(Arg(w, 1)), w.Count > 3 ? new Vector2(float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture)) : null)) throw new Bad("nothing handles a click at " + w[1]); }
                 else if (w[0] == "call") Call(Find(Arg(w, 1)), Arg(w, 2), w.Skip(3).ToList());
                 else throw new Bad("unknown command " + w[0]);
             }

@@ -1,6 +1,7 @@
 // The host's registry: each scene and prefab with the app's own components and their editor-set values.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -15,6 +16,9 @@ namespace Player
         public static void Register()
         {
             EngineHost.RegisterResource("TextAssets/Url", new TextAsset(GlobalClass.DESEnCodePHP(Settings.ServerUrl, Settings.UrlKey)));
+            // Fields the code sets at run time and tests for null: the editor leaves them empty.
+            EngineHost.NoFill.UnionWith(new[] { "DownSceneController.DownSceneItem", "LightMainController.EditMode", "LightColorController.SelectLight", "LightBase.LightGO",
+                "MainController.ShowPanel", "MenuController.ShowScene", "CutAreaMask.OriginalTexture", "CutAreaMask.ResultTexture", "CutImageMask.OriginalTexture", "FaceController.CutTexture" });
             EngineHost.RegisterScene("Load", SceneLoad);
             EngineHost.RegisterScene("Login", SceneLogin);
             EngineHost.RegisterScene("Main", SceneMain);
@@ -26,18 +30,41 @@ namespace Player
                 var scenes = On<PeiDengController>(go);
                 scenes.SPage = Pager<ScenePage>(go, "SPage");
                 scenes.Tabs = Tabs(On<TabsController>(go, "Tabs"), "Scene", "HuXing", "House");
-                scenes.Tabs.TabValueChange.AddListener(scenes.Tabs_ValueChange);
+                Wiring.Add(scenes.Tabs, "TabValueChange", scenes, "Tabs_ValueChange");
             });
-            Prefab("Scene/Product", go => On<Product>(go).PPage = Pager<ProductPage>(go, "PPage"));
-            Prefab("Scene/Shop", go => { On<ShopController>(go).Page = Pager<ShopPage>(go, "Page"); On<ShopDetails>(go, "Details"); });
-            Prefab("Scene/Manage", go => On<ManageMenu>(go));
+            Prefab("Scene/Product", go =>
+            {
+                var product = On<Product>(go);
+                product.PPage = Pager<ProductPage>(go, "PPage");
+                product.TreeViewMenu = Tree<MyTreeView>(go, product, "MenuStart", "MenuClick");
+            });
+            Prefab("Scene/Shop", go =>
+            {
+                var shop = On<ShopController>(go);
+                shop.Page = Pager<ShopPage>(go, "Page");
+                shop.TreeViewMenu = Tree<MyTreeView>(go, shop, null, "MenuClick");
+                var details = On<ShopDetails>(go, "Details");
+                details.Panel = Hidden(go, "Details/Panel");
+                Inside(details, details.Panel);
+            });
+            Prefab("Scene/Manage", go =>
+            {
+                var manage = On<ManageMenu>(go);
+                manage.TreeViewMenu = Tree<MyTreeView>(go, manage, "MenuStart", "Menu_Click");
+                manage.TreeViewMenu.MenuText = Resources.Load<TextAsset>("Manage/ManageMenu");
+            });
             Prefab("Scene/User", go => On<UserInformationController>(go));
             Prefab("Scene/VR", go => On<UserVRPage>(go));
-            Prefab("Manage/Plan", go => { On<PlanProgramList>(go).PList = Pager<PlanPage>(go, "PList"); On<ManageOrderController>(go); });
+            Prefab("Manage/Plan", go => { On<PlanProgramList>(go).PList = Pager<PlanPage>(go, "PList"); OrderForm(On<ManageOrderController>(go)); });
             Prefab("Manage/OrderManage", go => On<ManageOrderAdmin>(go).OPage = Pager<OrderPage>(go, "OPage"));
             Prefab("Manage/JSQPanel", go => On<JSQController>(go));
             Prefab("SceneView", go => On<SceneViewer>(go).SPage = Pager<ScenePageView>(go, "SPage"));
-            Prefab("ProductViewerCanvas", go => On<ProductViewer>(go).PList = Pager<SelectProductPage>(go, "PList"));
+            Prefab("ProductViewerCanvas", go =>
+            {
+                var viewer = On<ProductViewer>(go);
+                viewer.PList = Pager<SelectProductPage>(go, "PList");
+                viewer.Menu = Tree<NavigationMenu>(go, viewer, "MenuStart", "MenuClick");
+            });
             Prefab("ProductEdit", go =>
             {
                 var edit = On<EditProduct>(go, "Canvas");
@@ -46,10 +73,28 @@ namespace Player
                 On<LightColorController>(go, "Canvas/LightEditPanel/ColorPanel");
                 On<LightAdjustController>(go, "Canvas/LightEditPanel/AdjustPanel");
             });
+            Prefab("CoutryCodeCanvas", go =>
+            {
+                var codes = On<CoutryCodeController>(go);
+                foreach (var c in new[] { "中国 86", "中国香港 852", "中国澳门 853", "中国台湾 886" })
+                {
+                    var btn = On<Button>(go, "Windows/List/" + c.Split(' ')[1]);
+                    On<Text>(btn.gameObject, "Text").text = c;
+                    Wiring.Add(btn, "onClick", codes, "Code_Click");
+                }
+            });
             Prefab("FeedbackCanvas", go => On<FeedbackController>(go));
             Prefab("PrintListCanvas", go => On<PrintListController>(go));
             Prefab("PrintItem", go => On<PrintItem>(go));
             Prefab("ASRCanvas", go => On<ASRController>(go).Url = Settings.AsrUrl);
+            Prefab("LightMode", go => On<ModeBase>(go).ModePlans = new System.Collections.Generic.List<LightPlanInformation>());
+            Prefab("Spotlight", go => On<Light>(go).type = LightType.Spot);
+            Prefab("Pointlight", go => On<Light>(go).type = LightType.Point);
+            foreach (var p in new[] { "Prefabs/ProductMinBtn", "Prefabs/ProductContentBtn", "Prefabs/DIYProductXiLieBase", "Prefabs/DIYProductBase", "PeiDeng/TypeBase" })
+                Prefab(p, go => Wiring.Add(On<Toggle>(go), "onValueChanged", On<ToggleValueChange>(go), "Toggle_ValueChange"));
+            foreach (var p in new[] { "ItemOrderCanvas", "VIPItemOrderCanvas" }) Prefab(p, go => OrderForm(On<ItemOrderController>(go)));
+            foreach (var p in new[] { "Order/OrderProductBase", "Order/VIPOrderProductBase" })
+                Prefab(p, go => { On<InputField>(go, "SumInputField").text = "1"; Hidden(go, "DeletePanel"); Wiring.Add(On<Button>(go, "DeletePanel/DeleteBtn"), "onClick", On<ButtonClick>(go, "DeletePanel/DeleteBtn"), "Button_Click"); });
         }
 
         static void SceneLoad()
@@ -72,7 +117,15 @@ namespace Player
             On<LoadTextAnim>(go, "DownLoadWindows/Message");
             On<AppUpdate>(go).FaceLoginBtn = At(go, "LoginWindows/Panel/FaceLoginBtn");
             On<VersionText>(go, "LoginWindows/Version");
-            On<HeartBeatController>(EngineHost.NewSceneObject("HeartBeat"));
+            Hidden(go, "FreeRegistWindows");
+            Hidden(go, "LoginWindows/Panel/CodeInputField");
+            Hidden(go, "ChangePasswordWindows/Content/ByPhone");
+            Choice(go, "LoginWindows/Panel/LoginType", login, "LoginType_Change", "Password", "Code");
+            Choice(go, "ChangePasswordWindows/Type", login, "ChangeType", "ByPassWord", "ByPhone");
+            foreach (var role in new[] { "1", "4", "6" }) Wiring.Add(On<Button>(go, "SelectRoleWindows/" + role), "onClick", login, "SelectRole_Click");
+            On<Text>(go, "RegistWindows/CoutryCode/Text").text = "中国 86";
+            foreach (var sex in new[] { "Man", "Woman" }) On<Toggle>(go, "RegistWindows/Sex/" + sex).group = On<ToggleGroup>(go, "RegistWindows/Sex");
+            Plain("HeartBeat").AddComponent<HeartBeatController>();
         }
 
         static void SceneMain()
@@ -80,9 +133,9 @@ namespace Player
             var go = EngineHost.NewSceneObject("Main");
             On<MainScene>(go);
             On<LoadLogo>(go);
-            var start = EngineHost.NewSceneObject("StartCanvas");
-            On<DownSceneController>(start);
-            On<SceneFavorites>(start);
+            var start = Plain("StartCanvas");
+            start.AddComponent<DownSceneController>();
+            start.AddComponent<SceneFavorites>();
         }
 
         static void ScenePeiDeng()
@@ -96,7 +149,7 @@ namespace Player
             {
                 var tog = On<Toggle>(go, "MenuRectTransform/List/" + tab + "/" + tab);
                 tog.group = group;
-                tog.onValueChanged.AddListener(_ => menu.Menu_Click(tog));
+                Wiring.Add(tog, "onValueChanged", menu, "Menu_Click");
             }
             menu.ProductTog = At(go, "MenuRectTransform/List/Product");
             menu.ShopTog = At(go, "MenuRectTransform/List/Shop");
@@ -105,17 +158,42 @@ namespace Player
         static void SceneDIY()
         {
             var go = EngineHost.NewSceneObject("DIY");
-            On<MainController>(go);
+            var main = On<MainController>(go);
             On<LoadPhotoAndCamera>(go);
             On<LoadLogo>(go).Type = LoadLogo.LogoType.DIY;
-            On<AdjustController>(Hidden(go, "AdjustPanel")).TabControl = Tabs(On<TabsController>(go, "AdjustPanel/TabControl"), "Light", "Details");
+            var adjust = On<AdjustController>(Hidden(go, "AdjustPanel"));
+            adjust.TabControl = Tabs(On<TabsController>(go, "AdjustPanel/TabControl"), "Light", "Details");
+            adjust.PlanDropdown = On<Dropdown>(go, "AdjustPanel/PlanDropdown");
+            adjust.IntensitySlider = On<Slider>(go, "AdjustPanel/IntensitySlider");
+            adjust.RangeSlider = On<Slider>(go, "AdjustPanel/RangeSlider");
+            adjust.OpenLight = On<Toggle>(go, "AdjustPanel/OpenLight");
+            adjust.IntensitySlider.maxValue = 8;
+            adjust.RangeSlider.maxValue = 10;
+            Wiring.Add(adjust.PlanDropdown, "onValueChanged", adjust, "ChangeModePlan");
+            Wiring.Add(adjust.IntensitySlider, "onValueChanged", adjust, "LightChangeIntensity");
+            Wiring.Add(adjust.RangeSlider, "onValueChanged", adjust, "LightChangeRange");
+            Wiring.Add(adjust.OpenLight, "onValueChanged", adjust, "LightChangeState");
+            Wiring.Add(adjust.OpenLight, "onValueChanged", adjust, "Switch");
             On<AdjustColorController>(Hidden(go, "AdjustColorPanel"));
-            On<LishiController>(go, "LishiWindows");
-            On<ProductController>(go, "ProductPanel");
-            On<AmbientController>(go, "Ambient");
-            On<PlanController>(go, "Plan");
-            On<OrderController>(go, "Order");
-            On<CutController>(go, "Cut");
+            var lishi = On<LishiController>(go, "LishiWindows");
+            lishi.LiShiPanel = (RectTransform)Hidden(go, "LishiWindows/LiShiPanel").transform;
+            lishi.ScenePanel = At(go, "LishiWindows/LiShiPanel/ScenePanel");
+            lishi.LightPanel = At(go, "LishiWindows/LiShiPanel/LightPanel");
+            var product = On<ProductController>(go, "ProductPanel");
+            main.ShowPanel = product.ProductPanel = (RectTransform)product.transform;
+            var ambient = On<AmbientController>(go, "Ambient");
+            ambient.AmbientSlider = On<Slider>(go, "Ambient/AmbientSlider");
+            ambient.AmbientShow = Hidden(go, "Ambient/AmbientShow");
+            Wiring.Add(ambient.AmbientSlider, "onValueChanged", ambient, "Slider_ValueChange");
+            main.ModePanel = ambient.ModePanel = product.LightPanel = (RectTransform)At(go, "ModePanel").transform;
+            var order = On<OrderController>(go, "Order");
+            OrderForm(order);
+            order.OrderWindows = (RectTransform)At(go, "Order/OrderWindows").transform;
+            order.OrderUI = (RectTransform)Hidden(go, "Order/OrderUI").transform;
+            order.OrderWindows.gameObject.SetActive(false);
+            main.WindowsUI = On<PlanController>(go, "Plan").UIWindows = At(go, "WindowsUI");
+            order.UIWindows = (RectTransform)main.WindowsUI.transform;
+            On<CutController>(go, "Cut").CutWindow = Hidden(go, "Cut/CutWindow");
         }
 
         /// <summary>A tab bar: pages under Pages/, one toggle per page under Header/ (wired to ChangeTab), the first one on.</summary>
@@ -131,12 +209,50 @@ namespace Player
                 var tog = On<Toggle>(go, "Header/" + page);
                 tog.isOn = page == pages[0];
                 tog.group = group;
-                tog.onValueChanged.AddListener(_ => tabs.ChangeTab(tog));
+                Wiring.Add(tog, "onValueChanged", tabs, "ChangeTab");
             }
             return tabs;
         }
 
+        /// <summary>Toggles in one group under path, the first one on, each wired to the handler.</summary>
+        static void Choice(GameObject go, string path, Component target, string method, params string[] names)
+        {
+            var group = On<ToggleGroup>(go, path);
+            foreach (var n in names)
+            {
+                var tog = On<Toggle>(go, path + "/" + n);
+                tog.isOn = n == names[0];
+                tog.group = group;
+                Wiring.Add(tog, "onValueChanged", target, method);
+            }
+        }
+
+        /// <summary>A tree menu under TreeViewMenu whose start and click events reach the screen's handlers.</summary>
+        static T Tree<T>(GameObject go, Component screen, string start, string click) where T : TreeMenu<T>
+        {
+            var tree = On<T>(go, "TreeViewMenu");
+            if (start != null) Wiring.Add(tree, "OnMenuStart", screen, start);
+            Wiring.Add(tree, "OnMenuClick", screen, click);
+            return tree;
+        }
+
+        /// <summary>Puts the component's unset references inside its window, as the prefab nests them.</summary>
+        static void Inside(Component c, GameObject window)
+        {
+            foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+                if (f.GetValue(c) == null && (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType)))
+                {
+                    var child = At(window, f.Name);
+                    f.SetValue(c, f.FieldType == typeof(GameObject) ? child : child.GetComponent(f.FieldType));
+                }
+        }
+
+        /// <summary>An order form as it opens: other costs "0", the address editor shown and the address summary hidden.</summary>
+        static void OrderForm(Component form) { On<InputField>(form.gameObject, "OrderWindows/Other/Expenses/ExpensesInputField").text = "0"; Hidden(form.gameObject, "OrderWindows/Other/Address/AddressInformation"); }
+
         static void Prefab(string path, Action<GameObject> build) => EngineHost.RegisterPrefab(path, build);
+        /// <summary>A root whose scripts have no editor-set references, so nothing is filled in.</summary>
+        static GameObject Plain(string name) { var go = EngineHost.NewSceneObject(name); go.placeholder = false; return go; }
         static GameObject At(GameObject go, string path) => go.transform.Find(path).gameObject;
         static GameObject Hidden(GameObject go, string path) { var g = At(go, path); g.SetActive(false); return g; }
         /// <summary>The component T on the object at path (placeholders add it).</summary>

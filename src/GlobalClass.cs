@@ -50,6 +50,7 @@ public class GlobalClass : MonoBehaviour
 	/// 程序当前平台类型
 	/// </summary>
 	public static FileDownloaded.AppPlatform App_Type = FileDownloaded.AppPlatform.Ios;
+	public const string PayKey = "PAYKEY01";	//支付订单号加密密钥，与服务器 PAY_KEY 一致
 	/// <summary>
 	/// 用户权限更新URL
 	/// </summary>

@@ -498,7 +498,7 @@ public class ItemOrderController : MonoBehaviour
                                     if (Ubtn == UguiMessageButton.Ok)
                                     {
                                         WWWForm messages = new WWWForm();
-                                        OId = GlobalClass.DESEnCodePHP(Result[1], "DES_KEY_PLACEHOLDER");
+                                        OId = GlobalClass.DESEnCodePHP(Result[1], GlobalClass.PayKey);
 
                                         messages.AddField("c", OId);
                                         NetworkObject = new WWW(Result[2], messages);

@@ -516,6 +516,7 @@ public class LoginController : MonoBehaviour
     /// <param name="WWWResult">WWW结果.</param>
     private void LoginCallBack(WWW WWWResult)
     {
+        UguiWaitingBox.Close();
         Debug.Log(WWWResult.text);
         if (string.IsNullOrEmpty(WWWResult.error))
         {
@@ -715,6 +716,7 @@ public class LoginController : MonoBehaviour
     /// </summary>
     private void SceneClickCallBack(WWW WWWResult)
     {
+        UguiWaitingBox.Close();
         if (string.IsNullOrEmpty(WWWResult.error))
         {
             //有网状态

@@ -213,7 +213,7 @@ public class ManageOrderAdmin : MonoBehaviour
                 }
 
                 string type = xmlNote.Attributes["type"].Value;
-                this.OrderNumber = GlobalClass.DESEnCodePHP(manageBase.OrderNumber, "YOUR_KEY");
+                this.OrderNumber = GlobalClass.DESEnCodePHP(manageBase.OrderNumber, GlobalClass.PayKey);
                 SceneImage.sprite = manageBase.MinImage;
                 NumberText.text = "订单编号：" + manageBase.OrderNumber;
                 TimeText.text = "下单时间：" + manageBase.OrderTime;

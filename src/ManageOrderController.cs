@@ -498,7 +498,7 @@ public class ManageOrderController : MonoBehaviour {
                             if (Ubtn == UguiMessageButton.Ok)
                             {
                                 message = new WWWForm();
-                                OId = GlobalClass.DESEnCodePHP(Result[1], "CHANGEME");
+                                OId = GlobalClass.DESEnCodePHP(Result[1], GlobalClass.PayKey);
                                 message.AddField("c", OId);
 
                                 NetworkObject = new WWW(Result[2], message);

@@ -540,7 +540,7 @@ public class OrderController : MonoBehaviour
                             if (Ubtn == UguiMessageButton.Ok)
                             {
                                 message = new WWWForm();
-                                OId = GlobalClass.DESEnCodePHP(Result[1], "YOUR_KEY");
+                                OId = GlobalClass.DESEnCodePHP(Result[1], GlobalClass.PayKey);
                                 message.AddField("c", OId);
                                 NetworkObject = new WWW(Result[2], message);
                                 UguiWaitingBox.Show("处理中...", NetworkObject, Pay);

@@ -25,6 +25,7 @@ public class PlayerTests
             File.Copy(f, to, true);
         }
         Player.Scenes.Register();
+        MenuController.SceneName = "PeiDeng";
     }
 
     static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(); }

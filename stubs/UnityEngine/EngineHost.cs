@@ -33,6 +33,8 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         /// <summary>When set, Frame(dt) advances the clock by dt only, so a test can step app time.</summary>
         public static bool ManualClock { get; set; }
+        /// <summary>"Type.field" names that the editor leaves empty (the code sets them at run time): auto-fill skips them.</summary>
+        public static readonly HashSet<string> NoFill = new HashSet<string>();
         public static Action<string> OpenedUrl = url => Console.WriteLine("open URL " + url);
 
         public static void RegisterScene(string name, Action builder) => sceneBuilders[name] = builder;
@@ -49,6 +51,7 @@ namespace UnityEngine
         {
             foreach (var s in SceneManager.loaded.ToArray()) SceneManager.Unload(s);
             SceneManager.Unload(SceneManager.DontDestroyScene.data);
+            SceneManager.DontDestroyScene.data.loaded = true;
             SceneManager.loaded.Clear();
             SceneManager.pending.Clear();
             live.Clear(); destroyQueue.Clear(); resources.Clear(); pendingFill.Clear();
@@ -377,7 +380,7 @@ namespace UnityEngine
             {
                 foreach (var f in SerializedFields(c.GetType()))
                 {
-                    if (f.GetValue(c) is Object cur && !ReferenceEquals(cur, null)) continue;
+                    if (f.GetValue(c) is Object cur && !ReferenceEquals(cur, null) || NoFill.Contains(f.DeclaringType.Name + "." + f.Name)) continue;
                     var ft = f.FieldType;
                     object value = null;
                     if (ft == typeof(GameObject)) value = Child(c, f.Name).gameObject;

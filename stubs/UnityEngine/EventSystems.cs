@@ -74,11 +74,11 @@ namespace UnityEngine.EventSystems
     /// <summary>The host's pointer: a click on an object as a touch would make it.</summary>
     internal static class UIInput
     {
-        /// <summary>Raises pointer down, up and click (while still eligible) on the object or the ancestor that handles each.</summary>
-        public static bool Click(GameObject go)
+        /// <summary>Raises pointer down, up and click (while still eligible) on the object or the ancestor that handles each, at the object's position or the given screen point.</summary>
+        public static bool Click(GameObject go, Vector2? point = null)
         {
             if (go == null || !go.activeInHierarchy) return false;
-            Vector2 at = go.transform.position;
+            Vector2 at = point ?? (Vector2)go.transform.position;
             var data = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, pointerEnter = go, eligibleForClick = true };
             var down = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
             var click = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);

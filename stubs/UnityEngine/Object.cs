@@ -57,7 +57,11 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.scene = SceneManager.DontDestroyScene;
+            if (go == null) return;
+            go = go.transform.root.gameObject;
+            EngineHost.RemoveRoot(go);
+            go.scene = SceneManager.DontDestroyScene;
+            EngineHost.AddRoot(go);
         }
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => EngineHost.FindLoaded(type).FirstOrDefault();
@@ -86,7 +90,7 @@ namespace UnityEngine
             var t = new RectTransform();
             t.Attach(this);
             components.Add(t);
-            if (intoScene) scene_ = SceneManager.GetActiveScene();
+            if (intoScene) { scene_ = SceneManager.GetActiveScene(); EngineHost.AddRoot(this); }
         }
 
         public Transform transform => (Transform)components[0];

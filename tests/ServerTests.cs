@@ -1,0 +1,89 @@
+// Issue 4 part 7: the app's own code against the backend replacement, started in this process on a free loopback port.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[Collection("engine")]
+public class ServerTests : EngineTest
+{
+    static readonly Lazy<string> Backend = new Lazy<string>(() =>
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        var port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        var data = Path.Combine(Path.GetTempPath(), "tests-backend");
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        Environment.SetEnvironmentVariable("SERVER_DATA", data);
+        // The server's Program has top-level statements: its entry point runs it (until the test process ends).
+        var main = Assembly.Load("Server").EntryPoint;
+        new Thread(() => main.Invoke(null, new object[] { new[] { "--urls", "http://127.0.0.1:" + port } })) { IsBackground = true }.Start();
+        var sw = Stopwatch.StartNew();
+        while (true)
+        {
+            try { using var c = new TcpClient(); c.Connect(IPAddress.Loopback, port); break; }
+            catch (SocketException) when (sw.Elapsed.TotalSeconds < 30) { Thread.Sleep(100); }
+        }
+        return "http://127.0.0.1:" + port;
+    });
+
+    readonly string oldUrl = Player.Settings.ServerUrl;
+
+    public ServerTests()
+    {
+        Player.Settings.ServerUrl = Backend.Value;
+        Player.Scenes.Register();
+    }
+
+    public override void Dispose()
+    {
+        Player.Settings.ServerUrl = oldUrl;
+        base.Dispose();
+    }
+
+    // Web replies arrive in real time on the main-thread queue.
+    static bool RunUntil(Func<bool> done, double seconds = 20)
+    {
+        var sw = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (sw.Elapsed.TotalSeconds > seconds) return false;
+            EngineHost.Frame();
+            Thread.Sleep(5);
+        }
+        return true;
+    }
+
+    static bool Discover()
+    {
+        SceneManager.LoadScene("Load");
+        return RunUntil(() => SceneManager.GetActiveScene().name == "Login");
+    }
+
+    [Fact]
+    public void DiscoveryReachesLoginAndCachesTheAddresses()
+    {
+        Assert.True(Discover());
+        Assert.Equal(Backend.Value, GlobalClass.NetworkUrl);
+        var cached = GlobalClass.DESCodePHP(File.ReadAllText(Path.Combine(Data, "Server")), "ECCBC87E");
+        Assert.StartsWith(Backend.Value + "*", cached);
+    }
+
+    [Fact]
+    public void WrongPasswordShowsTheServersMessage()
+    {
+        Assert.True(Discover());
+        Player.Commands.Run("set Login/LoginWindows/Panel/UserNameInputField demo");
+        Player.Commands.Run("set Login/LoginWindows/Panel/PassWordInputField wrong");
+        Player.Commands.Run("call Login Login_Click");
+        Assert.True(RunUntil(() => GameObject.Find("MessageBoxCanvas") != null));
+        Assert.Equal("密码错误", GameObject.Find("MessageBoxCanvas").GetComponent<UguiMessageBox>().Message.text);
+    }
+}
