@@ -147,6 +147,11 @@ namespace Player
                 throw new Bad("no " + type.Name + " at " + word.Substring(1));
             }
             if (type == typeof(string)) return word;
+            if (type == typeof(PointerEventData))
+            {
+                var v = word.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).Concat(new float[4]).ToArray();
+                return new PointerEventData(EventSystem.current) { position = new Vector2(v[0], v[1]), delta = new Vector2(v[2], v[3]), eligibleForClick = true };
+            }
             if (type.IsEnum) return Enum.Parse(type, word, true);
             if (type == typeof(bool)) return word is "on" or "true" or "1";
             if (type.IsPrimitive) return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);

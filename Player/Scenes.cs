@@ -69,10 +69,23 @@ namespace Player
             {
                 var edit = On<EditProduct>(go, "Canvas");
                 edit.LightMain = On<LightMainController>(go, "Canvas/LightEditPanel");
-                edit.LightEditPanel = edit.LightMain.gameObject;
+                edit.LightEditPanel = edit.LightMain.LightEditPanel = Hidden(go, "Canvas/LightEditPanel");
                 On<LightColorController>(go, "Canvas/LightEditPanel/ColorPanel");
                 On<LightAdjustController>(go, "Canvas/LightEditPanel/AdjustPanel");
+                edit.CutMask = On<CutAreaMask>(go, "Canvas/CutAreaMaskPanel/CutMask");
+                edit.CutAreaMaskPanel = edit.CutMask.Panel = Hidden(go, "Canvas/CutAreaMaskPanel");
+                edit.CutMask.AddToggle = On<Toggle>(go, "Canvas/CutAreaMaskPanel/Add");
+                edit.CutMask.DeleteToggle = On<Toggle>(go, "Canvas/CutAreaMaskPanel/Delete");
+                var clear = On<ClearColor>(go, "Canvas/ClearPanel");
+                clear.ImageMask = edit.ClearMask = On<CutImageMask>(go, "Canvas/ClearPanel/ClearMask");
+                edit.ClearPanel = edit.ClearMask.Panel = Hidden(go, "Canvas/ClearPanel");
+                clear.Image = edit.ClearMask.OriginalImage = On<RawImage>(go, "Canvas/ClearPanel/OriginalImage");
+                var hsv = new[] { "HSlider", "SSlider", "VSlider" }.Select(n => On<Slider>(go, "Canvas/ClearPanel/" + n)).ToArray();
+                foreach (var sl in hsv) sl.maxValue = 255;
+                (clear.deltaHSDR, clear.deltaSSDR, clear.deltaVSDR) = (hsv[0], hsv[1], hsv[2]);
             });
+            Prefab("LightEdit/LightMode", go => On<LightModeBase>(go).Lights = new System.Collections.Generic.List<Light>());
+            Prefab("LightEdit/Spotlight", go => On<Light>(go).type = LightType.Spot);
             Prefab("CoutryCodeCanvas", go =>
             {
                 var codes = On<CoutryCodeController>(go);
@@ -87,7 +100,16 @@ namespace Player
             Prefab("PrintListCanvas", go => On<PrintListController>(go));
             Prefab("PrintItem", go => On<PrintItem>(go));
             Prefab("ASRCanvas", go => On<ASRController>(go).Url = Settings.AsrUrl);
-            Prefab("LightMode", go => On<ModeBase>(go).ModePlans = new System.Collections.Generic.List<LightPlanInformation>());
+            Prefab("LightMode", go =>
+            {
+                var mode = On<ModeBase>(go);
+                mode.ModePlans = new System.Collections.Generic.List<LightPlanInformation>();
+                RectTransform button(string name) => (RectTransform)Hidden(go, name).transform;
+                (mode.LeftButton, mode.RightButton, mode.BottomButton) = (button("Left"), button("Right"), button("Bottom"));
+                foreach (var b in new[] { mode.LeftButton, mode.RightButton, mode.BottomButton }) b.gameObject.AddComponent<ModeChangeSize>().MB = mode;
+                (mode.RotateButton = button("Rotate")).gameObject.AddComponent<ModeRotate>().MB = (RectTransform)go.transform;
+                Wiring.Add(On<Button>((mode.DeleteButton = button("Delete")).gameObject), "onClick", mode, "DeleteModeBase");
+            });
             Prefab("Spotlight", go => On<Light>(go).type = LightType.Spot);
             Prefab("Pointlight", go => On<Light>(go).type = LightType.Point);
             foreach (var p in new[] { "Prefabs/ProductMinBtn", "Prefabs/ProductContentBtn", "Prefabs/DIYProductXiLieBase", "Prefabs/DIYProductBase", "PeiDeng/TypeBase" })

@@ -96,8 +96,6 @@ public class CoreTests : EngineTest
         Frames(1);
         byte[] saved = null;
         main.Show(new Texture2D(8, 8), b => saved = b);
-        // The LightEdit/LightMode prefab's serialized empty list, which the placeholder leaves null (see report).
-        main.EditMode.GetComponent<LightModeBase>().Lights ??= new List<Light>();
         main.AddPointLight();
         main.EditMode.GetComponent<LightModeBase>().Lights[0].transform.localPosition = new Vector3(1, 2, 3);
         main.AddSpotLight();

@@ -18,7 +18,7 @@ sealed class F
 
 static class Api
 {
-    public static string PostKey, PayKey;
+    public static string PostKey, PayKey, AppVersion;
     record Entry(string Title, string Url, string Path);
 
     static IResult T(string s) => Results.Content(s, "text/plain; charset=utf-8");
@@ -603,7 +603,7 @@ static class Api
         if (brand != Store.Brand || !pv.EndsWith("-v")) return Results.NotFound();
         var a = Store.Seed.Elements("app").FirstOrDefault(e => A(e, "platform") == pv[..^2]);
         if (a == null) return Results.NotFound();
-        return Xml(new XElement("note", E("xml", "version", A(a, "version"), "link", $"http://{r.Host.Value}/app/{Uri.EscapeDataString(A(a, "file"))}",
+        return Xml(new XElement("note", E("xml", "version", AppVersion is { Length: > 0 } ? AppVersion : A(a, "version"), "link", $"http://{r.Host.Value}/app/{Uri.EscapeDataString(A(a, "file"))}",
             "content", A(a, "content"), "force", A(a, "force") == "" ? "0" : A(a, "force"))));
     }
 

@@ -1,5 +1,5 @@
 // The vendor backend replacement: serves what shared/API.md lists, on 127.0.0.1 only.
-// Settings (environment): SERVER_DATA (store folder), POST_KEY, PAY_KEY; port from --urls.
+// Settings (environment): SERVER_DATA (store folder), POST_KEY, PAY_KEY, APP_VERSION; port from --urls.
 using System.Net;
 using Microsoft.AspNetCore.Http.Features;
 
@@ -8,6 +8,7 @@ static string Env(string k, string d) => Environment.GetEnvironmentVariable(k) i
 var dataDir = Path.GetFullPath(Env("SERVER_DATA", Path.Combine(Path.GetTempPath(), "app-backend-data")));
 Api.PostKey = Env("POST_KEY", "PDBPOSTK");
 Api.PayKey = Env("PAY_KEY", "PAYKEY01");
+Api.AppVersion = Env("APP_VERSION", "");
 Directory.CreateDirectory(dataDir);
 Store.Init(Path.Combine(AppContext.BaseDirectory, "data"), dataDir);
 

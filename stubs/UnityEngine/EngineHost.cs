@@ -139,6 +139,13 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(go);
             go.components.Add(c);
+            foreach (var f in SerializedFields(type)) // as Unity's serializer leaves them: no null strings, lists or arrays
+                if (f.GetValue(c) == null)
+                {
+                    if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                    else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
             if (!fill) return c;
             if (building > 0) { pendingFill.Add(c); return c; }
             if (go.placeholder) AutoFill(c, 0);
@@ -395,7 +402,7 @@ namespace UnityEngine
                         {
                             var child = Child(c, f.Name);
                             var comp = child.GetComponents<Component>().FirstOrDefault(x => ft.IsInstanceOfType(x)) ?? AddComponent(child.gameObject, ft, false);
-                            if (building > 0) pendingFill.Add(comp); else { AutoFill(comp, depth + 1); }
+                            if (building > 0) pendingFill.Add(comp); else { AutoFill(comp, depth + 1); Wake(comp); }
                             value = comp;
                         }
                     }
