@@ -4,13 +4,11 @@ using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// 产品购物车：产品编号保存在用户目录的 ShopCar.txt，显示列表并可结算下单
+/// 产品购物车：产品编号保存在用户目录的 ShopCar.txt，显示列表
 /// </summary>
 public class ShopCarController : MonoBehaviour
 {
     public Text ListText;                           //购物车列表
-
-    private List<string> Ids;
 
     private static string CarPath
     {
@@ -42,53 +40,13 @@ public class ShopCarController : MonoBehaviour
 
     private void Refresh()
     {
-        Ids = LoadIds().FindAll(id => GlobalClass.ProductDictionary.ContainsKey(id));
+        List<string> Ids = LoadIds().FindAll(id => GlobalClass.ProductDictionary.ContainsKey(id));
         string text = Ids.Count == 0 ? "购物车是空的" : string.Empty;
         foreach (string id in Ids)
         {
             text += GlobalClass.ProductDictionary[id].Name + "\n";
         }
         ListText.text = text;
-    }
-
-    public void Clear_Click()
-    {
-        File.Delete(CarPath);
-        Refresh();
-    }
-
-    public void PayClick()
-    {
-        if (Ids.Count == 0)
-        {
-            return;
-        }
-        WWWForm form = new WWWForm();
-        form.AddField("a", "ordergetcode");
-        form.AddField("username", UserDataHelper.User_Name);
-        form.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
-        WWW www = new WWW(GlobalClass.NetworkApi, form);
-        UguiWaitingBox.Show("处理中...", www, (ResultWWW) =>
-        {
-            UguiWaitingBox.Close();
-            if (string.IsNullOrEmpty(ResultWWW.error))
-            {
-                string[] result = ResultWWW.text.Split('*');
-                switch (result[0])
-                {
-                    case "-1":
-                        UguiMessageBox.Show("提示", result[1]);
-                        break;
-                    case "1":
-                        ItemOrderController.Show(Ids, result[1]);
-                        break;
-                }
-            }
-            else
-            {
-                UguiMessageBox.Show("提示", "服务器连接失败，请重试");
-            }
-        });
     }
 
     public void Close()
