@@ -104,6 +104,8 @@ namespace Player
                     case Button n: sb.Append(n.interactable ? " [Button]" : " [Button, disabled]"); break;
                     case Image i when i.sprite != null: sb.Append($" [Image {i.sprite.rect.width}x{i.sprite.rect.height}]"); break;
                     case RawImage r when r.texture != null: sb.Append($" [RawImage {r.texture.width}x{r.texture.height}]"); break;
+                    case Light l: sb.Append(FormattableString.Invariant($" [Light {l.intensity:0.##} range {l.range:0.##} {l.color}]")); break;
+                    case UniWebView w: sb.Append(" [WebView " + Q(w.Url) + "]"); break;
                 }
             return sb.ToString();
         }

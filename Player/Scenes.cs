@@ -31,7 +31,19 @@ namespace Player
                 scenes.SPage = Pager<ScenePage>(go, "SPage");
                 scenes.Tabs = Tabs(On<TabsController>(go, "Tabs"), "Scene", "HuXing", "House");
                 Wiring.Add(scenes.Tabs, "TabValueChange", scenes, "Tabs_ValueChange");
+                Choice(go, "ExtraList", scenes, "SortChange", "New", "Popularity", "Area");
+                foreach (var list in new[] { "StateList", "HXStateList", "HouseStateList" }) Choice(go, list, scenes, "LoadStateChange", "AllScene", "DownLoad", "Favorites");
+                Choice(go, "SpaceType0List", scenes, "SpaceTypeChange", "0-");
+                Choice(go, "SpaceStyleList", scenes, "SpaceStyleChange", "all");
+                Choice(go, "HuXingList", scenes, "SpaceTypeChange", "all");
+                Choice(go, "HXStyleList", scenes, "SpaceStyleChange", "all");
+                Choice(go, "CityList", scenes, "City_ValueChange", "all");
+                Wiring.Add(On<InputField>(go, "SelectTextBox"), "onEndEdit", scenes, "SelectScene");
             });
+            Prefab("PeiDeng/TypeBase", go => Wiring.Add(On<Toggle>(go), "onValueChanged", On<ToggleValueChange>(go), "Toggle_ValueChange"));
+            Prefab("MIVETRO/PointBase", go => Press(go, ""));
+            Prefab("DownListCanvas", go => { Press(go, "UI/Window/Bottom/StartBtn"); Press(go, "UI/Window/Bottom/StopBtn"); });
+            Prefab("DownBase", go => Press(go, "Edit/DeleteBtn"));
             Prefab("Scene/Product", go =>
             {
                 var product = On<Product>(go);
@@ -46,19 +58,53 @@ namespace Player
                 var details = On<ShopDetails>(go, "Details");
                 details.Panel = Hidden(go, "Details/Panel");
                 Inside(details, details.Panel);
+                details.SumInputField.text = "1";
             });
+            foreach (var p in new[] { "Shop/ProductMinBtn", "Shop/ColorBase" }) Prefab(p, go => Wiring.Add(On<Toggle>(go), "onValueChanged", On<UIEvent>(go), "UIToggleValueChange"));
+            Prefab("Shop/ZengZhiBase", go => On<Toggle>(go));
             Prefab("Scene/Manage", go =>
             {
                 var manage = On<ManageMenu>(go);
                 manage.TreeViewMenu = Tree<MyTreeView>(go, manage, "MenuStart", "Menu_Click");
                 manage.TreeViewMenu.MenuText = Resources.Load<TextAsset>("Manage/ManageMenu");
             });
-            Prefab("Scene/User", go => On<UserInformationController>(go));
+            Prefab("Scene/User", go =>
+            {
+                On<UserInformationController>(go);
+                Hidden(go, "InformationObject/ModifyPhoneNumber");
+                On<Text>(go, "InformationObject/ModifyPhoneNumber/CoutryCode/Button/Text").text = "中国 86";
+                Hidden(go, "InformationObject/ModifyInformation");
+                foreach (var sex in new[] { "1", "0" }) On<Toggle>(go, "InformationObject/ModifyInformation/Sex/" + sex).group = On<ToggleGroup>(go, "InformationObject/ModifyInformation/Sex");
+            });
             Prefab("Scene/VR", go => On<UserVRPage>(go));
+            Prefab("UserVR/Panoramic", go => On<UserVRController>(go).Panoramic = go);
             Prefab("Manage/Plan", go => { On<PlanProgramList>(go).PList = Pager<PlanPage>(go, "PList"); OrderForm(On<ManageOrderController>(go)); });
-            Prefab("Manage/OrderManage", go => On<ManageOrderAdmin>(go).OPage = Pager<OrderPage>(go, "OPage"));
-            Prefab("Manage/JSQPanel", go => On<JSQController>(go));
-            Prefab("SceneView", go => On<SceneViewer>(go).SPage = Pager<ScenePageView>(go, "SPage"));
+            Prefab("Manage/OrderManage", go =>
+            {
+                var orders = On<ManageOrderAdmin>(go);
+                orders.OPage = Pager<OrderPage>(go, "OPage");
+                orders.OrderInformation = Hidden(go, "OrderInformation");
+                Wiring.Add(On<InputField>(go, "SelectInput"), "onEndEdit", orders, "Select");
+            });
+            Prefab("Manage/JSQPanel", go => Choice(go, "Type", On<JSQController>(go), "Type_ValueChange", "FloorBtn", "WallBtn"));
+            Prefab("SceneView", go =>
+            {
+                var viewer = On<SceneViewer>(go);
+                viewer.SPage = Pager<ScenePageView>(go, "SPage");
+                viewer.FilterPanel = (RectTransform)Hidden(go, "FilterPanel").transform;
+                viewer.FilterBlocker = Hidden(go, "FilterBlocker");
+                RectTransform list(string name) => (RectTransform)At(go, "FilterPanel/" + name).transform;
+                (viewer.SpaceType0List, viewer.SpaceStyleList, viewer.SpaceType1List, viewer.StateList) = (list("SpaceType0List"), list("SpaceStyleList"), list("SpaceType1List"), list("StateList"));
+                foreach (var (group, names, handler) in new[] { ("StateList", "AllScene DownLoad Favorites", "LoadStateChange"), ("SortList", "New Popularity Area", "SortChange") })
+                    foreach (var name in names.Split(' '))
+                    {
+                        var tog = On<Toggle>(go, "FilterPanel/" + group + "/" + name);
+                        tog.group = On<ToggleGroup>(go, "FilterPanel/" + group);
+                        tog.interactable = !(tog.isOn = name is "AllScene" or "New");
+                        Wiring.Add(tog, "onValueChanged", viewer, handler);
+                    }
+                Wiring.Add(viewer.SelectTextBox = On<InputField>(go, "SelectTextBox"), "onEndEdit", viewer, "SelectScene");
+            });
             Prefab("ProductViewerCanvas", go =>
             {
                 var viewer = On<ProductViewer>(go);
@@ -84,7 +130,6 @@ namespace Player
                 foreach (var sl in hsv) sl.maxValue = 255;
                 (clear.deltaHSDR, clear.deltaSSDR, clear.deltaVSDR) = (hsv[0], hsv[1], hsv[2]);
             });
-            Prefab("LightEdit/LightMode", go => On<LightModeBase>(go).Lights = new System.Collections.Generic.List<Light>());
             Prefab("LightEdit/Spotlight", go => On<Light>(go).type = LightType.Spot);
             Prefab("CoutryCodeCanvas", go =>
             {
@@ -97,13 +142,13 @@ namespace Player
                 }
             });
             Prefab("FeedbackCanvas", go => On<FeedbackController>(go));
+            Prefab("BlueToothPrintCanvas", go => { On<BlueToothPrintController>(go); On<InputField>(go, "NumberInputField").text = "1"; Hidden(go, "SeachWindows"); });
             Prefab("PrintListCanvas", go => On<PrintListController>(go));
-            Prefab("PrintItem", go => On<PrintItem>(go));
+            Prefab("PrintItem", go => { On<PrintItem>(go); On<InputField>(go, "NumberInputField").text = "1"; On<Toggle>(go, "Select"); });
             Prefab("ASRCanvas", go => On<ASRController>(go).Url = Settings.AsrUrl);
             Prefab("LightMode", go =>
             {
                 var mode = On<ModeBase>(go);
-                mode.ModePlans = new System.Collections.Generic.List<LightPlanInformation>();
                 RectTransform button(string name) => (RectTransform)Hidden(go, name).transform;
                 (mode.LeftButton, mode.RightButton, mode.BottomButton) = (button("Left"), button("Right"), button("Bottom"));
                 foreach (var b in new[] { mode.LeftButton, mode.RightButton, mode.BottomButton }) b.gameObject.AddComponent<ModeChangeSize>().MB = mode;
@@ -126,6 +171,7 @@ namespace Player
             server.PostKey = Settings.PostKey;
             server.UI = Hidden(server.gameObject, "UI");
             server.MessageText = On<Text>(server.UI, "MessageText");
+            On<ShareSDKGameObject>(EngineHost.NewSceneObject("ShareSDK"));
         }
 
         static void SceneLogin()
@@ -201,8 +247,18 @@ namespace Player
             lishi.LiShiPanel = (RectTransform)Hidden(go, "LishiWindows/LiShiPanel").transform;
             lishi.ScenePanel = At(go, "LishiWindows/LiShiPanel/ScenePanel");
             lishi.LightPanel = At(go, "LishiWindows/LiShiPanel/LightPanel");
+            (lishi.SceneButton, lishi.LightButton) = (On<Toggle>(go, "LishiWindows/LiShiPanel/Scene"), On<Toggle>(go, "LishiWindows/LiShiPanel/Light"));
+            foreach (var tog in new[] { lishi.SceneButton, lishi.LightButton }) { tog.group = On<ToggleGroup>(go, "LishiWindows/LiShiPanel"); Wiring.Add(tog, "onValueChanged", lishi, "ChangeType"); }
+            lishi.SceneButton.isOn = true;
             var product = On<ProductController>(go, "ProductPanel");
-            main.ShowPanel = product.ProductPanel = (RectTransform)product.transform;
+            product.ProductPanel = (RectTransform)Hidden(go, "ProductPanel/Box").transform;
+            RectTransform rect(string path) => (RectTransform)At(go, "ProductPanel/Box/" + path).transform;
+            (product.XiLie1Object, product.XiLie2Object) = (At(go, "ProductPanel/Box/XiLie1Object"), Hidden(go, "ProductPanel/Box/XiLie2Object"));
+            (product.XiLie1List, product.XiLie2List, product.ProductList) = (rect("XiLie1Object/List"), rect("XiLie2Object/List"), rect("Products/List"));
+            product.ProductScrollRect = On<ScrollRect>(go, "ProductPanel/Box/Products");
+            product.LightSum = On<Text>(go, "ProductPanel/Box/LightSum");
+            Wiring.Add(On<InputField>(go, "ProductPanel/Box/SearchInputField"), "onEndEdit", product, "SelectProduct");
+            Wiring.Add(main.ButtonToggle = On<Toggle>(go, "ButtonToggle"), "onValueChanged", main, "ShowOrHideButton");
             var ambient = On<AmbientController>(go, "Ambient");
             ambient.AmbientSlider = On<Slider>(go, "Ambient/AmbientSlider");
             ambient.AmbientShow = Hidden(go, "Ambient/AmbientShow");
@@ -275,6 +331,8 @@ namespace Player
         static void Prefab(string path, Action<GameObject> build) => EngineHost.RegisterPrefab(path, build);
         /// <summary>A root whose scripts have no editor-set references, so nothing is filled in.</summary>
         static GameObject Plain(string name) { var go = EngineHost.NewSceneObject(name); go.placeholder = false; return go; }
+        /// <summary>A button whose click reaches its ButtonClick relay (the code subscribes to ButtonOnClick).</summary>
+        static void Press(GameObject go, string path) => Wiring.Add(On<Button>(go, path), "onClick", On<ButtonClick>(go, path), "Button_Click");
         static GameObject At(GameObject go, string path) => go.transform.Find(path).gameObject;
         static GameObject Hidden(GameObject go, string path) { var g = At(go, path); g.SetActive(false); return g; }
         /// <summary>The component T on the object at path (placeholders add it).</summary>

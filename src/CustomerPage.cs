@@ -91,7 +91,7 @@ public class CustomerPage : PageListBase {
         });
     }    
     public void UpdateItem(GameObject Item,string cName,string cPhone,string cAddress) {
-        Items[GetChildIndex(Item, List)] = new CustomerData(Item.name, cName, cPhone, cAddress);
+        Items[GetIndexInItems(Item)] = new CustomerData(Item.name, cName, cPhone, cAddress);
         CViewer.UpdateCustomer(Item.name, cName, cPhone, cAddress);
     }
 }

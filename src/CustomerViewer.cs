@@ -66,8 +66,8 @@ public class CustomerViewer : MonoBehaviour {
             }
             else {
                 ArrayList NewItems = new ArrayList();
-                for (int i = 0; i < CPage.Items.Count; i++) {
-                    CustomerData m = (CustomerData)CPage.Items[i];
+                for (int i = 0; i < MainItems.Count; i++) {
+                    CustomerData m = (CustomerData)MainItems[i];
                     if (m.CustomerName.Contains(InputText.text) || m.CustomerPhone.Contains(InputText.text) || m.CustomerAddress.Contains(InputText.text)) {
                         NewItems.Add(m);
                     }

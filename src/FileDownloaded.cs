@@ -893,12 +893,11 @@ public class FileDownloaded : MonoBehaviour
     }
 
     /// <summary>
-    /// Aborts the download thread whenever one was started, including when loading Main destroys
-    /// this object.
+    /// Aborts the download thread while it still runs.
     /// </summary>
     void OnDestroy()
     {
-        if (DownThread != null)
+        if (DownThread != null && DownThread.IsAlive)
         {
             DownThread.Abort();
         }

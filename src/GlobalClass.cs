@@ -54,7 +54,7 @@ public class GlobalClass : MonoBehaviour
 	/// <summary>
 	/// 用户权限更新URL
 	/// </summary>
-	public static string UpdateUrl = "http://app.vendor.example/front/?m=api&a=updatepermissions&username=" + UserDataHelper.User_Name;
+	public static string UpdateUrl { get { return "http://app.vendor.example/front/?m=api&a=updatepermissions&username=" + UserDataHelper.User_Name; } }
 
 
 	#region Keep Xml information

@@ -613,6 +613,8 @@ public class ItemOrderController : MonoBehaviour
                 SceneCell.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
                 SceneCell.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
                 SceneCell.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
+                SceneCell.transform.Find("PriceInputField").GetComponent<InputField>().text = data.Price;
+                SceneCell.GetComponent<OrderProduct>().PriceEndEdit();
             }
         }
 

@@ -93,7 +93,7 @@ public class JSQController : MonoBehaviour
                                 //向上取整
                                 if ((result % 1) > 0)
                                 {
-                                    result++;
+                                    result = Mathf.CeilToInt(result);
                                 }
                                 floorSumText.text = result.ToString("0");
                                 if (floorzhuanPrice.text != string.Empty)
@@ -202,7 +202,7 @@ public class JSQController : MonoBehaviour
                                         //向上取整
                                         if ((result % 1) > 0)
                                         {
-                                            result++;
+                                            result = Mathf.CeilToInt(result);
                                         }
                                         wallSumText.text = result.ToString("0");
                                         if (wallzhuanPrice.text != string.Empty)

@@ -217,7 +217,7 @@ public class ManageOrderAdmin : MonoBehaviour
                 SceneImage.sprite = manageBase.MinImage;
                 NumberText.text = "订单编号：" + manageBase.OrderNumber;
                 TimeText.text = "下单时间：" + manageBase.OrderTime;
-                WayText.text = "提货方式：" + (manageBase.OrderWay == "0" ? "物流" : "自提");
+                WayText.text = "提货方式：" + manageBase.OrderWay;
                 TotalText.text = "合计(元)：" + float.Parse(manageBase.OrderTotal).ToString("0.00");
                 StateText.text = "订单状态：" + ConversionState(manageBase.OrderState);
 

@@ -215,7 +215,7 @@ public class ModeBase : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         {
             ProductImage.sprite = ImageTool.CreatSprite(DefaultImage, TextureFormat.RGBA32);
         }
-        else if (ModePlans[PlanIndex].PlanImage.Length > 0)
+        else if (ModePlans.Count > PlanIndex && ModePlans[PlanIndex].PlanImage.Length > 0)
         {
             ProductImage.sprite = ImageTool.CreatSprite(ModePlans[PlanIndex].PlanImage, TextureFormat.RGBA32);
         }
@@ -484,7 +484,7 @@ public class ModeBase : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         {
             ProductImage.sprite = ImageTool.CreatSprite(DefaultImage, TextureFormat.RGBA32);
         }
-        else if (ModePlans[PlanIndex].PlanImage.Length > 0)
+        else if (ModePlans.Count > PlanIndex && ModePlans[PlanIndex].PlanImage.Length > 0)
         {
             ProductImage.sprite = ImageTool.CreatSprite(ModePlans[PlanIndex].PlanImage, TextureFormat.RGBA32);
         }

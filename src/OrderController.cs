@@ -661,6 +661,8 @@ public class OrderController : MonoBehaviour
                 go.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
                 go.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
                 go.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
+                go.transform.Find("PriceInputField").GetComponent<InputField>().text = data.Price;
+                go.GetComponent<OrderProduct>().PriceEndEdit();
             }
         }
 

@@ -189,6 +189,7 @@ public class OrderPage : PageListBase
                 if (item < pageItems - 1)
                 {
                     OrderData OD = (OrderData)Items[ItemsIndex];
+                    GameObjectItems[item].name = OD.OrderId;
                     Sprite spr = GameObjectItems[item + 1].GetComponent<ManageOrderBase>().MinImage;
                     GameObjectItems[item].GetComponent<ManageOrderBase>().SetOrderInformation(OD.OrderNumber, OD.OrderTime, OD.OrderWay, OD.OrderTotal, OD.OrderPay, OD.OrderState, OD.CustomerName, OD.CustomerPhone, OD.CustomerAddress, spr, OD.OrderBigImage);
                     GameObjectItems[item].SetActive(true);

@@ -137,7 +137,7 @@ public class OrderProduct : MonoBehaviour
 
     public void NoteEndEdit()
     {
-        NoteInput.text = NoteInput.text.Replace("*", string.Empty);
+        NoteInput.text = NoteInput.text.Replace("*", string.Empty).Replace("$", string.Empty);
         Note = NoteInput.text;
     }
 }

@@ -347,6 +347,7 @@ public class UserInformationController : MonoBehaviour
             WWW www = new WWW(GlobalClass.NetworkApi, sendInfo);
 
             UguiWaitingBox.Show("添加中...", www, (WWWResult) => {
+                UguiWaitingBox.Close();
 
                 string[] data = WWWResult.text.Split(new char[] { '*' });
                 switch (data[0])

@@ -13,7 +13,7 @@ using Xunit;
 [Collection("engine")]
 public class ServerTests : EngineTest
 {
-    static readonly Lazy<string> Backend = new Lazy<string>(() =>
+    internal static readonly Lazy<string> Backend = new Lazy<string>(() =>
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -49,7 +49,7 @@ public class ServerTests : EngineTest
     }
 
     // Web replies arrive in real time on the main-thread queue.
-    static bool RunUntil(Func<bool> done, double seconds = 20)
+    internal static bool RunUntil(Func<bool> done, double seconds = 20)
     {
         var sw = Stopwatch.StartNew();
         while (!done())
