@@ -12,7 +12,7 @@ using static ServerTests;
 [Collection("engine")]
 public class AccountJobTests : EngineTest
 {
-    static readonly string Store = Path.Combine(Path.GetTempPath(), "tests-backend");
+    static readonly string Store = ServerTests.Store;
     const string P = "Login/LoginWindows/Panel/";
     readonly string oldUrl = Player.Settings.ServerUrl;
 
@@ -54,7 +54,7 @@ public class AccountJobTests : EngineTest
     {
         SceneManager.LoadScene("Load");
         Assert.True(In("Login"));
-        Run($"set {P}UserNameInputField {user}", $"set {P}PassWordInputField {pw}", "call Login Login_Click");
+        Run($"set {P}UserNameInputField {user}", $"set {P}PassWordInputField {pw}", $"set {P}RememberPwd on", "call Login Login_Click");
         Assert.True(RunUntil(() => Box() != null || SceneManager.GetActiveScene().name == "Main"));
         if (Box() != null) Run("click MessageBoxCanvas/OkBtn");
         Assert.True(In("Main"));
@@ -82,8 +82,8 @@ public class AccountJobTests : EngineTest
         Assert.Equal(Backend.Value, GlobalClass.NetworkUrl);
         Run("call Login UpdateServerURL", "click MessageBoxCanvas/OkBtn");
         Assert.False(File.Exists(Path.Combine(Data, "Server")));
-        Assert.True(RunUntil(() => GameObject.Find("MessageBoxCanvas") != null));
-        Assert.Equal("Load", SceneManager.GetActiveScene().name);
+        Assert.True(In("Load"));
+        Assert.Equal("服务器地址获取失败,软件将退出", WaitBox());
     }
 
     [Fact]
@@ -158,16 +158,63 @@ public class AccountJobTests : EngineTest
     }
 
     [Fact]
+    public void FaceLoginMatchesTheEnrolledFaceOnly()
+    {
+        string Face(int k)
+        {
+            var t = new Texture2D(32, 32);
+            for (int y = 0; y < 32; y++) for (int x = 0; x < 32; x++) t.SetPixel(x, y, k == 0 ? new Color(x / 32f, y / 32f, 0.5f) : new Color(1 - x / 32f, 0, y / 32f));
+            var f = Path.Combine(Data, "face" + k + ".png");
+            File.WriteAllBytes(f, t.EncodeToPNG());
+            return f;
+        }
+        var old = Environment.GetEnvironmentVariable("CAMERA_IMAGE");
+        try
+        {
+            Environment.SetEnvironmentVariable("CAMERA_IMAGE", Face(0));
+            SceneManager.LoadScene("Load");
+            Assert.True(In("Login"));
+            Texture2D shot = null;
+            FaceController.Show(t => shot = t);   // enrolment as the profile page takes it (job 14)
+            Assert.True(RunUntil(() => GameObject.Find("GetFaceCanvas(Clone)")?.transform.Find("VerticalPanel/Mask/CameraImage").GetComponent<UnityEngine.UI.RawImage>().texture != null));
+            Run("call GetFaceCanvas(Clone) Cut", "call GetFaceCanvas(Clone) Ok");
+            Assert.Equal("1", Post("a", "AipFaceAdd", "username", "demo", "file", Convert.ToBase64String(shot.EncodeToJPG(100))));
+            void Try()
+            {
+                Run("call Login FaceLogin");
+                foreach (var d in "13800000001") Run($"call InputPhoneCanvas(Clone) Keyboard_Click @InputPhoneCanvas(Clone)/Keyboard/{d}");
+                Run("call InputPhoneCanvas(Clone) Ok_Click");
+            }
+            Try();
+            Assert.True(RunUntil(() => Box() != null || SceneManager.GetActiveScene().name == "Main"));
+            if (Box() != null) Run("click MessageBoxCanvas/OkBtn");
+            Assert.True(In("Main"));
+            Environment.SetEnvironmentVariable("CAMERA_IMAGE", Face(1));
+            SceneManager.LoadScene("Login");
+            Assert.True(In("Login"));
+            Try();
+            Assert.Equal("人脸不匹配", WaitBox());
+        }
+        finally { Environment.SetEnvironmentVariable("CAMERA_IMAGE", old); }
+    }
+
+    [Fact]
     public void RegisterFreeUserAndRefuseTheDuplicate()
     {
         var name = "u" + Guid.NewGuid().ToString("N")[..8];
         var tel = "139" + new Random().Next(10000000, 99999999);
         SceneManager.LoadScene("Load");
         Assert.True(In("Login"));
-        Run("call Login Regist_Click", "click Login/SelectRoleWindows/1");
-        Assert.True(RunUntil(() => GameObject.Find("Login").transform.Find("UserAgreementWindows").gameObject.activeSelf && Box() == null && GameObject.Find("WaitingBoxCanvas") == null));
-        Assert.StartsWith("用户协议", GameObject.Find("Login").transform.Find("UserAgreementWindows/Panel/Content/Viewport/Text").GetComponent<UnityEngine.UI.Text>().text);
-        Run("call Login ShowRegistWindows", "call Login SelectCoutryCode");
+        void Open()
+        {
+            Run("call Login Regist_Click", "click Login/SelectRoleWindows/1");
+            Assert.True(RunUntil(() => GameObject.Find("Login").transform.Find("UserAgreementWindows").gameObject.activeSelf && GameObject.Find("WaitingBoxCanvas") == null));
+            Assert.StartsWith("用户协议", GameObject.Find("Login").transform.Find("UserAgreementWindows/Panel/Content/Viewport/Text").GetComponent<UnityEngine.UI.Text>().text);
+            Run("call Login ShowRegistWindows");
+            Assert.True(RunUntil(() => GameObject.Find("Login").transform.Find("RegistWindows").gameObject.activeSelf));
+        }
+        Open();
+        Run("call Login SelectCoutryCode");
         Assert.True(RunUntil(() => GameObject.Find("CoutryCodeCanvas") != null));
         Run("click CoutryCodeCanvas/Windows/List/86");
         const string R = "Login/RegistWindows/";
@@ -176,6 +223,7 @@ public class AccountJobTests : EngineTest
         Run($"set {R}VerificationCodeInputField " + Outbox(), "call Login RegistSumbit_Click");
         Assert.Equal("注册成功，请登录", WaitBox());
         Assert.Equal("1", Sql(Path.Combine(Store, "store.db"), "SELECT role FROM account WHERE name=@p0", name));
+        Open();
         Run($"set {R}UserNameInputField {name}", $"set {R}PassWordInputField abc123", $"set {R}SecondPassWordInputField abc123",
             $"set {R}PhoneNumInputField 1{tel}", $"set {R}VerificationCodeInputField 1", "call Login RegistSumbit_Click");
         Assert.Equal("该账号已被注册", WaitBox());
@@ -190,8 +238,11 @@ public class AccountJobTests : EngineTest
         Assert.True(RunUntil(() => GameObject.Find("WaitingBoxCanvas") == null));
         Run("call Login ShowRegistWindows");
         Assert.True(RunUntil(() => GameObject.Find("Login").transform.Find("FreeRegistWindows").gameObject.activeSelf));
+        var album = Environment.GetEnvironmentVariable("ALBUM_DIR");
+        Environment.SetEnvironmentVariable("ALBUM_DIR", Path.Combine(Data, "Album"));
         Run("call Login FreeRegist_Sumbit");
-        Assert.True(RunUntil(() => GameObject.Find("NoticeBoxCanvas") != null && GameObject.Find("NoticeBoxCanvas").GetComponentInChildren<UnityEngine.UI.Text>().text == "二维码保存成功", 5));
+        Assert.True(RunUntil(() => File.Exists(Path.Combine(Data, "Album/peidengbao.jpg")), 5));
+        Environment.SetEnvironmentVariable("ALBUM_DIR", album);
     }
 
     [Fact]

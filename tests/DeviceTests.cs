@@ -12,7 +12,7 @@ using ZXing;
 [Collection("engine")]
 public class DeviceTests
 {
-    static readonly string dir = Path.Combine(Path.GetTempPath(), "device-tests");
+    static readonly string dir = Path.Combine(Path.GetTempPath(), "device-tests-" + Environment.ProcessId);
 
     public DeviceTests()
     {

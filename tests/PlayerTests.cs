@@ -14,7 +14,7 @@ public class PlayerTests
     {
         EngineHost.Reset();
         EngineHost.ManualClock = true;
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-tests");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Environment.ProcessId);
         Directory.CreateDirectory(Application.temporaryCachePath);
         // The data set that the sync after login leaves (the backend replacement's seed files).
         var seed = Path.GetFullPath("../../../../stubs/Server/data/files");

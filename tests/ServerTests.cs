@@ -13,15 +13,15 @@ using Xunit;
 [Collection("engine")]
 public class ServerTests : EngineTest
 {
+    internal static readonly string Store = Path.Combine(Path.GetTempPath(), "tests-backend-" + Environment.ProcessId);
     internal static readonly Lazy<string> Backend = new Lazy<string>(() =>
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
         var port = ((IPEndPoint)l.LocalEndpoint).Port;
         l.Stop();
-        var data = Path.Combine(Path.GetTempPath(), "tests-backend");
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        Environment.SetEnvironmentVariable("SERVER_DATA", data);
+        if (Directory.Exists(Store)) Directory.Delete(Store, true);
+        Environment.SetEnvironmentVariable("SERVER_DATA", Store);
         // The server's Program has top-level statements: its entry point runs it (until the test process ends).
         var main = Assembly.Load("Server").EntryPoint;
         new Thread(() => main.Invoke(null, new object[] { new[] { "--urls", "http://127.0.0.1:" + port } })) { IsBackground = true }.Start();
