@@ -40,7 +40,6 @@ namespace Player
                 Choice(go, "CityList", scenes, "City_ValueChange", "all");
                 Wiring.Add(On<InputField>(go, "SelectTextBox"), "onEndEdit", scenes, "SelectScene");
             });
-            Prefab("PeiDeng/TypeBase", go => Wiring.Add(On<Toggle>(go), "onValueChanged", On<ToggleValueChange>(go), "Toggle_ValueChange"));
             Prefab("MIVETRO/PointBase", go => Press(go, ""));
             Prefab("DownListCanvas", go => { Press(go, "UI/Window/Bottom/StartBtn"); Press(go, "UI/Window/Bottom/StopBtn"); });
             Prefab("DownBase", go => Press(go, "Edit/DeleteBtn"));
@@ -62,6 +61,7 @@ namespace Player
             });
             foreach (var p in new[] { "Shop/ProductMinBtn", "Shop/ColorBase" }) Prefab(p, go => Wiring.Add(On<Toggle>(go), "onValueChanged", On<UIEvent>(go), "UIToggleValueChange"));
             Prefab("Shop/ZengZhiBase", go => On<Toggle>(go));
+            Prefab("CustomerCanvas", go => { var viewer = On<CustomerViewer>(go); (viewer.CPage = On<CustomerPage>(go, "CPage")).CViewer = viewer; });
             Prefab("Scene/Manage", go =>
             {
                 var manage = On<ManageMenu>(go);
@@ -157,7 +157,9 @@ namespace Player
             });
             Prefab("Spotlight", go => On<Light>(go).type = LightType.Spot);
             Prefab("Pointlight", go => On<Light>(go).type = LightType.Point);
-            foreach (var p in new[] { "Prefabs/ProductMinBtn", "Prefabs/ProductContentBtn", "Prefabs/DIYProductXiLieBase", "Prefabs/DIYProductBase", "PeiDeng/TypeBase" })
+            foreach (var p in new[] { "Prefabs/DIYProductBase", "Prefabs/OldSceneBase", "Prefabs/OldLightBase" })
+                Prefab(p, go => { On<ImageItem>(go).Size = new Vector2(100, 100); if (p == "Prefabs/OldSceneBase") Wiring.Add(On<Button>(go), "onClick", On<ButtonClick>(go), "Button_Click"); });
+            foreach (var p in new[] { "Prefabs/ProductMinBtn", "Prefabs/ProductContentBtn", "Prefabs/DIYProductXiLieBase", "PeiDeng/TypeBase" })
                 Prefab(p, go => Wiring.Add(On<Toggle>(go), "onValueChanged", On<ToggleValueChange>(go), "Toggle_ValueChange"));
             foreach (var p in new[] { "ItemOrderCanvas", "VIPItemOrderCanvas" }) Prefab(p, go => OrderForm(On<ItemOrderController>(go)));
             foreach (var p in new[] { "Order/OrderProductBase", "Order/VIPOrderProductBase" })
@@ -226,15 +228,19 @@ namespace Player
         static void SceneDIY()
         {
             var go = EngineHost.NewSceneObject("DIY");
+            var ui = EngineHost.NewSceneObject("WindowsUI"); // the buttons and panels, hidden for screenshots and the order form
             var main = On<MainController>(go);
             On<LoadPhotoAndCamera>(go);
             On<LoadLogo>(go).Type = LoadLogo.LogoType.DIY;
-            var adjust = On<AdjustController>(Hidden(go, "AdjustPanel"));
-            adjust.TabControl = Tabs(On<TabsController>(go, "AdjustPanel/TabControl"), "Light", "Details");
-            adjust.PlanDropdown = On<Dropdown>(go, "AdjustPanel/PlanDropdown");
-            adjust.IntensitySlider = On<Slider>(go, "AdjustPanel/IntensitySlider");
-            adjust.RangeSlider = On<Slider>(go, "AdjustPanel/RangeSlider");
-            adjust.OpenLight = On<Toggle>(go, "AdjustPanel/OpenLight");
+            main.WindowsUI = On<PlanController>(go, "Plan").UIWindows = ui;
+            main.ButtonList = (RectTransform)At(ui, "ButtonList").transform;
+            Wiring.Add(main.ButtonToggle = On<Toggle>(ui, "ButtonToggle"), "onValueChanged", main, "ShowOrHideButton");
+            var adjust = On<AdjustController>(main.AdjustPanel = Hidden(ui, "AdjustPanel"));
+            adjust.TabControl = Tabs(On<TabsController>(ui, "AdjustPanel/TabControl"), "Light", "Details");
+            adjust.PlanDropdown = On<Dropdown>(ui, "AdjustPanel/PlanDropdown");
+            adjust.IntensitySlider = On<Slider>(ui, "AdjustPanel/IntensitySlider");
+            adjust.RangeSlider = On<Slider>(ui, "AdjustPanel/RangeSlider");
+            adjust.OpenLight = On<Toggle>(ui, "AdjustPanel/OpenLight");
             adjust.IntensitySlider.maxValue = 8;
             adjust.RangeSlider.maxValue = 10;
             Wiring.Add(adjust.PlanDropdown, "onValueChanged", adjust, "ChangeModePlan");
@@ -242,35 +248,33 @@ namespace Player
             Wiring.Add(adjust.RangeSlider, "onValueChanged", adjust, "LightChangeRange");
             Wiring.Add(adjust.OpenLight, "onValueChanged", adjust, "LightChangeState");
             Wiring.Add(adjust.OpenLight, "onValueChanged", adjust, "Switch");
-            On<AdjustColorController>(Hidden(go, "AdjustColorPanel"));
-            var lishi = On<LishiController>(go, "LishiWindows");
-            lishi.LiShiPanel = (RectTransform)Hidden(go, "LishiWindows/LiShiPanel").transform;
-            lishi.ScenePanel = At(go, "LishiWindows/LiShiPanel/ScenePanel");
-            lishi.LightPanel = At(go, "LishiWindows/LiShiPanel/LightPanel");
-            (lishi.SceneButton, lishi.LightButton) = (On<Toggle>(go, "LishiWindows/LiShiPanel/Scene"), On<Toggle>(go, "LishiWindows/LiShiPanel/Light"));
-            foreach (var tog in new[] { lishi.SceneButton, lishi.LightButton }) { tog.group = On<ToggleGroup>(go, "LishiWindows/LiShiPanel"); Wiring.Add(tog, "onValueChanged", lishi, "ChangeType"); }
+            On<AdjustColorController>(main.AdjustColorPanel = Hidden(ui, "AdjustColorPanel"));
+            var lishi = On<LishiController>(main.LishiWindows = At(ui, "LishiWindows"));
+            lishi.LiShiPanel = (RectTransform)Hidden(ui, "LishiWindows/LiShiPanel").transform;
+            lishi.ScenePanel = At(ui, "LishiWindows/LiShiPanel/ScenePanel");
+            lishi.LightPanel = At(ui, "LishiWindows/LiShiPanel/LightPanel");
+            (lishi.SceneButton, lishi.LightButton) = (On<Toggle>(ui, "LishiWindows/LiShiPanel/Scene"), On<Toggle>(ui, "LishiWindows/LiShiPanel/Light"));
+            foreach (var tog in new[] { lishi.SceneButton, lishi.LightButton }) { tog.group = On<ToggleGroup>(ui, "LishiWindows/LiShiPanel"); Wiring.Add(tog, "onValueChanged", lishi, "ChangeType"); }
             lishi.SceneButton.isOn = true;
-            var product = On<ProductController>(go, "ProductPanel");
-            product.ProductPanel = (RectTransform)Hidden(go, "ProductPanel/Box").transform;
-            RectTransform rect(string path) => (RectTransform)At(go, "ProductPanel/Box/" + path).transform;
-            (product.XiLie1Object, product.XiLie2Object) = (At(go, "ProductPanel/Box/XiLie1Object"), Hidden(go, "ProductPanel/Box/XiLie2Object"));
+            var product = On<ProductController>(ui, "ProductPanel");
+            product.ProductPanel = (RectTransform)Hidden(ui, "ProductPanel/Box").transform;
+            RectTransform rect(string path) => (RectTransform)At(ui, "ProductPanel/Box/" + path).transform;
+            (product.XiLie1Object, product.XiLie2Object) = (At(ui, "ProductPanel/Box/XiLie1Object"), Hidden(ui, "ProductPanel/Box/XiLie2Object"));
             (product.XiLie1List, product.XiLie2List, product.ProductList) = (rect("XiLie1Object/List"), rect("XiLie2Object/List"), rect("Products/List"));
-            product.ProductScrollRect = On<ScrollRect>(go, "ProductPanel/Box/Products");
-            product.LightSum = On<Text>(go, "ProductPanel/Box/LightSum");
-            Wiring.Add(On<InputField>(go, "ProductPanel/Box/SearchInputField"), "onEndEdit", product, "SelectProduct");
-            Wiring.Add(main.ButtonToggle = On<Toggle>(go, "ButtonToggle"), "onValueChanged", main, "ShowOrHideButton");
-            var ambient = On<AmbientController>(go, "Ambient");
-            ambient.AmbientSlider = On<Slider>(go, "Ambient/AmbientSlider");
-            ambient.AmbientShow = Hidden(go, "Ambient/AmbientShow");
+            product.ProductScrollRect = On<ScrollRect>(ui, "ProductPanel/Box/Products");
+            product.LightSum = On<Text>(ui, "ProductPanel/Box/LightSum");
+            Wiring.Add(On<InputField>(ui, "ProductPanel/Box/SearchInputField"), "onEndEdit", product, "SelectProduct");
+            var ambient = On<AmbientController>(ui, "Ambient");
+            ambient.AmbientSlider = On<Slider>(ui, "Ambient/AmbientSlider");
+            ambient.AmbientShow = Hidden(ui, "Ambient/AmbientShow");
             Wiring.Add(ambient.AmbientSlider, "onValueChanged", ambient, "Slider_ValueChange");
             main.ModePanel = ambient.ModePanel = product.LightPanel = (RectTransform)At(go, "ModePanel").transform;
             var order = On<OrderController>(go, "Order");
             OrderForm(order);
+            order.UIWindows = (RectTransform)ui.transform;
             order.OrderWindows = (RectTransform)At(go, "Order/OrderWindows").transform;
             order.OrderUI = (RectTransform)Hidden(go, "Order/OrderUI").transform;
             order.OrderWindows.gameObject.SetActive(false);
-            main.WindowsUI = On<PlanController>(go, "Plan").UIWindows = At(go, "WindowsUI");
-            order.UIWindows = (RectTransform)main.WindowsUI.transform;
             On<CutController>(go, "Cut").CutWindow = Hidden(go, "Cut/CutWindow");
         }
 

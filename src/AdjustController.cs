@@ -130,7 +130,7 @@ public class AdjustController : MonoBehaviour
 
     public void LightChangeIntensity()
     {
-        if (IsGetProductInformation && LightMB == null)
+        if (IsGetProductInformation || LightMB == null)
         {
             return;
         }

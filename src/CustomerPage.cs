@@ -75,6 +75,7 @@ public class CustomerPage : PageListBase {
                     case "1":
                         UguiMessageBox.Show("提示", "删除客户成功");
                         item.GetComponent<Customer>().HideEdit();
+                        CViewer.DeleteCustomer(item.name);
                         DeleteItem(item);
                         break;
                     case "-1":

@@ -306,6 +306,7 @@ public class MainController : MonoBehaviour {
                     UguiWaitingBox.Show("下载中...",
                         LoadTexture,
                         (WWW WWWResult) => {
+                            UguiWaitingBox.Close();
                             if (string.IsNullOrEmpty(WWWResult.error)) {
                                 filePath = LoadTexture.text;
                             }
@@ -313,6 +314,8 @@ public class MainController : MonoBehaviour {
                                 UguiMessageBox.Show("提示", "下载文件失败，文件可能不存在");
                             }
                         });
+                    yield return LoadTexture;
+                    yield return null;
                 }
                 else {
                     UguiWaitingBox.Show("加载中...");

@@ -84,6 +84,7 @@ public class PlanController : MonoBehaviour
                         if (UserDataHelper.Role == "5")
                         {
                             UguiNoticeBox.Show("方案已经保存到本地，请前往个人中心查看");
+                            UIWindows.SetActive(true);
                         }
                         else
                         {

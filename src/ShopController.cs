@@ -121,17 +121,17 @@ public class ShopController : MonoBehaviour
                 if (Tog.isOn)//开启
                 {
                     Tog.transform.Find("Label").GetComponent<Text>().color = Color.white;
-                    if (Sort == SortEnum.PriceHTL)//由高至低
+                    if (Sort == SortEnum.PriceLTH)//由高至低
                     {
                         Tog.transform.Find("LTH").GetComponent<Image>().color = new Color32(160, 160, 160, 255);
                         Tog.transform.Find("HTL").GetComponent<Image>().color = Color.white;
-                        Sort = SortEnum.PriceLTH;
+                        Sort = SortEnum.PriceHTL;
                     }
                     else//由低至高(默认)
                     {
                         Tog.transform.Find("HTL").GetComponent<Image>().color = new Color32(160, 160, 160, 255);
                         Tog.transform.Find("LTH").GetComponent<Image>().color = Color.white;
-                        Sort = SortEnum.PriceHTL;
+                        Sort = SortEnum.PriceLTH;
                     }
                     GetProductData();
                 }
