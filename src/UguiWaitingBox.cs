@@ -43,7 +43,7 @@ public class UguiWaitingBox :MonoBehaviour
     {
         Message.text = message;
         WaitingComplete = _Complete;
-        StartCoroutine(IStartWWW(wwwObject));
+        StartCoroutine(IStartWWW(wwwObject, _Complete));
         if (!IsStartTimer)
         {
             StartCoroutine(ITimer());
@@ -55,19 +55,19 @@ public class UguiWaitingBox :MonoBehaviour
         Message.text = message;
         WaitingComplete = _Complete;
         WaitingClose = _WaitingClose;
-        StartCoroutine(IStartWWW(wwwObject));
+        StartCoroutine(IStartWWW(wwwObject, _Complete));
         if (!IsStartTimer)
         {
             StartCoroutine(ITimer());
         }
     }
 
-    private  IEnumerator IStartWWW(WWW NetworkObject)
+    private  IEnumerator IStartWWW(WWW NetworkObject, UnityEngine.Events.UnityAction<WWW> Complete)
     {
         yield return NetworkObject;
         if (WaitingComplete != null)
         {
-            WaitingComplete(NetworkObject);
+            Complete(NetworkObject);
         }
     }
 
