@@ -230,6 +230,7 @@ namespace Player
             var go = EngineHost.NewSceneObject("DIY");
             var ui = EngineHost.NewSceneObject("WindowsUI"); // the buttons and panels, hidden for screenshots and the order form
             var main = On<MainController>(go);
+            (main.BackGroud = On<RawImage>(go, "BackGroud")).texture = new Texture2D(2, 2) { name = "Default" }; // the background before a scene is chosen
             On<LoadPhotoAndCamera>(go);
             On<LoadLogo>(go).Type = LoadLogo.LogoType.DIY;
             main.WindowsUI = On<PlanController>(go, "Plan").UIWindows = ui;
