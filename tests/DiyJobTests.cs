@@ -16,7 +16,7 @@ using Xunit;
 public class DiyJobTests : EngineTest
 {
     const string Box = "WindowsUI/ProductPanel/Box/", Warm = "RGBA(1.000, 0.850, 0.600, 1.000)";
-    static string Backend => ((Lazy<string>)typeof(ServerTests).GetField("Backend", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Value;
+    static string Backend => ServerTests.Backend.Value;
     static readonly string Seed = Path.GetFullPath("../../../../stubs/Server/data");
 
     public DiyJobTests()

@@ -15,7 +15,7 @@ using Xunit;
 [Collection("engine")]
 public class MainJobTests : EngineTest
 {
-    static string Backend => ((Lazy<string>)typeof(ServerTests).GetField("Backend", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Value;
+    static string Backend => ServerTests.Backend.Value;
     static string Store => Environment.GetEnvironmentVariable("SERVER_DATA");
     static readonly HttpClient Http = new HttpClient();
     readonly string oldUrl = Player.Settings.ServerUrl;
