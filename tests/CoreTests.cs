@@ -2,10 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>A fresh engine and own data folder (GlobalClass's cached copy of the path is cleared).</summary>
@@ -32,6 +35,18 @@ public abstract class EngineTest : IDisposable
     }
 
     protected static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(); }
+
+    /// <summary>Frames in real time (web replies come back on the main-thread queue) until the condition holds.</summary>
+    protected internal static bool RunUntil(Func<bool> done, double seconds = 20)
+    {
+        var sw = Stopwatch.StartNew();
+        while (!done()) { if (sw.Elapsed.TotalSeconds > seconds) return false; EngineHost.Frame(); Thread.Sleep(5); }
+        return true;
+    }
+    protected static void Run(string line) => Player.Commands.Run(line);
+    protected static GameObject Find(string path) => Player.Commands.Find(path);
+    protected static string Text(string path) => Find(path).GetComponent<Text>().text;
+    protected static string Message => GameObject.Find("MessageBoxCanvas")?.GetComponent<UguiMessageBox>().Message.text;
 }
 
 [Collection("engine")]

@@ -50,9 +50,7 @@ public class DiyJobTests : EngineTest
 
     static string Spot(string color, float intensity) => $"<light name='L1' position='(0, 0, 0)' rotation='(90, 0, 0)' scale='(1, 1, 1)' type='Spot' color='{color}' intensity='{intensity}' range='3' spotangle='30'/>";
     static string Lights(params string[] lights) => "<note>" + string.Concat(lights) + "</note>";
-    static void Run(string command) => Player.Commands.Run(command);
     static GameObject At(string path) => GameObject.Find(path);
-    static string Message => At("MessageBoxCanvas")?.GetComponent<UguiMessageBox>().Message.text;
     static string Notice => At("NoticeBoxCanvas")?.GetComponent<UguiNoticeBox>().Message.text;
     static ModeBase Lamp(string name) => At("DIY/ModePanel/" + name).GetComponent<ModeBase>();
     static long ServerRows(string from)
@@ -65,13 +63,6 @@ public class DiyJobTests : EngineTest
     }
     static string Shown(ModeBase lamp) => string.Join(" ", lamp.Lights.Select(l => l.enabled ? $"{l.name}:{l.intensity}:{l.color}" : l.name + ":off"));
 
-    /// <summary>Frames in real time (web replies come back on the main-thread queue) until the condition holds.</summary>
-    static bool RunUntil(Func<bool> done, double seconds = 20)
-    {
-        var sw = Stopwatch.StartNew();
-        while (!done()) { if (sw.Elapsed.TotalSeconds > seconds) return false; EngineHost.Frame(); Thread.Sleep(5); }
-        return true;
-    }
 
     /// <summary>The DIY scene opened after Main (whose StartCanvas keeps the download queue and the favourites).</summary>
     static void OpenDiy()

@@ -40,17 +40,7 @@ public class ProductJobTests : EngineTest
         base.Dispose();
     }
 
-    static bool RunUntil(Func<bool> done, double seconds = 20)
-    {
-        var sw = Stopwatch.StartNew();
-        while (!done()) { if (sw.Elapsed.TotalSeconds > seconds) return false; EngineHost.Frame(); Thread.Sleep(2); }
-        return true;
-    }
-    static void Run(string line) => Player.Commands.Run(line);
-    static GameObject Find(string path) => Player.Commands.Find(path);
-    static string Text(string path) => Find(path).GetComponent<Text>().text;
     static string Input(string path) => Find(path).GetComponent<InputField>().text;
-    static string Message => GameObject.Find("MessageBoxCanvas")?.GetComponent<UguiMessageBox>().Message.text;
     /// <summary>Waits for a message box, returns its text and presses its Ok button.</summary>
     static string Box(bool ok = true)
     {

@@ -48,18 +48,6 @@ public class ServerTests : EngineTest
         base.Dispose();
     }
 
-    // Web replies arrive in real time on the main-thread queue.
-    internal static bool RunUntil(Func<bool> done, double seconds = 20)
-    {
-        var sw = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (sw.Elapsed.TotalSeconds > seconds) return false;
-            EngineHost.Frame();
-            Thread.Sleep(5);
-        }
-        return true;
-    }
 
     static bool Discover()
     {
