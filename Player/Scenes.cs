@@ -61,6 +61,7 @@ namespace Player
             });
             foreach (var p in new[] { "Shop/ProductMinBtn", "Shop/ColorBase" }) Prefab(p, go => Wiring.Add(On<Toggle>(go), "onValueChanged", On<UIEvent>(go), "UIToggleValueChange"));
             Prefab("Shop/ZengZhiBase", go => On<Toggle>(go));
+            Prefab("VIPShopCarCanvas", go => On<VIPShopCar>(go));
             Prefab("CustomerCanvas", go => { var viewer = On<CustomerViewer>(go); (viewer.CPage = On<CustomerPage>(go, "CPage")).CViewer = viewer; });
             Prefab("Scene/Manage", go =>
             {

@@ -276,6 +276,8 @@ public class ProductJobTests : EngineTest
         Assert.True(RunUntil(() => Rows(D + "/ColorList") == "p1002,p1003"));
         Run($"click {D}/ColorList/p1003");
         Assert.True(RunUntil(() => Text(D + "/TitleText") == "SD-1003"));
+        Run($"call {S}/Details AddShopCar");
+        Assert.True(RunUntil(() => GameObject.Find("NoticeBoxCanvas")?.GetComponent<UguiNoticeBox>().Message.text == "已添加到购物车"));
         Run($"call {S}/Details Close");
         Run($"click {S}/TreeViewMenu/102");
         ListIs(S + "/Page/List", "p1001");
@@ -286,9 +288,26 @@ public class ProductJobTests : EngineTest
         addOn.GetComponent<Toggle>().isOn = true;
         addOn.Find("Dropdown").GetComponent<Dropdown>().value = 1;
         Run($"call {S}/Details AddShopCar");
-        Assert.True(RunUntil(() => GameObject.Find("NoticeBoxCanvas")?.GetComponent<UguiNoticeBox>().Message.text == "已添加到购物车"));
+        Assert.True(RunUntil(() => UguiWaitingBox.WaitingBox == null && GameObject.Find("NoticeBoxCanvas")?.GetComponent<UguiNoticeBox>().Message.text == "已添加到购物车"));
+        // the cart lists both rows; ordering from it takes both to the VIP form, the stored order, and empties the cart
         Run($"call {S} ShowShopCar");
-        Box();
+        const string C = "VIPShopCarCanvas/List", V = "VIPItemOrderCanvas(Clone)";
+        RunUntil(() => GameObject.Find("VIPShopCarCanvas") != null && Rows(C) == "p1003,p1001");
+        Assert.Equal("p1003,p1001", Rows(C));
+        Assert.Equal("DD-1001\n价格：399.00\n增值服务：上门安装  50.00", Text(C + "/p1001/ProductText"));
+        Run("call VIPShopCarCanvas PayClick");
+        Assert.True(RunUntil(() => GameObject.Find(V) != null));
+        Frames(3);
+        Assert.Equal(("p1003,p1001", "449.00"), (Rows(V + "/OrderWindows/Product/ProductPanel/Viewport/List"), Text(V + "/OrderWindows/Other/Total/TotalText")));
+        Run($"call {V} SetAddress 张三 13800000000 北京路1号");
+        Run($"call {V} Sumbit");
+        var no = Box(false).Split('：')[1].Split('\n')[0];
+        var id = System.Text.RegularExpressions.Regex.Match(Post(GlobalClass.NetworkApi, ("a", "orderlist"), ("username", "demo"), ("state", "all"), ("select", no)), "id=\"(\\d+)\"").Groups[1].Value;
+        var info = Post(GlobalClass.NetworkApi, ("a", "orderinfo"), ("id", id));
+        Assert.Contains("proid=\"p1003\"", info);
+        Assert.Contains("contemt=\"上门安装\"", info);
+        Run($"call {S} ShowShopCar");
+        Assert.Equal("购物车中暂无商品", Box());
         Run($"call {S}/Details PayClick");
         Assert.True(RunUntil(() => GameObject.Find("VIPItemOrderCanvas(Clone)") != null));
         Frames(3);

@@ -429,7 +429,9 @@ static class Api
                     "total=@p10, paid='0', state='1', post=@p11 WHERE id=@p12",
                 no, f["type"] == "1" ? "1" : "0", f["pro"], f["shopping"], f["shipping"] == "" ? "0" : f["shipping"], N(other), f["remaks"],
                 f["sname"], f["saddress"], f["stel"], N(total), postName, id);
-            if (f["shopping"] == "1") Db.Exec("DELETE FROM cart WHERE user=@p0", acc["name"]);
+            if (f["shopping"] == "1")
+                foreach (var p in f["pro"].Split('$', StringSplitOptions.RemoveEmptyEntries).Select(r => r.Split('*')))
+                    Db.Exec("DELETE FROM cart WHERE id=(SELECT id FROM cart WHERE user=@p0 AND pid=@p1 AND contemt=@p2 ORDER BY id LIMIT 1)", acc["name"], p[0], p.Length > 4 ? p[4] : "");
             return T($"1*{no}*{f.Base}/pay");
         },
         ["orderlist"] = f =>
@@ -533,6 +535,14 @@ static class Api
         },
         ["favorite"] = f => ShopWrite(f, "INSERT OR IGNORE INTO sfav(user,pid) VALUES(@p0,@p1)"),
         ["favoriteDel"] = f => ShopWrite(f, "DELETE FROM sfav WHERE user=@p0 AND pid=@p1"),
+        ["shoppingList"] = f =>
+        {
+            var items = ShopItems().ToDictionary(x => A(x.p, "cid"), x => x.p);
+            return Xml(new XElement("note", E("url", "src", f.Base + "/files/" + Store.Brand + "/uploadfile/"),
+                Db.Rows("SELECT * FROM cart WHERE user=@p0 ORDER BY id", f["userid"].Trim().ToLowerInvariant()).Where(r => items.ContainsKey(r["pid"]))
+                    .Select(r => E("xml", "id", r["id"], "cid", r["pid"], "title", A(items[r["pid"]], "title"), "price", A(items[r["pid"]], "price"),
+                        "src", A(items[r["pid"]], "src"), "zzprice", r["price"], "contemt", r["contemt"]))));
+        },
         ["shoppingAdd"] = f => ShopWrite(f, "INSERT INTO cart(user,pid,price,contemt,time) VALUES(@p0,@p1,@p2,@p3,@p4)", f["price"], f["contemt"], Store.Now()),
 
         // ---- VR ----
