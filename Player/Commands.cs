@@ -131,7 +131,7 @@ namespace Player
                     var ps = m.GetParameters();
                     if (m.Name != method || ps.Length != args.Count) continue;
                     var values = new object[ps.Length];
-                    for (int i = 0; i < ps.Length; i++) values[i] = Convert(args[i], ps[i].ParameterType);
+                    for (int i = 0; i < ps.Length; i++) values[i] = Convert(args[i], ps[i].ParameterType, go);
                     try { m.Invoke(c, values); }
                     catch (TargetInvocationException e) { EngineHost.ReportException(e); }
                     return;
@@ -139,7 +139,7 @@ namespace Player
             throw new Bad("no method " + method + " with " + args.Count + " argument(s) at " + go.name);
         }
 
-        static object Convert(string word, Type type)
+        static object Convert(string word, Type type, GameObject target)
         {
             if (word.StartsWith("@"))
             {
@@ -152,7 +152,7 @@ namespace Player
             if (type == typeof(PointerEventData))
             {
                 var v = word.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).Concat(new float[4]).ToArray();
-                return new PointerEventData(EventSystem.current) { position = new Vector2(v[0], v[1]), delta = new Vector2(v[2], v[3]), eligibleForClick = true };
+                return new PointerEventData(EventSystem.current) { position = new Vector2(v[0], v[1]), delta = new Vector2(v[2], v[3]), eligibleForClick = true, pointerPress = target, pointerEnter = target };
             }
             if (type.IsEnum) return Enum.Parse(type, word, true);
             if (type == typeof(bool)) return word is "on" or "true" or "1";

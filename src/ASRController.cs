@@ -59,7 +59,7 @@ public class ASRController : MonoBehaviour
         {
             MicrophoneDevices = Microphone.devices[0];
             TimeText.text = "0S";
-            m_clip = Microphone.Start(MicrophoneDevices, true, 10, 16000);
+            m_clip = Microphone.Start(MicrophoneDevices, true, 11, 16000);//缓冲长于10秒的录音上限，停止时位置尚未回绕
             isRecording = true;
             audioTime = 0f;
             ListenBtn.transform.Find("Text").GetComponent<Text>().text = "录音中...";

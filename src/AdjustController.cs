@@ -142,7 +142,7 @@ public class AdjustController : MonoBehaviour
 
     public void LightChangeRange()
     {
-        if (IsGetProductInformation && LightMB == null)
+        if (IsGetProductInformation || LightMB == null)
         {
             return;
         }

@@ -42,7 +42,7 @@ public class CustomerViewer : MonoBehaviour {
                     foreach (XmlNode xnf in xnl) {
                         MainItems.Add(new CustomerData(xnf.Attributes["id"].Value, xnf.Attributes["title"].Value, xnf.Attributes["phone"].Value, xnf.Attributes["address"].Value));
                     }
-                    CPage.SetItems(MainItems);
+                    CPage.SetItems(new ArrayList(MainItems));
                 }
                 catch {
                     UguiMessageBox.Show("提示", "服务器故障，请重试");
@@ -62,7 +62,7 @@ public class CustomerViewer : MonoBehaviour {
     public void SelectCustomer(InputField InputText) {
         if (InputText.text != SelectText) {
             if (InputText.text == string.Empty) {
-                CPage.SetItems(MainItems);
+                CPage.SetItems(new ArrayList(MainItems));
             }
             else {
                 ArrayList NewItems = new ArrayList();

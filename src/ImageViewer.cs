@@ -75,6 +75,7 @@ public class ImageViewer : MonoBehaviour
 			break;
 		case "-1":
 			UguiMessageBox.Show ("提示", _imageResult.Error);
+			Destroy (this.gameObject);
 			break;
 		}
 	}

@@ -186,7 +186,7 @@ public class ItemOrderController : MonoBehaviour
             {
                 string Id = ProductIds[i];
                 ProductData Value = GlobalClass.ProductDictionary[Id];
-                Sprite tex = ImageTool.LoadSpritSelfZoomByPath(Value.Image, 200,200,true,true);
+                Sprite tex = ImageTool.LoadSpritSelfZoomByPath(Value.Image, 200,200,false,true);
                 SceneImage.sprite = tex;
                 GameObject SceneCell = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
                 SceneCell.name = Id;

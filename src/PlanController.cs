@@ -55,11 +55,11 @@ public class PlanController : MonoBehaviour
         if (MainController.SceneId == "Self")
         {
             File.WriteAllBytes(dirpath + "/BackGroud.jpg", ((Texture2D)MainController.Init.BackGroud.texture).EncodeToJPG(100));
-            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, "Self", time.ToString("yyyy-MM-dd hh:mm"));
+            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, "Self", time.ToString("yyyy-MM-dd HH:mm"));
         }
         else
         {
-            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, MainController.Init.BackGroud.texture.name, time.ToString("yyyy-MM-dd hh:mm"));
+            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, MainController.Init.BackGroud.texture.name, time.ToString("yyyy-MM-dd HH:mm"));
         }
         WWWForm message = new WWWForm();
         message.AddField("a", "ordergetcode");

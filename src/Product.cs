@@ -136,11 +136,12 @@ public class Product : MonoBehaviour {
 				products.Add(data);
 			}
 		}
-		AllItems	= products;
 		if (products.Count == 0)
 			UguiMessageBox.Show("提示","没有搜索到符合条件的产品！",UguiMessageButtonStyle.Ok);
-		else
+		else {
+			AllItems	= products;
 			PPage.SetItems (products);
+		}
 
 		Resources.UnloadUnusedAssets();
 	}

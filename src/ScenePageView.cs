@@ -117,7 +117,7 @@ public class ScenePageView : PageListBase
     public void Item_Click(GameObject Item)
     {
         SceneItem _Item = Item.GetComponent<SceneItem>();
-        // Downloaded Type 0 items open, None or NoDownLoad items start a download, and Waiting or
+        // Downloaded Type 0 items open, Update or NoDownLoad items start a download, and Waiting or
         // DownLoading items ignore the click.
         if (_Item.State == SceneItem.ItemState.DownLoaded)
         {

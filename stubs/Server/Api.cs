@@ -426,7 +426,7 @@ static class Api
             var paving = f.Bytes("paving");
             if (paving != null) System.IO.File.WriteAllBytes(Path.Combine(dir, "ProgramList.xml"), paving);
             Db.Exec("UPDATE orders SET no=@p0, type=@p1, pro=@p2, shopping=@p3, shipping=@p4, other=@p5, remaks=@p6, sname=@p7, saddress=@p8, stel=@p9, " +
-                    "total=@p10, paid='0', state='1', post=@p11 WHERE id=@p12",
+                    "total=@p10, paid=@p10, state='1', post=@p11 WHERE id=@p12",
                 no, f["type"] == "1" ? "1" : "0", f["pro"], f["shopping"], f["shipping"] == "" ? "0" : f["shipping"], N(other), f["remaks"],
                 f["sname"], f["saddress"], f["stel"], N(total), postName, id);
             if (f["shopping"] == "1")

@@ -261,7 +261,8 @@ namespace UnityEngine
 
         static void Step(Coroutine co, bool first)
         {
-            if (!first && !Ready(co, co.waitingFor is WaitForEndOfFrame)) return;
+            // as in Unity, only a wait for the end of the frame resumes in the frame it was yielded in
+            if (!first && (co.frame == Time.frameCount && !(co.waitingFor is WaitForEndOfFrame) || !Ready(co, co.waitingFor is WaitForEndOfFrame))) return;
             co.waitingFor = null;
             try
             {
@@ -273,6 +274,7 @@ namespace UnityEngine
                     if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
                     if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
                     co.waitingFor = y;
+                    co.frame = Time.frameCount;
                     if (y is CustomYieldInstruction c && !c.keepWaiting) { co.waitingFor = null; }
                     return;
                 }

@@ -243,6 +243,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal object waitingFor;
         internal float resumeAt;
+        internal int frame;
         internal bool done;
         internal void Stop() { done = true; owner?.coroutines.Remove(this); }
     }
