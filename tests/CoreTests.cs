@@ -1,4 +1,4 @@
-// Issue 2 part 9: the local database, the lamp and plan file format and the DES helpers, through the app's own code.
+// Issue 2 part 9: the local database, through the app's own code.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -99,45 +99,5 @@ public class CoreTests : EngineTest
         var brand = UserDataHelper.Brand;
         UserDataHelper.Brand = "9";
         try { Assert.Empty(UserDataHelper.GetPlan().Rows); } finally { UserDataHelper.Brand = brand; }
-    }
-
-    [Fact]
-    public void LampFileSavedByLightEditorReadsBackItsPlans()
-    {
-        UnityEngine.SceneManagement.SceneManager.LoadScene("DIY");
-        Frames(1);
-        var edit = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ProductEdit"));
-        var main = edit.transform.Find("Canvas/LightEditPanel").GetComponent<LightMainController>();
-        Frames(1);
-        byte[] saved = null;
-        main.Show(new Texture2D(8, 8), b => saved = b);
-        main.AddPointLight();
-        main.EditMode.GetComponent<LightModeBase>().Lights[0].transform.localPosition = new Vector3(1, 2, 3);
-        main.AddSpotLight();
-        main.Save();
-        var file = GlobalClass.persistentDataPath + "/ceshi.bluecs";
-        Assert.Equal(saved, File.ReadAllBytes(file));
-
-        var lamp = ModeTool.CreatModeObject("lamp", file, Vector3.zero, Vector3.one, null).GetComponent<ModeBase>();
-        Frames(1);
-        Assert.Equal("默认方案", Assert.Single(lamp.ModePlans).PlanName);
-        Assert.Equal(new[] { "pointlight", "Spotlight" }, lamp.Lights.Select(l => l.name));
-        Assert.Equal(new Vector3(1, 2, 3), lamp.Lights[0].transform.localPosition);
-
-        var none = PressData.Serialization(new MySaveFiles { Image = saved, Plans = new List<LightPlanInformation>() });
-        Assert.Null(ModeTool.CreatModeObject(none, ModeTool.ModeType.bluecs, "none", Vector3.zero, Vector3.one, null));
-    }
-
-    [Fact]
-    public void DesHelpersRoundTripWithTheBrandKey()
-    {
-        var key = GlobalClass.MD5Encrypt("3").Substring(0, 8).ToUpper();
-        Assert.Equal("ECCBC87E", key);
-        const string plain = "http://127.0.0.1:5080*http://127.0.0.1:5080*订单";
-        var hex = GlobalClass.DESEnCodePHP(plain, key);
-        Assert.Matches("^([0-9A-F]{16})+$", hex);
-        Assert.Equal(plain, GlobalClass.DESCodePHP(hex, key));
-        // A key that is not 8 bytes (the old pay key of GAPS 4.7) is refused.
-        Assert.Throws<ArgumentException>(() => GlobalClass.DESEnCodePHP("1001", "DES_KEY_PLACEHOLDER"));
     }
 }

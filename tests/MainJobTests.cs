@@ -531,8 +531,8 @@ public class MainJobTests : EngineTest
         const string I = O + "/OrderInformation/OrderPanel/Other";
         Run($"call {O} ShowInformation @{R}/{ids[0]}");
         Assert.True(RunUntil(() => Text(I + "/NoteText") != ""));
-        Assert.Equal(new[] { "提货方式：物流", "合计(元)：370.00", "其他费用(元)：10.00", "产品总价(元)：360.00", "订单状态：未付款", "备注：备注3" },
-            new[] { "WayText", "TotalText", "OtherExpensesText", "ProductTotalText", "StateText", "NoteText" }.Select(t => Text(I + "/" + t)));
+        Assert.Equal(new[] { "提货方式：物流", "合计(元)：370.00", "其他费用(元)：10.00", "产品总价(元)：360.00", "订单状态：未付款", "备注：备注3", "需付款(元)：370.00" },
+            new[] { "WayText", "TotalText", "OtherExpensesText", "ProductTotalText", "StateText", "NoteText", "PayText" }.Select(t => Text(I + "/" + t)));
         Assert.Equal("3", Text(O + "/ProductList/p1001/SumText"));
         Run($"call {O} Pay");
         Assert.Equal("支付未完成", Box());

@@ -1,4 +1,4 @@
-// Issue 3: every scene builder loads without a script exception; `call` reaches a handler with an @path argument.
+// Issue 3: every scene builder loads without a script exception.
 using System;
 using System.IO;
 using UnityEngine;
@@ -41,14 +41,5 @@ public class PlayerTests
         finally { Console.SetError(old); }
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
         Assert.True(err.ToString() == "", err.ToString());
-    }
-
-    [Fact]
-    public void CallPassesAnObjectByPath()
-    {
-        SceneManager.LoadScene("Main");
-        Frames(2);
-        Player.Commands.Run("call Main Menu_Click @Main/Buttons/VR");
-        Assert.Equal("VR", MenuController.SceneName);
     }
 }

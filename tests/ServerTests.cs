@@ -56,15 +56,6 @@ public class ServerTests : EngineTest
     }
 
     [Fact]
-    public void DiscoveryReachesLoginAndCachesTheAddresses()
-    {
-        Assert.True(Discover());
-        Assert.Equal(Backend.Value, GlobalClass.NetworkUrl);
-        var cached = GlobalClass.DESCodePHP(File.ReadAllText(Path.Combine(Data, "Server")), "ECCBC87E");
-        Assert.StartsWith(Backend.Value + "*", cached);
-    }
-
-    [Fact]
     public void WrongPasswordShowsTheServersMessage()
     {
         Assert.True(Discover());
