@@ -53,12 +53,12 @@ public class DiyJobTests : EngineTest
     static GameObject At(string path) => GameObject.Find(path);
     static string Notice => At("NoticeBoxCanvas")?.GetComponent<UguiNoticeBox>().Message.text;
     static ModeBase Lamp(string name) => At("DIY/ModePanel/" + name).GetComponent<ModeBase>();
-    static long ServerRows(string from)
+    static long ServerRows(string from, params object[] values) // values as @p0, @p1, ...
     {
         using var c = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Environment.GetEnvironmentVariable("SERVER_DATA") + "/store.db");
         c.Open();
-        using var q = c.CreateCommand();
-        q.CommandText = "SELECT COUNT(*) FROM " + from;
+        using var q = new Microsoft.Data.Sqlite.SqliteCommand("SELECT COUNT(*) FROM " + from, c);
+        for (int i = 0; i < values.Length; i++) q.Parameters.AddWithValue("@p" + i, values[i]);
         return (long)q.ExecuteScalar();
     }
     static string Shown(ModeBase lamp) => string.Join(" ", lamp.Lights.Select(l => l.enabled ? $"{l.name}:{l.intensity}:{l.color}" : l.name + ":off"));
@@ -108,16 +108,20 @@ public class DiyJobTests : EngineTest
         Run("call SceneView Close");
         OpenProductBox();
         Run("click " + Box + "Products/List/p1001");
-        Place("101", "p1002");
-        Assert.Equal("L1:1.2:" + Warm, Shown(Lamp("p1002*1")));
+        Run("click " + Box + "XiLie1Object/List/101");
+        Frames(5);
+        foreach (var step in new[] { "OnBeginDrag 250,150,20,0", "OnDrag 250,150", "OnEndDrag 250,150" }) Run("call " + Box + "Products/List/p1002 " + step);
+        Frames(2);
+        Assert.Equal(("L1:1.2:" + Warm, new Vector3(250, 150, 0)), (Shown(Lamp("p1002*1")), Lamp("p1002*1").transform.localPosition));
         Assert.Equal("2", At(Box + "LightSum").GetComponent<Text>().text);
-        Assert.True(RunUntil(() => ServerRows("pclick WHERE user='demo' AND product='p1002'") > 0));
+        Assert.True(RunUntil(() => ServerRows("pclick WHERE user=@p0 AND product=@p1", "demo", "p1002") > 0));
         Run("click DIY/ModePanel/p1002*1");
+        Run("set WindowsUI/AdjustPanel/RangeSlider 4"); // tried, not saved: the next plan brings its own ranges
         Run("set WindowsUI/AdjustPanel/PlanDropdown 1");
         Run("call DIY/ModePanel/p1002*1 OnDrag 300,200");
         Run("call DIY/ModePanel/p1002*1/Right OnDrag 0,0,40,0");
         Assert.Equal("L1:1:RGBA(0.800, 0.900, 1.000, 1.000) L2:0.5:RGBA(1.000, 1.000, 1.000, 1.000)", Shown(Lamp("p1002*1")));
-        Assert.Equal((new Vector3(300, 200, 0), true), (Lamp("p1002*1").transform.localPosition, Lamp("p1002*1").Scale > 1));
+        Assert.Equal((new Vector3(300, 200, 0), true, "3 2"), (Lamp("p1002*1").transform.localPosition, Lamp("p1002*1").Scale > 1, string.Join(" ", Lamp("p1002*1").Lights.Select(l => l.range))));
         Frames(20);
         Run("call WindowsUI/LishiWindows Show");
         Frames(40);
@@ -286,7 +290,7 @@ public class DiyJobTests : EngineTest
         Assert.Equal("您确定要删除该产品" + r[2] + "吗", Message);
         Run("click MessageBoxCanvas/OkBtn");
         Assert.True(RunUntil(() => Listed("Products/List").Length == 0));
-        Assert.Equal((false, 0L), (File.Exists(dir + "/" + r[3]), ServerRows($"uproduct WHERE cid='{r[1]}'")));
+        Assert.Equal((false, 0L), (File.Exists(dir + "/" + r[3]), ServerRows("uproduct WHERE cid=@p0", r[1])));
     }
 
     [Fact]
@@ -295,25 +299,30 @@ public class DiyJobTests : EngineTest
         OpenScene101();
         OpenDiy();
         OpenProductBox();
+        Place("101", "p1002"); // the lamp first: a restore sets the first product's lights in the frame that makes it
+        Run("set " + Box + "SearchInputField dd-");
+        Frames(5);
         Run("click " + Box + "Products/List/p1001");
-        Place("101", "p1002");
-        Run("click DIY/ModePanel/p1002*1");
+        Run("click DIY/ModePanel/p1002*0");
         Run("set WindowsUI/AdjustPanel/PlanDropdown 1");
         Run("set WindowsUI/AdjustPanel/IntensitySlider 2.5");
+        Run("set WindowsUI/AdjustPanel/RangeSlider 5");
         Run("call WindowsUI/AdjustPanel Save");
         Run("click MessageBoxCanvas/OkBtn");
-        Run("call DIY/ModePanel/p1002*1 OnDrag 300,200");
-        Run("call DIY/ModePanel/p1002*1/Right OnDrag 0,0,40,0");
+        Run("call DIY/ModePanel/p1002*0 OnDrag 300,200");
+        Run("call DIY/ModePanel/p1002*0/Right OnDrag 0,0,40,0");
         Run("set WindowsUI/Ambient/AmbientSlider 0.7");
+        var saved = DateTime.Now;
         Run("call DIY/Plan CreatPlan");
         Assert.True(RunUntil(() => At("DIY/Order/OrderWindows") != null));
         Assert.Null(At("WindowsUI"));
         var plan = Directory.GetDirectories(GlobalClass.GetUserPlan_Path()).Single();
         Assert.True(File.Exists(plan + "/SceneImage.jpg"));
-        Assert.Contains("<ambient intensity='0.7' /><product name='p1001*0'", File.ReadAllText(plan + "/ProgramList.xml"));
+        Assert.Contains("<ambient intensity='0.7' /><product name='p1002*0'", File.ReadAllText(plan + "/ProgramList.xml"));
         Assert.Equal(("101", "S101"), (UserDataHelper.GetPlan().Rows[0]["scene_id"], UserDataHelper.GetPlan().Rows[0]["scene_title"]));
+        Assert.Contains((string)UserDataHelper.GetPlan().Rows[0]["plan_time"], new[] { saved, DateTime.Now }.Select(t => t.ToString("yyyy-MM-dd HH:mm"))); // 24-hour
         Assert.StartsWith(Backend + "/addr/", OrderController.Init.NetAddressUrl);
-        Assert.Equal(new[] { "p1001", "p1002" }, At("DIY/Order/OrderWindows/Product/ProductPanel/Viewport/List").transform.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new[] { "p1002", "p1001" }, At("DIY/Order/OrderWindows/Product/ProductPanel/Viewport/List").transform.Cast<Transform>().Select(t => t.name));
 
         UserDataHelper.Permissions = "1111031"; // the Plan menu's permission, which the backend never grants
         SceneManager.LoadScene("Main");
@@ -325,10 +334,10 @@ public class DiyJobTests : EngineTest
         Assert.True(RunUntil(() => item.name.Contains('*')));
         Run("call Plan/PList RestorePlan @Plan/PList/List/" + item.name);
         Frames(10);
-        var lamp = Lamp("p1002*1");
-        Assert.Equal(("S101", "p1001*0"), (At("DIY/BackGroud").GetComponent<RawImage>().texture.name, At("DIY/ModePanel").transform.GetChild(0).name));
+        var lamp = Lamp("p1002*0");
+        Assert.Equal(("S101", "p1001*1"), (At("DIY/BackGroud").GetComponent<RawImage>().texture.name, At("DIY/ModePanel").transform.GetChild(1).name));
         Assert.Equal((new Vector3(300, 200, 0), 1.234f, 1), (lamp.transform.localPosition, (float)Math.Round(lamp.Scale, 3), lamp.PlanIndex));
-        Assert.Equal("L1:2.5:RGBA(0.800, 0.900, 1.000, 1.000) L2:2.5:RGBA(1.000, 1.000, 1.000, 1.000)", Shown(lamp));
+        Assert.Equal(("L1:2.5:RGBA(0.800, 0.900, 1.000, 1.000) L2:2.5:RGBA(1.000, 1.000, 1.000, 1.000)", "5 5"), (Shown(lamp), string.Join(" ", lamp.Lights.Select(l => l.range))));
         Assert.Equal((0.7f, 2), (At("WindowsUI/Ambient/AmbientSlider").GetComponent<Slider>().value, ProductDrag.gi));
     }
 
@@ -367,7 +376,7 @@ public class DiyJobTests : EngineTest
                 Run("call WindowsUI/ProductPanel ASR @" + Box + "SearchInputField");
                 Frames(20);
                 Run("call ASRCanvas(Clone) StartRecording");
-                Frames(50);
+                Frames(answer == null ? 510 : 50); // the recognised one runs to the 10 s stop
                 Run("call ASRCanvas(Clone) EndRecording");
                 Assert.True(RunUntil(() => At("ASRCanvas(Clone)/ListenBtn").GetComponent<Button>().interactable));
                 Assert.Equal(answer, answer == "识别失败，请重试" ? Message : Notice);
@@ -377,8 +386,10 @@ public class DiyJobTests : EngineTest
         }
         finally { Environment.SetEnvironmentVariable("MIC_WAV", null); Player.Settings.AsrUrl = old; }
         Assert.Equal(("SD", "p1003"), (At(Box + "SearchInputField").GetComponent<InputField>().text, At(Box + "Products/List").transform.GetChild(0).name));
+        Assert.InRange(Heard, 319000, 322000); // about 10 s of 16 kHz 16-bit audio
     }
 
+    static long Heard; // the bytes of audio the last recogniser got
     /// <summary>A recogniser that answers one request with the given JSON.</summary>
     static string Recogniser(string json)
     {
@@ -389,7 +400,7 @@ public class DiyJobTests : EngineTest
         var l = new HttpListener();
         l.Prefixes.Add(url);
         l.Start();
-        ThreadPool.QueueUserWorkItem(_ => { var c = l.GetContext(); c.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes(json)); c.Response.Close(); l.Stop(); });
+        ThreadPool.QueueUserWorkItem(_ => { var c = l.GetContext(); Heard = c.Request.ContentLength64; c.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes(json)); c.Response.Close(); l.Stop(); });
         return url + "recognize";
     }
 }

@@ -90,6 +90,9 @@ public class ProductJobTests : EngineTest
         Run($"call {P} Collection_ValueChange @{P}/CollectionTog");
         Frames(3);
         Assert.Equal("p1002", Rows(P + "/PPage/List"));
+        Find(P + "/CollectionTog").GetComponent<Toggle>().isOn = false; // off again: the list from before the empty search
+        Run($"call {P} Collection_ValueChange @{P}/CollectionTog");
+        ListIs(P + "/PPage/List", "p1002,p1003");
         Run($"call {P}/PPage Collection_Click @{P}/PPage/List/p1002");
         Assert.True(RunUntil(() => GameObject.Find("NoticeBoxCanvas")?.GetComponent<UguiNoticeBox>().Message.text == "收藏成功"));
         // QR image to the album, cart, scan
@@ -120,11 +123,17 @@ public class ProductJobTests : EngineTest
     [Fact]
     public void OwnProductEditorCutsClearsLightsUploadsAndTheProductIsDeleted()
     {
-        AlbumPhoto();
         Open("Product");
         Run($"call {P} ShowEditProduct");
         Frames(2);
         const string E = "ProductEdit(Clone)/Canvas", C = E + "/CutAreaMaskPanel", L = E + "/LightEditPanel";
+        // a pick from the empty album fails; the next editor's pick still reaches that editor
+        Run($"call {E} PhotoLoadTexture @{E}");
+        Assert.Equal("No image in the album", Box());
+        Run($"call {E} Quit");
+        AlbumPhoto();
+        Run($"call {P} ShowEditProduct");
+        Frames(2);
         Run($"call {E} PhotoLoadTexture @{E}");
         Assert.True(RunUntil(() => Text(E + "/ImageSizeText") == "尺寸：300x300"));
         // cut: four points around the middle of the 100x100 mask, then close, cut and save
@@ -319,6 +328,7 @@ public class ProductJobTests : EngineTest
     public void ItemOrderFormAddsRowsByQrAndPickerTakesAScannedAddressSubmitsAndStaysUnpaid()
     {
         const string F = "ItemOrderCanvas(Clone)", O = F + "/OrderWindows", R = O + "/Product/ProductPanel/Viewport/List";
+        File.Copy(Path.Combine(Data, "Files/3/uploadfile/p1001b.png"), Path.Combine(Data, "Files/3/uploadfile/p1001.png"), true); // 400px: the order thumbnail is scaled down
         Open("Product");
         Run($"call {P}/PPage ItemClick @{P}/PPage/List/p1001");
         Frames(3);
@@ -421,11 +431,15 @@ public class ProductJobTests : EngineTest
         Run($"call {C}/CPage Select @{C}/CPage/List/{item.name}/CustomerInformation/Select");
         Run($"call {C} Sumbit");
         Assert.Equal($"姓名：{name}改    联系电话：13700000000\n地址：广州路3号", Text(M + "/OrderWindows/Other/Address/AddressInformation/AddressText"));
+        // two more customers: the one deleted is the first of three
+        foreach (var other in new[] { "乙", "丙" }) Post(GlobalClass.NetworkApi, ("a", "addcustomer"), ("username", "demo"), ("customername", other), ("customerphone", "1"), ("customeraddress", "1"));
         Run($"call {M} SelectCustomer");
         Assert.True(RunUntil(() => Rows(C + "/CPage/List").Split(',').Contains(item.name)));
         Run($"call {C}/CPage DeleteNetWorkItem @{C}/CPage/List/{item.name}");
         Assert.Equal("删除客户成功", Box());
-        Assert.DoesNotContain(name, Post(GlobalClass.NetworkApi, ("a", "cuslist"), ("username", "demo")));
+        var left = Post(GlobalClass.NetworkApi, ("a", "cuslist"), ("username", "demo"));
+        Assert.DoesNotContain(name, left);
+        ListIs(C + "/CPage/List", string.Join(",", System.Text.RegularExpressions.Regex.Matches(left, "id=\"(\\d+)\"").Select(m => m.Groups[1].Value)));
         Run($"call {M} Sumbit");
         Assert.Equal("该订单合计为‘0’，确定要提交吗？", Box());
         Assert.StartsWith("订单提交成功。", Box(false));
