@@ -48,6 +48,7 @@ namespace Player
                 var product = On<Product>(go);
                 product.PPage = Pager<ProductPage>(go, "PPage");
                 product.TreeViewMenu = Tree<MyTreeView>(go, product, "MenuStart", "MenuClick");
+                Wiring.Add(On<Toggle>(go, "CollectionTog"), "onValueChanged", product, "Collection_ValueChange");
             });
             Prefab("Scene/Shop", go =>
             {
