@@ -247,6 +247,8 @@ namespace UnityEngine
 
         static bool Ready(Coroutine co, bool endOfFrame)
         {
+            // as in Unity, only a wait for the end of the frame resumes in the frame it was yielded in
+            if (co.frame == Time.frameCount && !(co.waitingFor is WaitForEndOfFrame)) return false;
             switch (co.waitingFor)
             {
                 case null: return true;
@@ -261,8 +263,7 @@ namespace UnityEngine
 
         static void Step(Coroutine co, bool first)
         {
-            // as in Unity, only a wait for the end of the frame resumes in the frame it was yielded in
-            if (!first && (co.frame == Time.frameCount && !(co.waitingFor is WaitForEndOfFrame) || !Ready(co, co.waitingFor is WaitForEndOfFrame))) return;
+            if (!first && !Ready(co, co.waitingFor is WaitForEndOfFrame)) return;
             co.waitingFor = null;
             try
             {
