@@ -514,7 +514,7 @@ static class Api
         {
             var (p, s) = ShopItems().FirstOrDefault(x => A(x.p, "cid") == f["id"]);
             if (p == null) return Results.NotFound();
-            var ub = f.Base + "/files/" + Store.Brand + "/uploadfile/";
+            var ub = Uploads(f);
             var x = E("xml", "cid", A(p, "cid"), "title", A(p, "title"), "price", A(p, "price"), "weight", A(p, "weight"),
                 "service", A(s, "service"), "shouhou", A(s, "shouhou"), "bigthumb", A(p, "bigthumb"), "stock", Int(s, "stock"));
             int k = 0;
@@ -538,10 +538,11 @@ static class Api
         ["shoppingList"] = f =>
         {
             var items = ShopItems().ToDictionary(x => A(x.p, "cid"), x => x.p);
-            return Xml(new XElement("note", E("url", "src", f.Base + "/files/" + Store.Brand + "/uploadfile/"),
-                Db.Rows("SELECT * FROM cart WHERE user=@p0 ORDER BY id", f["userid"].Trim().ToLowerInvariant()).Where(r => items.ContainsKey(r["pid"]))
-                    .Select(r => E("xml", "id", r["id"], "cid", r["pid"], "title", A(items[r["pid"]], "title"), "price", A(items[r["pid"]], "price"),
-                        "src", A(items[r["pid"]], "src"), "zzprice", r["price"], "contemt", r["contemt"]))));
+            return Xml(new XElement("note", E("url", "src", Uploads(f)),
+                from r in Db.Rows("SELECT * FROM cart WHERE user=@p0 ORDER BY id", f["userid"].Trim().ToLowerInvariant())
+                let p = items.GetValueOrDefault(r["pid"])
+                where p != null
+                select E("xml", "id", r["id"], "cid", r["pid"], "title", A(p, "title"), "price", A(p, "price"), "src", A(p, "src"), "zzprice", r["price"], "contemt", r["contemt"])));
         },
         ["shoppingAdd"] = f => ShopWrite(f, "INSERT INTO cart(user,pid,price,contemt,time) VALUES(@p0,@p1,@p2,@p3,@p4)", f["price"], f["contemt"], Store.Now()),
 
@@ -568,10 +569,13 @@ static class Api
     static double Price(XElement p) => Num(A(p, "price"), out var v) ? v : 0;
     static HashSet<string> Favs(string user) => Db.Rows("SELECT pid FROM sfav WHERE user=@p0", user.Trim().ToLowerInvariant()).Select(r => r["pid"]).ToHashSet();
 
+    /// <summary>Where the shop's product images are served.</summary>
+    static string Uploads(F f) => f.Base + "/files/" + Store.Brand + "/uploadfile/";
+
     static IResult ShopList(F f, IEnumerable<(XElement p, XElement s)> items)
     {
         var favs = Favs(f["userid"]);
-        return Xml(new XElement("note", E("url", "src", f.Base + "/files/" + Store.Brand + "/uploadfile/"),
+        return Xml(new XElement("note", E("url", "src", Uploads(f)),
             items.Select(x => E("xml", "cid", A(x.p, "cid"), "title", A(x.p, "title"), "price", A(x.p, "price"),
                 "favorite", favs.Contains(A(x.p, "cid")) ? "1" : "0", "src", A(x.p, "src")))));
     }
