@@ -93,6 +93,8 @@ public class AccountJobTests : EngineTest
         Assert.True(In("Login"));
         Run($"set {P}UserNameInputField demo", "call Login Login_Click");
         Assert.Equal("请输入密码", WaitBox());
+        Run($"set {P}PassWordInputField wrong", "call Login Login_Click");
+        Assert.Equal("密码错误", WaitBox());
         Run($"set {P}PassWordInputField 123456", $"set {P}RememberPwd on", "call Login Login_Click");
         Assert.StartsWith("需要下载资源文件", WaitBox());
         Assert.True(In("Main"));

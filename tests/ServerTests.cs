@@ -1,4 +1,4 @@
-// Issue 4 part 7: the app's own code against the backend replacement, started in this process on a free loopback port.
+// Issue 4 part 7: the backend replacement the job tests run against, started in this process on a free loopback port.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -6,12 +6,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
 
-[Collection("engine")]
-public class ServerTests : EngineTest
+/// <summary>The backend the job tests share: started once per test process.</summary>
+public static class ServerTests
 {
     internal static readonly string Store = Path.Combine(Path.GetTempPath(), "tests-backend-" + Environment.ProcessId);
     internal static readonly Lazy<string> Backend = new Lazy<string>(() =>
@@ -33,36 +30,4 @@ public class ServerTests : EngineTest
         }
         return "http://127.0.0.1:" + port;
     });
-
-    readonly string oldUrl = Player.Settings.ServerUrl;
-
-    public ServerTests()
-    {
-        Player.Settings.ServerUrl = Backend.Value;
-        Player.Scenes.Register();
-    }
-
-    public override void Dispose()
-    {
-        Player.Settings.ServerUrl = oldUrl;
-        base.Dispose();
-    }
-
-
-    static bool Discover()
-    {
-        SceneManager.LoadScene("Load");
-        return RunUntil(() => SceneManager.GetActiveScene().name == "Login");
-    }
-
-    [Fact]
-    public void WrongPasswordShowsTheServersMessage()
-    {
-        Assert.True(Discover());
-        Player.Commands.Run("set Login/LoginWindows/Panel/UserNameInputField demo");
-        Player.Commands.Run("set Login/LoginWindows/Panel/PassWordInputField wrong");
-        Player.Commands.Run("call Login Login_Click");
-        Assert.True(RunUntil(() => GameObject.Find("MessageBoxCanvas") != null));
-        Assert.Equal("密码错误", GameObject.Find("MessageBoxCanvas").GetComponent<UguiMessageBox>().Message.text);
-    }
 }
