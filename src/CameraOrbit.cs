@@ -40,6 +40,7 @@ public class CameraOrbit : MonoBehaviour {
         var angles = transform.eulerAngles;
         x = angles.y;
         y = angles.x;
+        rotation = transform.rotation;
 
         Fieldofview = GetComponent<Camera>().fieldOfView;
 

@@ -642,10 +642,13 @@ public class CutAreaMask : Graphic, IPointerClickHandler
             Move.anchoredPosition = LastPos;
         }
 
-        float OriginalToTrue = OriginalImage.texture.width / b.size.x;
-        Vector2 TruePos = (Move.anchoredPosition + (Vector2)b.size * 0.5f) * OriginalToTrue;
-        RectTransform TempRt = MagnifyingGlassImage.GetComponent<RectTransform>();
-        TempRt.anchoredPosition = -TruePos * TempRt.sizeDelta.x / OriginalImage.texture.width;
+        if (MagnifyingGlassImage != null)
+        {
+            float OriginalToTrue = OriginalImage.texture.width / b.size.x;
+            Vector2 TruePos = (Move.anchoredPosition + (Vector2)b.size * 0.5f) * OriginalToTrue;
+            RectTransform TempRt = MagnifyingGlassImage.GetComponent<RectTransform>();
+            TempRt.anchoredPosition = -TruePos * TempRt.sizeDelta.x / OriginalImage.texture.width;
+        }
 
         // 开始形变
         // 重绘

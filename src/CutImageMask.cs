@@ -76,7 +76,9 @@ public class CutImageMask : Graphic, IDragHandler
     public void ResetTexture()
     {
         OriginalImage.texture = OriginalTexture;
+        BigImage.texture = OriginalTexture;
         RefreshImageSize();
+        BigImage.GetComponent<RectTransform>().sizeDelta = OriginalImage.GetComponent<RectTransform>().sizeDelta * 3f;
         SetAdjustPoint();
     }
     /// <summary>
@@ -524,7 +526,9 @@ public class CutImageMask : Graphic, IDragHandler
                 new_t.Apply();
 
                 OriginalImage.texture = new_t;
+                BigImage.texture = new_t;
                 RefreshImageSize();
+                BigImage.GetComponent<RectTransform>().sizeDelta = OriginalImage.GetComponent<RectTransform>().sizeDelta * 3f;
                 SetAdjustPoint();
             }
         }

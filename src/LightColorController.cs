@@ -43,7 +43,7 @@ public class LightColorController : MonoBehaviour {
                 AnageGO.SetActive(true);
                 SpotAngle = SelectLight.spotAngle;
                 SpotAnageSlide.value = SpotAngle;
-                RotateAnagle = Quaternion.Angle(Quaternion.Euler(90, 0, 0), SelectLight.transform.rotation);
+                RotateAnagle = (SelectLight.transform.rotation * Quaternion.Inverse(Quaternion.Euler(90, 0, 0))).eulerAngles.z;
                 RotateSlide.value = RotateAnagle;
             }
             else 

@@ -303,8 +303,8 @@ public class LightMainController : MonoBehaviour
         for (int i = 0; i < LB.Lights.Count; i++)
         {
             contentXml += "<light name='" + LB.Lights[i].gameObject.name + "'"
-                        + " position='" + LB.Lights[i].transform.localPosition.ToString() + "'"
-                        + " rotation='" + LB.Lights[i].transform.localEulerAngles.ToString() +"'"
+                        + " position='" + LB.Lights[i].transform.localPosition.ToString("0.000") + "'"
+                        + " rotation='" + LB.Lights[i].transform.localEulerAngles.ToString("0.000") +"'"
                         + " scale='" + LB.Lights[i].transform.localScale.ToString() +"'"
                         + " type='" + LB.Lights[i].type.ToString() + "'"
                         + " color='" + LB.Lights[i].color.ToString() + "'"

@@ -32,9 +32,9 @@ public class MyGridLayoutGroup : LayoutGroup
 
         float currentH = padding.left;
 
-        for (int i = 0, length = rectTransform.childCount; i < length; i++)
+        for (int i = 0, length = rectChildren.Count; i < length; i++)
         {
-            float itemW = rectTransform.GetChild(i).GetComponent<LayoutElement>().preferredWidth;
+            float itemW = rectChildren[i].GetComponent<LayoutElement>().preferredWidth;
 
             if (currentH == padding.left)//每行开始第一个物体
             {
@@ -115,10 +115,10 @@ public class MyGridLayoutGroup : LayoutGroup
         float currentY = 0;
         float YIndex = 0;
 
-        for (int i = 0, length = rectTransform.childCount; i < length; i++)
+        for (int i = 0, length = rectChildren.Count; i < length; i++)
         {
             YIndex = rank;
-            float itemW = rectTransform.GetChild(i).GetComponent<LayoutElement>().preferredWidth;
+            float itemW = rectChildren[i].GetComponent<LayoutElement>().preferredWidth;
 
             if (currentH == padding.left)//每行开始第一个物体
             {
@@ -155,7 +155,7 @@ public class MyGridLayoutGroup : LayoutGroup
                         rank++;
                         currentY = currentH-itemW;
                         currentH = padding.left;
-                        Debug.Log(rectTransform.GetChild(i).name+":"+currentY);
+                        Debug.Log(rectChildren[i].name+":"+currentY);
                     }
                     else
                     {

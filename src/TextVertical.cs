@@ -8,15 +8,15 @@ public class TextVertical : MonoBehaviour {
 	public void SetVerticalText(string text)
 	{
 		string nText = string.Empty;
-		for (int i = 0; i < GetComponent<Text>().text.Length; i++)
+		for (int i = 0; i < text.Length; i++)
 		{
-			if (i != GetComponent<Text>().text.Length - 1)
+			if (i != text.Length - 1)
 			{
-				nText =nText + GetComponent<Text>().text.Substring(i,1) + "\n";
+				nText =nText + text.Substring(i,1) + "\n";
 			}
 			else
 			{
-				nText += GetComponent<Text>().text.Substring(i,1);//最后一个不用换行
+				nText += text.Substring(i,1);//最后一个不用换行
 			}
 		}
 		GetComponent<Text>().text= nText;

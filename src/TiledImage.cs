@@ -16,6 +16,7 @@ public class TiledImage : RawImage
         
         Vector2 size = rectTransform.sizeDelta; // sizeDelta是RAWIMAGE的宽高( x.y )
         
-        uvRect = new Rect(0, 0, size.x / texture.width, size.y / texture.height);//UV
+        if (texture != null)
+            uvRect = new Rect(0, 0, size.x / texture.width, size.y / texture.height);//UV
     }
 }

@@ -54,6 +54,7 @@ public class UIEvent : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
         IsPress = true;
         if (OnLongPress != null)
         {
+            CancelInvoke("TriggerLongPress");
             Invoke("TriggerLongPress", 0.8f);
         }
         else

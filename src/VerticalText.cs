@@ -37,6 +37,7 @@ public class VerticalText : Text
             }
             else
             {
+                o_text = m_Text = value;
                 this.SetVerticesDirty();
             }
 
