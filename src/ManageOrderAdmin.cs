@@ -239,6 +239,7 @@ public class ManageOrderAdmin : MonoBehaviour
             }
             else
             {
+                UguiWaitingBox.Close();
                 UguiMessageBox.Show("提示", "网络连接错误");
             }
         });

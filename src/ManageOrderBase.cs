@@ -102,7 +102,7 @@ public class ManageOrderBase:MonoBehaviour
     {
         OrderState=_state;
         OrderStateText.text="订单状态："+ConversionState(_state);
-        if (OrderState == "2")
+        if (OrderState != "0" && OrderState != "1" && OrderState != "7")
         {
             DeleteBtn.SetActive(false);
         }
@@ -172,6 +172,7 @@ public class ManageOrderBase:MonoBehaviour
         CustomerNameText.text=string.Empty;
         CustomerPhoneText.text=string.Empty;
         CustomerAddressText.text=string.Empty;
+        OrderStateText.text=string.Empty;
 
         OrderNumber=string.Empty;
         OrderTime=string.Empty;

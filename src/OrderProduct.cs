@@ -53,7 +53,7 @@ public class OrderProduct : MonoBehaviour
         {
             return;
         }
-        if (PriceInput.text == string.Empty)
+        if (!float.TryParse(PriceInput.text, out Price))
         {
             PriceInput.text = "0";
             Price = 0;
@@ -87,7 +87,7 @@ public class OrderProduct : MonoBehaviour
         {
             return;
         }
-        if (SumInput.text == string.Empty || SumInput.text == "0")
+        if (!int.TryParse(SumInput.text, out Sum) || Sum < 1)
         {
             SumInput.text = "1";
             Sum = 1;
