@@ -110,10 +110,11 @@ public class EditProduct : MonoBehaviour {
         UguiWaitingBox.Show("处理中...");
         yield return null;
         string FileExtension = "bluecs";
-        if (Bytes == null)
+        byte[] FileBytes = Bytes;
+        if (FileBytes == null)
         {
             FileExtension = "png";
-            Bytes = Image.sprite.texture.EncodeToPNG();
+            FileBytes = Image.sprite.texture.EncodeToPNG();
         }
 
         byte[] MinImage = ImageTool.ZoomTextureByTexture(Image.sprite.texture, 300, 300).EncodeToPNG();
@@ -134,7 +135,7 @@ public class EditProduct : MonoBehaviour {
         WWWForm Message = new WWWForm();
         Message.AddField("a", "saveuserproduct");
         Message.AddField("version", LocalVersion);
-        Message.AddBinaryData("file", Bytes, FileExtension);
+        Message.AddBinaryData("file", FileBytes, FileExtension);
         Message.AddBinaryData("minthumb", MinImage);
         Message.AddField("size", size);
         Message.AddField("name", UserDataHelper.User_Name);
@@ -163,7 +164,7 @@ public class EditProduct : MonoBehaviour {
                             UguiMessageBox.Show("提示", "文件名无效");
                             break;
                         }
-                        File.WriteAllBytes(dirPath + "/" + ResultData[3], Bytes);
+                        File.WriteAllBytes(dirPath + "/" + ResultData[3], FileBytes);
                         File.WriteAllBytes(dirPath + "/" + ResultData[4], MinImage);
 
                         Resources.UnloadUnusedAssets();

@@ -444,6 +444,7 @@ public class ProductController : MonoBehaviour
         }
         else
         {
+            go.GetComponent<Selectable>().interactable = true;
             Debug.Log(NetworkObject.error);
         }
     }
@@ -514,12 +515,13 @@ public class ProductController : MonoBehaviour
     {
         if (SelectText.text != string.Empty)
         {
-            LoadXilieId = "select";
+            LoadXilieId = "select" + System.Guid.NewGuid();
             StartCoroutine(GetSelectProduct(SelectText.text));
         }
     }
     private IEnumerator GetSelectProduct(string SelectText)
     {
+        string SelectId = LoadXilieId;
         bool IsBreak = false;
         ClearList(ProductList);
         ProductScrollRect.GetComponent<ScrollViewGrid>().enabled = false;
@@ -530,7 +532,7 @@ public class ProductController : MonoBehaviour
             ProductData data = GlobalClass.ProductDictionary[key];
             if (data.Name.ToUpper().Contains(SelectText.ToUpper()))
             {
-                if (LoadXilieId == "select")
+                if (LoadXilieId == SelectId)
                 {
                     GameObject go = Instantiate(Resources.Load("Prefabs/DIYProductBase")) as GameObject;
                     go.name = data.Id;

@@ -55,7 +55,7 @@ public class ProductFavoritesPage : PageListBase {
 
     /// <summary>
     /// Fills slots in order, waiting one frame after each shown item so sprite loading is spread
-    /// over frames; favourites whose Id is absent from ProductDictionary are skipped and their slot
+    /// over frames; favourites whose Product_Id is absent from ProductDictionary are skipped and their slot
     /// is left as it was.
     /// </summary>
     IEnumerator ISetProduct(System.Collections.ArrayList Items)
@@ -64,9 +64,9 @@ public class ProductFavoritesPage : PageListBase {
         for (int i = 0; i < Items.Count; i++)
         {
             ProductFavoriteData temp = (ProductFavoriteData)Items[i];
-            if (GlobalClass.ProductDictionary.ContainsKey(temp.Id))
+            if (GlobalClass.ProductDictionary.ContainsKey(temp.Product_Id))
             {
-                ProductData data = GlobalClass.ProductDictionary[temp.Id];
+                ProductData data = GlobalClass.ProductDictionary[temp.Product_Id];
                 GameObjectItems[i].transform.Find("ProductImage").GetComponent<UnityEngine.UI.Image>().sprite = ImageTool.LoadSpritByPath(data.Image, true);
                 GameObjectItems[i].name = temp.Id + "*" + temp.Product_Id;
                 GameObjectItems[i].transform.Find("ProductName").GetComponent<UnityEngine.UI.Text>().text = "编号：" + data.Name;
@@ -158,10 +158,10 @@ public class ProductFavoritesPage : PageListBase {
                 }
                 else
                 {
-                    ProductFavoriteData temp = (ProductFavoriteData)Items[ItemsIndex + ((pageItems - index) - 1)];
-                    if (GlobalClass.ProductDictionary.ContainsKey(temp.Id))
+                    ProductFavoriteData temp = (ProductFavoriteData)Items[ItemsIndex];
+                    if (GlobalClass.ProductDictionary.ContainsKey(temp.Product_Id))
                     {
-                        ProductData data = GlobalClass.ProductDictionary[temp.Id];
+                        ProductData data = GlobalClass.ProductDictionary[temp.Product_Id];
                         GameObjectItems[pageItems - 1].transform.Find("ProductImage").GetComponent<UnityEngine.UI.Image>().sprite = ImageTool.LoadSpritByPath(data.Image, true);
                         GameObjectItems[pageItems - 1].name = temp.Id + "*" + temp.Product_Id;
                         GameObjectItems[pageItems - 1].transform.Find("ProductName").GetComponent<UnityEngine.UI.Text>().text = "编号：" + data.Name;

@@ -92,6 +92,7 @@ public class SelectProductPage : PageListBase
                 GameObjectItems[pindex].SetActive(true);
                 pindex++;
             }
+            LoadTexture.Dispose();
         }
         LoadTexture = null;
         ColliderGamgObject.SetActive(false);

@@ -388,9 +388,9 @@ public class ShopDetails : MonoBehaviour
 		int sum = int.Parse(this.SumInputField.text);
 		this.AddBtn.interactable = true;
 		this.MinuseBtn.interactable = true;
-		if (sum < 0)
+		if (sum < 1)
 		{
-			sum = 0;
+			sum = 1;
 			this.MinuseBtn.interactable = false;
 		}
 		this.SumInputField.text = sum.ToString();
