@@ -77,7 +77,7 @@ public class ApplicationController : MonoBehaviour {
             foreach (XmlNode SceneNode in SceneList)
             {
                 results.Add(SceneNode.Attributes["id"].Value, SceneNode.Attributes["usenum"].Value);
-                if (SceneNode.Attributes["usenum"].Value != GlobalClass.SceneClicks[SceneNode.Attributes["id"].Value].ToString())
+                if (SceneNode.Attributes["usenum"].Value != Convert.ToString(GlobalClass.SceneClicks?[SceneNode.Attributes["id"].Value]))
                 {
                     clickResult.Add(SceneNode.Attributes["id"].Value, SceneNode.Attributes["usenum"].Value);
                 }

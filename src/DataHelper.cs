@@ -576,6 +576,10 @@ public class DataHelper
                     string sql = sqlVersion + ";insert into dbversion (version) values ('" + dbversion + "');" + sql1 + ";" + sql222 + ";" + sql333 + ";" + "insert into userlogin (user_name,password) values ('','')";
                     dh.ExecuteNonQueryInit(sql);
                 }
+                else
+                {
+                    dh.Close();
+                }
             }
         }
         catch (System.Exception ex)

@@ -858,12 +858,13 @@ public class FileDownloaded : MonoBehaviour
             }
             else
             {
+                _WebResponse.Close();
                 var dirPath = GetDirectoryPath(saveFile);
                 if (!Directory.Exists(dirPath))
                 {
                     Directory.CreateDirectory(dirPath);
                 }
-                File.Create(saveFile);
+                File.Create(saveFile).Close();
             }
         }
         catch (Exception ex)

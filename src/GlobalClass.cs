@@ -878,9 +878,9 @@ public class GlobalClass : MonoBehaviour
 	/// <param name="ParameterName">Parameter name.参数名称</param>
 	public static string GetUrlParameter(string Url, string ParameterName)
 	{
-		Regex regex = new Regex("(?:^|\\?|&)" + ParameterName + "=([^&]*)(?:&|$)");
+		Regex regex = new Regex("(?:^|\\?|&)" + ParameterName + "=([^&]*)(?:&|$)", RegexOptions.IgnoreCase);
 
-		Match m = regex.Match(Url.ToLower());
+		Match m = regex.Match(Url);
 		if (m.Success)
 		{
 			return m.Groups[1].Value;

@@ -133,7 +133,7 @@ public class HeartBeatController : MonoBehaviour {
         yield return new WaitForSeconds(2);
         while (!Message)
         {
-            if (UguiWaitingBox.WaitingBox == null && !UguiMessageBox.IsShow && FileDownloaded.Init == null)
+            if (UguiWaitingBox.WaitingBox == null && !UguiMessageBox.IsShow && (FileDownloaded.Init == null || !FileDownloaded.Init.GetDownState()))
             {
                 Message = true;
                 UguiMessageBox.Show("提示", "您的账号在其他地方登录，您被迫下线", UguiMessageButtonStyle.Ok, delegate (UguiMessageButton Ubnt) {

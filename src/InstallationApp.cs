@@ -95,7 +95,7 @@ public class InstallationApp : MonoBehaviour
         //重写ReceiveData方法接收数据  
         protected override bool ReceiveData(byte[] data, int dataLength)
         {
-            if (data == null || data.Length < 1)
+            if (data == null || data.Length < 1 || fs == null)
             {
                 return false;
             }
@@ -111,8 +111,11 @@ public class InstallationApp : MonoBehaviour
         //重写完成方法  
         protected override void CompleteContent()
         {
-            fs.Close();
-            fs.Dispose();
+            if (fs != null)
+            {
+                fs.Close();
+                fs.Dispose();
+            }
         }
         //重写接收长度方法  
         protected override void ReceiveContentLength(int contentLength)
@@ -191,10 +194,15 @@ public class InstallationApp : MonoBehaviour
         }
         else
         {
+            CancelInvoke("NetSpeed");
             //如果response code  等于416文件已经下载完成  
             if (www.responseCode == 416)
             {
                 File.Create(saveFile);
+            }
+            else
+            {
+                UguiMessageBox.Show("提示", "下载失败,软件将退出", UguiMessageButtonStyle.Ok, (ubtn) => { Application.Quit(); });
             }
         }
     }

@@ -413,6 +413,7 @@ public class LoginController : MonoBehaviour
     /// </summary>
     public void FaceLogin()
     {
+        UserName = string.Empty;//人脸登录不使用输入框中的账号和密码
         InputPhoneNumber.Show(delegate (string PhoneNumber)
         {
             FaceController.ShowLogin(delegate (WWW result)
@@ -683,8 +684,9 @@ public class LoginController : MonoBehaviour
             }
             if (!string.IsNullOrEmpty(UserName))
             {
-                //记录登录用户
-                DataHelper.SetUserInformation(UserName, GlobalClass.MD5Encrypt(Password), LoginResults[1], LoginResults[5], LoginResults[7], LoginResults[6], LoginResults[8], "0");
+                //记录登录用户，短信验证码登录时保留本地记录的密码
+                string Pwd = LoginType == LoginDataType.Password ? GlobalClass.MD5Encrypt(Password) : (DataHelper.GetUserInformation(UserName) ?? new string[] { string.Empty })[0];
+                DataHelper.SetUserInformation(UserName, Pwd, LoginResults[1], LoginResults[5], LoginResults[7], LoginResults[6], LoginResults[8], "0");
             }
 
             //检查更新

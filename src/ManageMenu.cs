@@ -197,7 +197,7 @@ public class ManageMenu : MonoBehaviour
         }
         catch
         {
-
+            UguiMessageBox.Show("提示", "清理失败，请重试");
         }
     }
 

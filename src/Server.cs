@@ -87,6 +87,10 @@ public class Server : MonoBehaviour
         if (string.IsNullOrEmpty(NetWorkObject.error))
         {
             string[] result = NetWorkObject.text.Split(new char[] { '*' });
+            if (result.Length < 2)
+            {
+                result = new string[] { result[0], string.Empty };
+            }
             result[0] = result[0].Trim();
             result[1] = result[1].Trim();
             switch (result[0])

@@ -348,6 +348,11 @@ public class UserInformationController : MonoBehaviour
 
             UguiWaitingBox.Show("添加中...", www, (WWWResult) => {
                 UguiWaitingBox.Close();
+                if (!string.IsNullOrEmpty(WWWResult.error))
+                {
+                    UguiMessageBox.Show("提示", "网络错误，请重试");
+                    return;
+                }
 
                 string[] data = WWWResult.text.Split(new char[] { '*' });
                 switch (data[0])
@@ -383,6 +388,11 @@ public class UserInformationController : MonoBehaviour
         UguiWaitingBox.Show("获取中...", www, (WWWResult) =>
         {
             UguiWaitingBox.Close();
+            if (!string.IsNullOrEmpty(WWWResult.error))
+            {
+                UguiMessageBox.Show("提示", "网络错误，请重试");
+                return;
+            }
             string[] data = WWWResult.text.Split(new char[] { '*' });
             Debug.Log(WWWResult.text);
             switch (data[0])

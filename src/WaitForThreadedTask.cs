@@ -11,7 +11,14 @@ internal class WaitForThreadedTask : CustomYieldInstruction
         isRunning = true;
         ThreadPool.QueueUserWorkItem((o) =>
         {
-            task();
+            try
+            {
+                task();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+            }
             isRunning = false;
         });
     }
