@@ -73,6 +73,12 @@ public class ASRController : MonoBehaviour
             isRecording = false;
             Length = Microphone.GetPosition(MicrophoneDevices);
             Microphone.End(MicrophoneDevices);
+            if (Length <= 0)
+            {
+                TimeText.text = string.Empty;
+                ListenBtn.transform.Find("Text").GetComponent<Text>().text = "按下说话";
+                return;
+            }
             ListenBtn.transform.Find("Text").GetComponent<Text>().text = "识别中...";
             StartCoroutine(UploadAli(GetRecordData(m_clip)));
         }

@@ -352,6 +352,7 @@ public class DownSceneController : MonoBehaviour  //该脚本挂载在StartCanva
                     DownUI.transform.Find("Slider").gameObject.SetActive(true);
                     DownUI.transform.Find("Edit/DeleteBtn").gameObject.SetActive(false);
                 }
+                DownSceneItem = null;
                 if (SceneList != null)
                 {
                     if (SceneList.Find(Temp.Id) != null)
@@ -419,6 +420,11 @@ public class DownSceneController : MonoBehaviour  //该脚本挂载在StartCanva
                 {
                     Screen.sleepTimeout = SleepTimeout.SystemSetting;
                 }
+            }
+            else
+            {
+                IsStartDown = false;
+                Screen.sleepTimeout = SleepTimeout.SystemSetting;
             }
         }
     }

@@ -23,6 +23,7 @@ public class ImageItem : MonoBehaviour
             }
             else
             {
+                StopCoroutine("LoadFile");
                 ImageBase.GetComponent<Image>().sprite = null;
                 ImageBase.gameObject.SetActive(false);
             }
@@ -39,7 +40,6 @@ public class ImageItem : MonoBehaviour
         {
             ImageBase.GetComponent<Image>().sprite = ImageTool.LoadSpritSelfZoomByPath(Load.texture, Mathf.FloorToInt(Size.x), Mathf.FloorToInt(Size.y), true, true, false);
             ImageBase.gameObject.SetActive(true);
-            Load = null;
         }
         else
         {
@@ -47,5 +47,6 @@ public class ImageItem : MonoBehaviour
             Debug.Log(Load.error);
 
         }
+        Load.Dispose();
     }
 }

@@ -68,6 +68,7 @@ public class LishiController : MonoBehaviour {
 
                 ClearList(LightPanel.transform.Find("Viewport/Content").GetComponent<RectTransform>());
                 //全部场景记录
+                StopCoroutine("LoadOldScene");
                 StartCoroutine("LoadOldScene");
                 break;
             case "Light":
@@ -78,6 +79,7 @@ public class LishiController : MonoBehaviour {
 
                 ClearList(ScenePanel.transform.Find("Viewport/Content").GetComponent<RectTransform>());
                 //全部灯光记录
+                StopCoroutine("LoadOldLight");
                 StartCoroutine("LoadOldLight");
                 break;
         }

@@ -231,6 +231,8 @@ public class PeiDengController : MonoBehaviour
     public void Tabs_ValueChange()
     {
         SetType = true;
+        City = "all";
+        House = "all";
         switch (Tabs.Index)
         {
             case 0:

@@ -103,6 +103,7 @@ public class PlanPage : PageListBase
             {
                 Debug.Log(LoadTexture.error);
             }
+            LoadTexture.Dispose();
             GameObjectItems[i].name = temp.Plan_Id + "*" + temp.Plan_Name;
             GameObjectItems[i].transform.Find("PlanNumber").GetComponent<Text>().text = ("方案：" + (i + 1));
             GameObjectItems[i].transform.Find("SceneNumber").GetComponent<Text>().text = temp.Scene_Number;

@@ -470,7 +470,8 @@ public class ScenePage : PageListBase
             SceneData data = (SceneData)Items[ItemsIndex + (pageItems - index - 1)];
             SceneItem NewItem = GameObjectItems[pageItems - 1].GetComponent<SceneItem>();
             NewItem.Data = data;
-            NewItem.State = SceneItem.ItemState.DownLoaded;
+            bool FileExists = File.Exists(GlobalClass.GetApp_FilePath() + "/" + data.Scene_Path);
+            NewItem.State = FileExists && (data.Type == 0 || Type == "DownLoad" || SceneItem.GetFileDownComplete(data.Scene_ID)) ? SceneItem.ItemState.DownLoaded : FileExists ? SceneItem.ItemState.Update : SceneItem.ItemState.NoDownLoad;
         }
     }
     public void UpdateItem(GameObject Item)

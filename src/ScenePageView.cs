@@ -209,7 +209,7 @@ public class ScenePageView : PageListBase
             SceneData _data = (SceneData)Items[ItemsIndex + (pageItems - index - 1)];
             SceneItem _Item = GameObjectItems[pageItems - 1].GetComponent<SceneItem>();
             _Item.Data = _data;
-            _Item.State = SceneItem.ItemState.DownLoaded;
+            _Item.State = File.Exists(GlobalClass.GetApp_FilePath() + "/" + _data.Scene_Path) ? SceneItem.ItemState.DownLoaded : SceneItem.ItemState.NoDownLoad;
         }
     }
 
