@@ -18,7 +18,7 @@ namespace Player
             EngineHost.RegisterResource("TextAssets/Url", new TextAsset(GlobalClass.DESEnCodePHP(Settings.ServerUrl, Settings.UrlKey)));
             // Fields the code sets at run time and tests for null: the editor leaves them empty.
             EngineHost.NoFill.UnionWith(new[] { "DownSceneController.DownSceneItem", "LightMainController.EditMode", "LightColorController.SelectLight", "LightBase.LightGO",
-                "MainController.ShowPanel", "MenuController.ShowScene", "CutAreaMask.OriginalTexture", "CutAreaMask.ResultTexture", "CutImageMask.OriginalTexture", "FaceController.CutTexture" });
+                "MainController.ShowPanel", "MenuController.ShowScene", "CutAreaMask.OriginalTexture", "CutAreaMask.ResultTexture", "CutImageMask.OriginalTexture", "FaceController.CutTexture", "DragPoint.ImageMask" });
             EngineHost.RegisterScene("Load", SceneLoad);
             EngineHost.RegisterScene("Login", SceneLogin);
             EngineHost.RegisterScene("Main", SceneMain);
