@@ -52,7 +52,10 @@ public class BlueToothManage
     //重新获取对象
     public void SetCallBackGOName(string GameObjectName)
     {
-        jo = jc.CallStatic<AndroidJavaObject>("getPrinterInstance", GameObjectName);
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            jo = jc.CallStatic<AndroidJavaObject>("getPrinterInstance", GameObjectName);
+        }
     }
     
     //重新连接

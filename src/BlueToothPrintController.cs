@@ -487,7 +487,7 @@ public class BlueToothPrintController : MonoBehaviour
     /// <returns></returns>
     public static byte[] draw2PxPoint(Texture2D tex)
     {
-        int DATA_MAX_SIZE = (tex.width * tex.height) / 8 + 1000;
+        int DATA_MAX_SIZE = (tex.width * Mathf.CeilToInt(tex.height / 24f) * 24) / 8 + 1000;
         byte[] data = new byte[DATA_MAX_SIZE];
         int length = 0;
 

@@ -44,6 +44,7 @@ public class CreatPrint : MonoBehaviour
             }
             else
             {
+                Destroy(Init.ShowImage.texture);
                 Init.ShowImage.texture = QRTool.CreatQRTextureForString(_Text, true, true);
                 Init.NumberText.text = "NO:" + _Number;
                 Init.BrandText.text = "品牌:" + _Brand;
@@ -80,6 +81,7 @@ public class CreatPrint : MonoBehaviour
             }
             else
             {
+                Destroy(Init.ShowImage.texture);
                 Init.ShowImage.texture = QRTool.CreatQRTextureForString(_Text, true, true);
                 Init.NumberText.text = "VR分享:" + _Id;
                 Init.BrandText.text = "场景编号:" + _SceneNumber;
@@ -114,6 +116,7 @@ public class CreatPrint : MonoBehaviour
             }
             else
             {
+                Destroy(Init.ShowImage.texture);
                 Init.ShowImage.texture = QRTool.CreatQRTextureForString(_Text, true, true);
                 Init.NumberText.text = "场景分享";
                 Init.BrandText.text = "编号:" + _SceneNumber;

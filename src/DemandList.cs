@@ -256,6 +256,10 @@ public class DemandList : MonoBehaviour,IDragHandler,IEndDragHandler,IBeginDragH
                     break;
                 }
             }
+            else if (PageNumber != pageIndex)
+            {
+                break;
+            }
 
             ObjcetList[i].SetActive(true);
         }
@@ -538,15 +542,15 @@ public class DemandList : MonoBehaviour,IDragHandler,IEndDragHandler,IBeginDragH
     /// </summary>
     public void HideDemand()
     {
-        RectTransform PList = transform.Find("DemandWindows/DemandInformation/Mask/List").GetComponent<RectTransform>();
+        RectTransform PList = DemandWindows.FindChild("Mask/Content/DemandInformation/Mask/List").GetComponent<RectTransform>();
         for (int i = 0; i < PList.childCount; i++)
         {
             Destroy(PList.GetChild(i).gameObject);
         }
         PList.DetachChildren();
 
-        DemandWindows.FindChild("SceneNumber").GetComponent<Text>().text = string.Empty;
-        DemandWindows.FindChild("SceneImage").GetComponent<Image>().sprite = null;
+        DemandWindows.FindChild("Mask/Content/SceneNumber").GetComponent<Text>().text = string.Empty;
+        DemandWindows.FindChild("Mask/Content/SceneImage").GetComponent<Image>().sprite = null;
 
         transform.parent.gameObject.SetActive(true);
         DemandWindows.gameObject.SetActive(false);
@@ -571,8 +575,9 @@ public class DemandList : MonoBehaviour,IDragHandler,IEndDragHandler,IBeginDragH
         UguiWaitingBox.Close();
         if (string.IsNullOrEmpty(loadtexture.error))
         {
-            uguiShowProduct.Show(ApplyTextureByGuiSprit(loadtexture.texture), DemandWindows.FindChild("SceneNumber").GetComponent<Text>().text);
+            uguiShowProduct.Show(ApplyTextureByGuiSprit(loadtexture.texture), DemandWindows.FindChild("Mask/Content/SceneNumber").GetComponent<Text>().text);
         }
+        loadtexture.Dispose();
 
         Resources.UnloadUnusedAssets();
     }

@@ -29,6 +29,7 @@ public class DemandManage : MonoBehaviour {
         {
             uguiShowProduct.Show(ApplyTextureByGuiSprit(loadtexture.texture),DList.DemandWindows.Find("Mask/Content/SceneNumber").GetComponent<Text>().text);
         }
+        loadtexture.Dispose();
 
         Resources.UnloadUnusedAssets();
     }

@@ -122,5 +122,6 @@ public class ManagePlanController : MonoBehaviour
         {
             UguiMessageBox.Show("提示", "保存失败，请重试");
         }
+        Destroy(imga);
     }
 }

@@ -200,6 +200,7 @@ public class PlanList : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         }
 
 
+        StopAllCoroutines();
         ClearList();
         ArrayList templist = new ArrayList();
 
@@ -311,15 +312,14 @@ public class PlanList : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
 
                     if (item.Plan_Name == plan_name)
                     {
-                        Items.RemoveAt(i);
-                        pageSum = Items.Count / pageCount;
-                        if (Items.Count % pageCount > 0)
-                        {
-                            pageSum++;
-                        }
-
                         if (UserDataHelper.DeletePlan(plan_name))
                         {
+                            Items.RemoveAt(i);
+                            pageSum = Items.Count / pageCount;
+                            if (Items.Count % pageCount > 0)
+                            {
+                                pageSum++;
+                            }
 
                             string Targetpath = item.Plan_Path;
                             string zippath = item.Plan_Path + ".zip";

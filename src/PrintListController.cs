@@ -386,6 +386,7 @@ public class PrintListController : MonoBehaviour
             Tex.LoadImage(File.ReadAllBytes(GlobalClass.GetUser_PrintPath() + "/" + Item[key]));
             Tex.Apply();
             blueToothManage.PrintBitmap(Tex.width, Tex.height, Convert.ToBase64String(convertToBMW(Tex, 128)), Ids[key]);
+            Destroy(Tex);
             DeleteItem(List.Find(key).gameObject);
             float WaitingTime = (Ids[key] - 1) * 0.55f;
             WaitingTime += 2;

@@ -50,6 +50,7 @@ public class PrintProductController : MonoBehaviour
     {
         CreatPrint.CreatProduct(Url, Number, Brand, Size, PriceInput.text, (Texture2D Tex) =>
         {
+            if (CallBack != null) CallBack(Tex);
             BlueToothPrintController.Show(ImageTool.ZoomTextureByTexture(Tex, 384, 384, false, false));
             Close();
         });
@@ -59,6 +60,7 @@ public class PrintProductController : MonoBehaviour
     {
         CreatPrint.CreatProduct(Url, Number, Brand, Size, PriceInput.text, (Texture2D Tex) =>
         {
+            if (CallBack != null) CallBack(Tex);
             if (PrintListController.AddPrintItem(ImageTool.ZoomTextureByTexture(Tex, 384, 384, false, false), Number, PriceInput.text))
             {
                 UguiNoticeBox.Show("已添加到打印列表");

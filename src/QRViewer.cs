@@ -25,7 +25,7 @@ public class QRViewer : MonoBehaviour
 
     private ZXing.BarcodeReader QR = null;// 二维码扫描API
 
-    [System.NonSerialized] public bool ScanQRState = false;//扫描状态
+    [System.NonSerialized] public volatile bool ScanQRState = false;//扫描状态
     [System.NonSerialized] public bool StartInput = false;//输入开关
     private bool Stop = false;
     private bool IsWrite;
@@ -164,5 +164,10 @@ public class QRViewer : MonoBehaviour
     {
         yield return null;
         Windows.DOAnchorPosY(700, 0.3f).OnComplete(() => { Destroy(gameObject); });
+    }
+
+    void OnDestroy()
+    {
+        StopScanQR();
     }
 }

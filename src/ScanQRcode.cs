@@ -25,7 +25,7 @@ public class ScanQRcode : MonoBehaviour
     private Color32[] Picturecolor;
     private sbyte[] picData;
     [NonSerialized]
-    public bool ScanQRState;
+    public volatile bool ScanQRState;
     /// <summary>
     /// 扫描场景的QR
     /// </summary>
@@ -60,6 +60,7 @@ public class ScanQRcode : MonoBehaviour
 
     private void OnDestroy()
     {
+        StopScanQR();
         DisplayPicture.texture = null;
     }
 
