@@ -73,6 +73,8 @@ public class AccountJobTests : EngineTest
     [Fact]
     public void DiscoveryIsCachedAndChangeServerDiscoversAgain()
     {
+        Player.Settings.ServerUrl = Backend.Value + "/front?*" + Backend.Value;   // the first candidate answers an empty body
+        Player.Scenes.Register();
         SceneManager.LoadScene("Load");
         Assert.True(In("Login"));
         Player.Settings.ServerUrl = "http://127.0.0.1:9";   // no candidate answers now: only the stored reply leads on
@@ -131,14 +133,20 @@ public class AccountJobTests : EngineTest
     [Fact]
     public void SmsCodeLogin()
     {
-        SceneManager.LoadScene("Load");
+        Login("demo", "123456");   // leaves the offline record
+        SceneManager.LoadScene("Login");
         Assert.True(In("Login"));
-        Run($"set {P}UserNameInputField demo", $"set {P}LoginType/Code on");
+        Run($"set {P}UserNameInputField demo", $"set {P}PassWordInputField x", $"set {P}LoginType/Code on");
         SmsCode("name:demo", P + "CodeInputField/GetCodeBtn");
         Run($"set {P}CodeInputField " + Outbox(), "call Login Login_Click");
         Assert.True(RunUntil(() => Box() != null || SceneManager.GetActiveScene().name == "Main"));
         if (Box() != null) Run("click MessageBoxCanvas/OkBtn");
         Assert.True(In("Main"));
+        SceneManager.LoadScene("Login");
+        Assert.True(In("Login"));
+        GlobalClass.NetworkUrl = "http://127.0.0.1:9";
+        Run($"set {P}UserNameInputField demo", $"set {P}PassWordInputField 123456", "call Login Login_Click");
+        Assert.Equal("您已经离线登录多次，请联网登录验证信息", WaitBox());   // the password still opens the offline record
     }
 
     [Fact]
@@ -187,10 +195,13 @@ public class AccountJobTests : EngineTest
                 foreach (var d in "13800000001") Run($"call InputPhoneCanvas(Clone) Keyboard_Click @InputPhoneCanvas(Clone)/Keyboard/{d}");
                 Run("call InputPhoneCanvas(Clone) Ok_Click");
             }
+            Run($"set {P}UserNameInputField demo", $"set {P}PassWordInputField wrong", "call Login Login_Click");
+            Assert.Equal("密码错误", WaitBox());
             Try();
             Assert.True(RunUntil(() => Box() != null || SceneManager.GetActiveScene().name == "Main"));
             if (Box() != null) Run("click MessageBoxCanvas/OkBtn");
             Assert.True(In("Main"));
+            Assert.NotEqual(GlobalClass.MD5Encrypt("wrong"), Sql(Path.Combine(Data, "Data/Data.db"), "SELECT password FROM userbrand WHERE user_name='demo'"));
             Environment.SetEnvironmentVariable("CAMERA_IMAGE", Face(1));
             SceneManager.LoadScene("Login");
             Assert.True(In("Login"));
@@ -275,6 +286,16 @@ public class AccountJobTests : EngineTest
             Assert.Contains("最新版本：9.0.0", WaitBox());
             Assert.True(RunUntil(() => EngineHost.QuitRequested));
             Assert.Equal(Path.Combine(Data, Application.productName + "9.0.0.apk"), AndroidPlugins.installapp.ToolController.Installed);
+            var apk = Path.Combine(Store, "app/app.apk");
+            File.Move(apk, apk + ".bak");   // the download fails
+            try
+            {
+                SceneManager.LoadScene("Load");
+                Assert.True(In("Login"));
+                Assert.Contains("最新版本：9.0.0", WaitBox());
+                Assert.Equal("下载失败,软件将退出", WaitBox());
+            }
+            finally { File.Move(apk + ".bak", apk); }
         }
         finally { ver.SetValue(null, ""); }
     }
@@ -287,6 +308,18 @@ public class AccountJobTests : EngineTest
         EngineHost.Frame(31);
         Assert.Equal("您的账号在其他地方登录，您被迫下线", WaitBox());
         Assert.True(In("Login"));
+        Run("call Login Login_Click");
+        Assert.True(RunUntil(() => Box() != null || SceneManager.GetActiveScene().name == "Main"));
+        if (Box() != null) Run("click MessageBoxCanvas/OkBtn");
+        Assert.True(In("Main"));
+        SceneManager.LoadScene("Login");   // signed out: the login screen's downloader is there, idle
+        Assert.True(In("Login"));
+        Post("a", "nlogin", "name", "staff", "type", "androidphone", "password", GlobalClass.MD5Encrypt("123456").ToLower(), "advid", "other-device");
+        Run($"set {P}PassWordInputField \"\"", "call Login Login_Click");
+        EngineHost.Frame(31);
+        RunUntil(() => false, 2);   // the heartbeat's reply comes while this box is up
+        Assert.Equal("请输入密码", WaitBox());
+        Assert.Equal("您的账号在其他地方登录，您被迫下线", WaitBox());
     }
 
     [Fact]
@@ -298,8 +331,15 @@ public class AccountJobTests : EngineTest
         Frames(2);
         Post("a", "openscenenum", "username", "demo", "sceneid", "102", "brandid", "3");
         var before = int.Parse(Sql(Path.Combine(Data, "Data/Data.db"), "SELECT scene_clicksum FROM scenelist WHERE id='102'"));
-        EngineHost.Frame(61);
-        Assert.True(RunUntil(() => Sql(Path.Combine(Data, "Data/Data.db"), "SELECT scene_clicksum FROM scenelist WHERE id='102'") == (before + 1).ToString()));
+        var scenes = (List<System.Xml.Linq.XElement>)Type.GetType("Store, Server").GetField("Scenes").GetValue(null);
+        var added = new System.Xml.Linq.XElement("scene", new System.Xml.Linq.XAttribute("id", "104"));   // a scene the server adds after this login
+        scenes.Add(added);
+        try
+        {
+            EngineHost.Frame(61);
+            Assert.True(RunUntil(() => Sql(Path.Combine(Data, "Data/Data.db"), "SELECT scene_clicksum FROM scenelist WHERE id='102'") == (before + 1).ToString()));
+        }
+        finally { scenes.Remove(added); }
         UserDataHelper.ExpirationTime = DateTime.Now.AddSeconds(-1);
         EngineHost.Frame(61);
         Assert.True(In("Login"));

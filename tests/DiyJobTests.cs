@@ -105,6 +105,18 @@ public class DiyJobTests : EngineTest
         Assert.Equal(new[] { "102" }, At("SceneView/SPage/List").GetComponentsInChildren<SceneItem>().Where(i => i.gameObject.activeSelf).Select(i => i.name));
         Run("call SceneView/SPage Item_Click @SceneView/SPage/List/102");
         Assert.Equal(("102", "S102", 800), (MainController.SceneId, GlobalClass.OpenSceneName, At("DIY/BackGroud").GetComponent<RawImage>().texture.width));
+        var dh = new DataHelper(); // seven favourites, none downloaded: unfavouriting the first moves the seventh up
+        for (int i = 104; i <= 110; i++)
+        {
+            dh.InsertScene(i + "", "S" + i, "scene/S" + i + ".jpg", "客厅", "0-11", "21", "", "u", "scene/S" + i + "big.jpg", "0", "0");
+            SceneFavorites.Init.FavoritesEdit(i + "", true);
+        }
+        dh.Close();
+        Run("set SceneView/FilterPanel/StateList/Favorites on");
+        Frames(10);
+        Run("set SceneView/SPage/List/110/Collection off");
+        Run("call SceneView/SPage Collection_ValueChange @SceneView/SPage/List/110");
+        Assert.Equal(SceneItem.ItemState.NoDownLoad, At("SceneView/SPage/List/104").GetComponent<SceneItem>().State);
         Run("call SceneView Close");
         OpenProductBox();
         Run("click " + Box + "Products/List/p1001");
@@ -253,6 +265,14 @@ public class DiyJobTests : EngineTest
         }
         finally { Environment.SetEnvironmentVariable("CAMERA_IMAGE", null); }
         Assert.Equal(("L1:1.2:" + Warm, "p1002"), (Shown(Lamp("p1002*0")), string.Join(",", LishiController.Init.OldLightList.ToArray())));
+        // a scene change (as the expiry check's) while scanning stops the camera and the decode thread
+        Run("call DIY QRStart");
+        Assert.True(RunUntil(() => At("QRViewerCanvas")?.GetComponent<QRViewer>().ScanQRState == true));
+        var viewer = At("QRViewerCanvas").GetComponent<QRViewer>();
+        var cam = (WebCamTexture)At("QRViewerCanvas/DisplayPicture").GetComponent<RawImage>().texture;
+        SceneManager.LoadScene("Main");
+        Frames(2);
+        Assert.False(cam.isPlaying || viewer.ScanQRState);
     }
 
     [Fact]
@@ -280,6 +300,7 @@ public class DiyJobTests : EngineTest
         Frames(5);
         Assert.Equal(new[] { "102" }, Listed("XiLie2Object/List"));
         Run("call WindowsUI/ProductPanel BackProXilie");
+        Run("set " + Box + "SearchInputField d"); // a second search before this one has filled the list
         Run("set " + Box + "SearchInputField sd-");
         Frames(5);
         Assert.Equal(new[] { "p1003" }, Listed("Products/List"));
@@ -383,6 +404,13 @@ public class DiyJobTests : EngineTest
                 Run("call ASRCanvas(Clone) Close");
                 Frames(110); // the notice goes after 2 s
             }
+            Run("call WindowsUI/ProductPanel ASR @" + Box + "SearchInputField");
+            Frames(20);
+            Run("call ASRCanvas(Clone) StartRecording");
+            Run("call ASRCanvas(Clone) EndRecording"); // released at once: nothing recorded
+            Assert.Equal(("按下说话", true), (At("ASRCanvas(Clone)/ListenBtn/Text").GetComponent<Text>().text, At("ASRCanvas(Clone)/ListenBtn").GetComponent<Button>().interactable));
+            Run("call ASRCanvas(Clone) Close");
+            Frames(20);
         }
         finally { Environment.SetEnvironmentVariable("MIC_WAV", null); Player.Settings.AsrUrl = old; }
         Assert.Equal(("SD", "p1003"), (At(Box + "SearchInputField").GetComponent<InputField>().text, At(Box + "Products/List").transform.GetChild(0).name));

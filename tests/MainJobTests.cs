@@ -174,6 +174,17 @@ public class MainJobTests : EngineTest
         Run($"call {U} FaceBtn_Click");
         Assert.True(RunUntil(() => GameObject.Find("GetFaceCanvas(Clone)/VerticalPanel/Mask/CameraImage")?.GetComponent<RawImage>().texture != null));
         Run("call GetFaceCanvas(Clone) Cut");
+        var url = GlobalClass.NetworkUrl;
+        GlobalClass.NetworkUrl = "http://127.0.0.1:9";   // the network fails
+        Run("call GetFaceCanvas(Clone) Ok");
+        Assert.Equal("网络错误，请重试", Box());
+        Run($"call {U} FaceShow_Click");
+        Assert.Equal("网络错误，请重试", Box());
+        GlobalClass.NetworkUrl = url;
+        Assert.True(RunUntil(() => GameObject.Find("GetFaceCanvas(Clone)") == null));
+        Run($"call {U} FaceBtn_Click");
+        Assert.True(RunUntil(() => GameObject.Find("GetFaceCanvas(Clone)/VerticalPanel/Mask/CameraImage")?.GetComponent<RawImage>().texture != null));
+        Run("call GetFaceCanvas(Clone) Cut");
         Run("call GetFaceCanvas(Clone) Ok");
         Assert.Equal("人脸信息上传成功，可以使用人脸登录此账号了", Box());
         Assert.True(UguiWaitingBox.WaitingBox == null);
@@ -330,7 +341,7 @@ public class MainJobTests : EngineTest
         Environment.SetEnvironmentVariable("CAMERA_IMAGE", qr);
         Run($"call {S} QRShow");
         Assert.True(RunUntil(() => Items(L).SequenceEqual(new[] { "103" })));
-        Assert.Equal("s103", Find(S + "/SelectTextBox").GetComponent<InputField>().text); // the scanned link is read lower-cased
+        Assert.Equal("S103", Find(S + "/SelectTextBox").GetComponent<InputField>().text);
 
         Run($"set {S}/Tabs/Header/HuXing on");
         Frames(3);
@@ -342,6 +353,15 @@ public class MainJobTests : EngineTest
         Run($"set {S}/HouseList/711 on");
         Frames(3);
         Assert.Equal(new[] { "201" }, Items(L));
+        var dh = new DataHelper(); // a second floor plan, outside that house
+        dh.InsertScene("202", "H202", "scene/H202.jpg", "一室户型", "51", "61", "", "u", "scene/H202.hx", "0", "1");
+        dh.Close();
+        foreach (var tab in new[] { "HuXing", "House" }) // a tab change drops the house filter
+        {
+            Run($"set {S}/Tabs/Header/{tab} on");
+            Frames(3);
+            Assert.Equal(new[] { "202", "201" }, Items(L));
+        }
     }
 
     [Fact]
@@ -373,6 +393,20 @@ public class MainJobTests : EngineTest
         Run($"call {S}/SPage Collection_ValueChange @{L}/101");
         Frames(2);
         Assert.Empty(Items(L));
+        var n = Find(S + "/SPage").GetComponent<ScenePage>().pageItems; // one favourite more than a page holds, none downloaded
+        var dh = new DataHelper();
+        for (int i = 300; i <= 300 + n; i++)
+        {
+            dh.InsertScene(i + "", "S" + i, "scene/S" + i + ".jpg", "客厅", "0-11", "21", "", "u", "scene/S" + i + "big.jpg", "0", "0");
+            SceneFavorites.Init.FavoritesEdit(i + "", true);
+        }
+        dh.Close();
+        Run($"set {S}/StateList/AllScene on");
+        Run($"set {S}/StateList/Favorites on");
+        Frames(n + 5);
+        Run($"set {L}/{300 + n}/Collection off");
+        Run($"call {S}/SPage Collection_ValueChange @{L}/{300 + n}");
+        Assert.Equal(SceneItem.ItemState.NoDownLoad, Item("300").State); // moved up from the next page: its file is not here
     }
 
     [Fact]
@@ -399,6 +433,17 @@ public class MainJobTests : EngineTest
         Assert.False(File.Exists(Path.Combine(Data, "Files/scene/S101big.jpg")));
         Assert.Empty(Items(W + "/ScrollView/Viewport/Content"));
         Assert.DoesNotContain("<xml", File.ReadAllText(Path.Combine(Data, "Files/DownList.xml")));
+        Run("call StartCanvas Close @" + D);
+        Frames(20);
+        var dh = new DataHelper(); // a scene whose file cannot be fetched: the queue stops, lets the screen sleep and offers Start again
+        dh.InsertScene("109", "S109", "scene/S109.jpg", "客厅", "0-11", "21", "", "http://127.0.0.1:9/S109big.jpg", "scene/S109big.jpg", "0", "0");
+        dh.Close();
+        Run($"set {S}/SelectTextBox S109");
+        Frames(3);
+        Run($"call {S}/SPage Item_Click @{L}/109");
+        Assert.True(RunUntil(() => Screen.sleepTimeout == SleepTimeout.SystemSetting));
+        Run($"call {S} ShowDownList");
+        Assert.Equal(("下载失败！", true), (Text(W + "/ScrollView/Viewport/Content/109/State"), Find(W + "/Bottom/StartBtn").activeSelf));
     }
 
     [Fact]
@@ -547,6 +592,17 @@ public class MainJobTests : EngineTest
         Assert.True(RunUntil(() => Text(I + "/NoteText") == "备注：备注2"));
         Assert.Equal("提货方式：自提", Text(I + "/WayText"));
         Assert.Null(Query("SELECT id FROM orders WHERE id=@p", ids[0]));
+        // a shipped order loses its delete button when its detail brings the new state; a failed detail lets go of the waiting box
+        Run($"call {O} CloseInformation");
+        Query("UPDATE orders SET state='4' WHERE id=@p", ids[2]);
+        Run($"call {O} ShowInformation @{R}/{ids[2]}");
+        Assert.True(RunUntil(() => Text(I + "/StateText") == "订单状态：已发货" && UguiWaitingBox.WaitingBox == null));
+        Assert.False(Find($"{R}/{ids[2]}/Edit/DeleteBtn").activeSelf);
+        Run($"call {O} CloseInformation");
+        GlobalClass.NetworkUrl = "http://127.0.0.1:9";
+        Run($"call {O} ShowInformation @{R}/{ids[1]}");
+        Assert.Equal("网络连接错误", Box());
+        Assert.Null(UguiWaitingBox.WaitingBox);
     }
 
     [Fact]

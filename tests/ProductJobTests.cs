@@ -182,6 +182,19 @@ public class ProductJobTests : EngineTest
         Assert.True(RunUntil(() => !File.Exists(made.File_Path)));
         Assert.False(File.Exists(made.Image));
         Assert.NotEqual(version, File.ReadAllText(Path.Combine(GlobalClass.GetUserProduct_Path(), "products_content.xml")));
+        // a plain photo whose upload fails goes up again as a png
+        Run($"call {P} ShowEditProduct");
+        Frames(2);
+        Run($"call {E} PhotoLoadTexture @{E}");
+        Assert.True(RunUntil(() => Text(E + "/ImageSizeText") == "尺寸：300x300"));
+        UserDataHelper.User_Name = "nobody";
+        Run($"call {E} Upload");
+        Assert.Equal("账号不存在", Box());
+        UserDataHelper.User_Name = "demo";
+        Run($"call {E} Upload");
+        Assert.True(RunUntil(() => GameObject.Find("ProductEdit(Clone)") == null));
+        GlobalClass.SetProductMenuAndContent();
+        Assert.EndsWith(".png", GlobalClass.ProductDictionary.Values.Single(d => d.ParentId == GlobalClass.UserProductPid).File_Path);
     }
 
     [Fact]
@@ -384,6 +397,19 @@ public class ProductJobTests : EngineTest
         return dir;
     }
 
+    /// <summary>Adds p1002 (price 89) to an order form through the product picker.</summary>
+    static void Pick(string form, bool firstEmpty)
+    {
+        Run($"call {form} ShowAddProduct");
+        Assert.True(RunUntil(() => GameObject.Find("ProductViewerCanvas(Clone)/TreeViewMenu/101") != null));
+        if (firstEmpty) Assert.Equal("该系列暂无产品", Box()); // the first series has nothing left to add
+        Run("click ProductViewerCanvas(Clone)/TreeViewMenu/101");
+        Assert.True(RunUntil(() => Rows("ProductViewerCanvas(Clone)/PList/List") == "p1002"));
+        Run("set ProductViewerCanvas(Clone)/PList/List/p1002 on");
+        Run("call ProductViewerCanvas(Clone)/PList Select_Click @ProductViewerCanvas(Clone)/PList/List/p1002");
+        Run("call ProductViewerCanvas(Clone) AddProduct");
+    }
+
     [Fact]
     public void PlanOrderFormsPromptAddPickEditAndDeleteCustomersAndSubmitAZeroTotal()
     {
@@ -394,6 +420,8 @@ public class ProductJobTests : EngineTest
         Run($"call {D} SetOrderInformation plan S101 {Plan("p1001", "p1003", "p1001")}");
         Assert.True(RunUntil(() => Text(W + "/Other/Total/TotalText") == "399"));
         Assert.Equal("p1001,p1003", Rows(R));
+        Pick(D, true); // a picked product comes with its price
+        Assert.True(RunUntil(() => Text(W + "/Other/Total/TotalText") == "488"));
         Run($"call {D} Sumbit");
         Assert.Equal("请确定收货信息", Box());
         var name = "客户" + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -403,7 +431,7 @@ public class ProductJobTests : EngineTest
         Run($"call {D} AddCustomer");
         Assert.Equal("是否将信息添加到客户列表？", Box());
         Assert.Equal("客户添加成功", Box());
-        foreach (var row in new[] { "p1001", "p1003" })
+        foreach (var row in new[] { "p1001", "p1003", "p1002" })
         {
             Run($"call {R}/{row}/DeletePanel/DeleteBtn Button_Click @{R}/{row}/DeletePanel/DeleteBtn");
             Box();
@@ -416,6 +444,11 @@ public class ProductJobTests : EngineTest
         const string M = "Plan(Clone)", C = "CustomerCanvas(Clone)";
         form.SetOrderInformation("plan", "S101", Plan("p1003"));
         Assert.True(RunUntil(() => Text(M + "/OrderWindows/Other/Total/TotalText") == "0.00"));
+        Pick(M, false);
+        Assert.True(RunUntil(() => Text(M + "/OrderWindows/Other/Total/TotalText") == "89.00"));
+        const string X = M + "/OrderWindows/Product/ProductPanel/Viewport/List/p1002/DeletePanel/DeleteBtn";
+        Run($"call {X} Button_Click @{X}");
+        Box();
         Run($"call {M} SelectCustomer");
         Assert.True(RunUntil(() => Rows(C + "/CPage/List") != ""));
         Run($"set {C}/SelectInputField {name}");
@@ -439,7 +472,14 @@ public class ProductJobTests : EngineTest
         Assert.Equal("删除客户成功", Box());
         var left = Post(GlobalClass.NetworkApi, ("a", "cuslist"), ("username", "demo"));
         Assert.DoesNotContain(name, left);
-        ListIs(C + "/CPage/List", string.Join(",", System.Text.RegularExpressions.Regex.Matches(left, "id=\"(\\d+)\"").Select(m => m.Groups[1].Value)));
+        var ids = string.Join(",", System.Text.RegularExpressions.Regex.Matches(left, "id=\"(\\d+)\"").Select(m => m.Groups[1].Value));
+        ListIs(C + "/CPage/List", ids);
+        foreach (var text in new[] { "乙", "" }) // a search, then the cleared field lists all but the deleted one
+        {
+            Run($"set {C}/SelectInputField \"{text}\"");
+            Run($"call {C} SelectCustomer @{C}/SelectInputField");
+        }
+        ListIs(C + "/CPage/List", ids);
         Run($"call {M} Sumbit");
         Assert.Equal("该订单合计为‘0’，确定要提交吗？", Box());
         Assert.StartsWith("订单提交成功。", Box(false));
