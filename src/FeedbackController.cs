@@ -99,6 +99,7 @@ public class FeedbackController : MonoBehaviour
         {
             UguiMessageBox.Show("提示", "网络连接错误，请重试");
         }
+        NetWorkObject.Dispose();
     }
 
     public void Reset_Click ()
