@@ -354,13 +354,7 @@ public class ProductJobTests : EngineTest
         Camera(ProductQR("p1003"));
         Run($"call {F} QRAddProduct");
         Assert.True(RunUntil(() => Rows(R) == "p1001,p1003"));
-        Run($"call {F} ShowAddProduct");
-        Assert.Equal("该系列暂无产品", Box());
-        Run("click ProductViewerCanvas(Clone)/TreeViewMenu/101");
-        Assert.True(RunUntil(() => Rows("ProductViewerCanvas(Clone)/PList/List") == "p1002"));
-        Run("set ProductViewerCanvas(Clone)/PList/List/p1002 on");
-        Run("call ProductViewerCanvas(Clone)/PList Select_Click @ProductViewerCanvas(Clone)/PList/List/p1002");
-        Run("call ProductViewerCanvas(Clone) AddProduct");
+        Pick(F, true);
         Assert.True(RunUntil(() => Text(O + "/Other/Total/TotalText") == "488.00"));
         Assert.Equal("p1001,p1003,p1002", Rows(R));
         Run($"set {O}/Product/ProductEditor/DeleteProductBtn on");
