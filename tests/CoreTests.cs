@@ -46,6 +46,17 @@ public abstract class EngineTest : IDisposable
     protected static void Run(string line) => Player.Commands.Run(line);
     protected static GameObject Find(string path) => Player.Commands.Find(path);
     protected static string Text(string path) => Find(path).GetComponent<Text>().text;
+    /// <summary>Scenes from..to in the local table (files not downloaded), each made a favourite.</summary>
+    protected static void FavouriteScenes(int from, int to)
+    {
+        var dh = new DataHelper();
+        for (int i = from; i <= to; i++)
+        {
+            dh.InsertScene(i + "", "S" + i, "scene/S" + i + ".jpg", "客厅", "0-11", "21", "", "u", "scene/S" + i + "big.jpg", "0", "0");
+            SceneFavorites.Init.FavoritesEdit(i + "", true);
+        }
+        dh.Close();
+    }
     protected static string Message => GameObject.Find("MessageBoxCanvas")?.GetComponent<UguiMessageBox>().Message.text;
 }
 

@@ -105,13 +105,7 @@ public class DiyJobTests : EngineTest
         Assert.Equal(new[] { "102" }, At("SceneView/SPage/List").GetComponentsInChildren<SceneItem>().Where(i => i.gameObject.activeSelf).Select(i => i.name));
         Run("call SceneView/SPage Item_Click @SceneView/SPage/List/102");
         Assert.Equal(("102", "S102", 800), (MainController.SceneId, GlobalClass.OpenSceneName, At("DIY/BackGroud").GetComponent<RawImage>().texture.width));
-        var dh = new DataHelper(); // seven favourites, none downloaded: unfavouriting the first moves the seventh up
-        for (int i = 104; i <= 110; i++)
-        {
-            dh.InsertScene(i + "", "S" + i, "scene/S" + i + ".jpg", "客厅", "0-11", "21", "", "u", "scene/S" + i + "big.jpg", "0", "0");
-            SceneFavorites.Init.FavoritesEdit(i + "", true);
-        }
-        dh.Close();
+        FavouriteScenes(104, 110); // seven favourites, none downloaded: unfavouriting the first moves the seventh up
         Run("set SceneView/FilterPanel/StateList/Favorites on");
         Frames(10);
         Run("set SceneView/SPage/List/110/Collection off");

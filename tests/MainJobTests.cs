@@ -394,13 +394,7 @@ public class MainJobTests : EngineTest
         Frames(2);
         Assert.Empty(Items(L));
         var n = Find(S + "/SPage").GetComponent<ScenePage>().pageItems; // one favourite more than a page holds, none downloaded
-        var dh = new DataHelper();
-        for (int i = 300; i <= 300 + n; i++)
-        {
-            dh.InsertScene(i + "", "S" + i, "scene/S" + i + ".jpg", "客厅", "0-11", "21", "", "u", "scene/S" + i + "big.jpg", "0", "0");
-            SceneFavorites.Init.FavoritesEdit(i + "", true);
-        }
-        dh.Close();
+        FavouriteScenes(300, 300 + n);
         Run($"set {S}/StateList/AllScene on");
         Run($"set {S}/StateList/Favorites on");
         Frames(n + 5);
