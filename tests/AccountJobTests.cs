@@ -1,4 +1,4 @@
-// Issue 6: the start and account jobs 1-12 against the backend replacement started in this process.
+// The start and the account jobs against the backend replacement started in this process.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -185,7 +185,7 @@ public class AccountJobTests : EngineTest
             SceneManager.LoadScene("Load");
             Assert.True(In("Login"));
             Texture2D shot = null;
-            FaceController.Show(t => shot = t);   // enrolment as the profile page takes it (job 14)
+            FaceController.Show(t => shot = t);   // enrolment as the profile page takes it
             Assert.True(RunUntil(() => GameObject.Find("GetFaceCanvas(Clone)")?.transform.Find("VerticalPanel/Mask/CameraImage").GetComponent<UnityEngine.UI.RawImage>().texture != null));
             Run("call GetFaceCanvas(Clone) Cut", "call GetFaceCanvas(Clone) Ok");
             Assert.Equal("1", Post("a", "AipFaceAdd", "username", "demo", "file", Convert.ToBase64String(shot.EncodeToJPG(100))));

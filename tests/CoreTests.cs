@@ -1,4 +1,4 @@
-// Issue 2 part 9: the local database, through the app's own code.
+// The local database, through the app's own code.
 using System;
 using System.Collections.Generic;
 using System.Data;

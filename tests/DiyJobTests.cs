@@ -1,4 +1,4 @@
-// Issue 9: the DIY jobs 24-26 (design a room, save and restore a plan, voice input) through the app's own code.
+// The DIY jobs (design a room, save and restore a plan, voice input) through the app's own code.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -95,7 +95,7 @@ public class DiyJobTests : EngineTest
     }
 
     [Fact]
-    public void Job24_DesignARoom()
+    public void DesignARoom()
     {
         OpenDiy();
         Run("call DIY SceneKu");
@@ -309,7 +309,7 @@ public class DiyJobTests : EngineTest
     }
 
     [Fact]
-    public void Job25_SaveAPlanAndRestoreIt()
+    public void SaveAPlanAndRestoreIt()
     {
         OpenScene101();
         OpenDiy();
@@ -373,7 +373,7 @@ public class DiyJobTests : EngineTest
     }
 
     [Fact]
-    public void Job26_VoiceInputFromTheSearchField()
+    public void VoiceInputFromTheSearchField()
     {
         var tone = AudioClip.Create("tone", 16000, 1, 16000, false);
         tone.SetData(Enumerable.Range(0, 16000).Select(i => Mathf.Sin(i / 10f) / 4).ToArray(), 0);

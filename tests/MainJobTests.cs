@@ -1,4 +1,4 @@
-// Issue 7: the Main, PeiDeng and Manage jobs 13-17 and 22, through the app's own code against the backend replacement.
+// The Main, PeiDeng and Manage jobs, through the app's own code against the backend replacement.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -195,7 +195,7 @@ public class MainJobTests : EngineTest
 
     // ---- 15. VR records ----
 
-    /// <summary>VR records as API.md 5 describes them: src has no writer, so they are made by hand.</summary>
+    /// <summary>VR records as the backend serves them: src has no writer, so they are made by hand.</summary>
     void MakeVRRecords(string user)
     {
         var vr = Path.Combine(Data, "User", user, "VR");

@@ -1,4 +1,4 @@
-// Issue 3: every scene builder loads without a script exception.
+// Every scene builder loads without a script exception.
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 8: the product, own-product editor, label printing, shop and order jobs 18-21 and 23, through the app's own code.
+// The product, own-product editor, label printing, shop and order jobs, through the app's own code.
 using System;
 using System.Diagnostics;
 using System.IO;

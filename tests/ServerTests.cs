@@ -1,4 +1,4 @@
-// Issue 4 part 7: the backend replacement the job tests run against, started in this process on a free loopback port.
+// The backend replacement the job tests run against, started in this process on a free loopback port.
 using System;
 using System.Diagnostics;
 using System.IO;
