@@ -26,8 +26,8 @@ public class ASRController : MonoBehaviour
     private InputField ResultInputField;
     public static void Show(InputField Field)
     {
-        GameObject Init = (GameObject)GameObject.Instantiate(Resources.Load("ASRCanvas"));
-        Init.GetComponent<ASRController>().ResultInputField = Field;
+        GameObject canvas = (GameObject)GameObject.Instantiate(Resources.Load("ASRCanvas"));
+        canvas.GetComponent<ASRController>().ResultInputField = Field;
     }
 
     // Use this for initialization
@@ -110,7 +110,7 @@ public class ASRController : MonoBehaviour
         }//前TimeLength个数据写入
         AudioClip afterclip = AudioClip.Create(beforeclip.name, Length, beforeclip.channels, beforeclip.frequency, false);
         afterclip.SetData(recordSamples, 0);
-        return GetClipData(afterclip); ;
+        return GetClipData(afterclip);
     }
     public void SaveRecordData(AudioClip beforeclip)
     {
@@ -154,9 +154,9 @@ public class ASRController : MonoBehaviour
         Byte[] subChunk1 = BitConverter.GetBytes(16);
         stream.Write(subChunk1, 0, 4);
 
-        UInt16 one = 1;
+        UInt16 pcmFormat = 1;
 
-        Byte[] audioFormat = BitConverter.GetBytes(one);
+        Byte[] audioFormat = BitConverter.GetBytes(pcmFormat);
         stream.Write(audioFormat, 0, 2);
 
         Byte[] numChannels = BitConverter.GetBytes(channels);
@@ -214,8 +214,7 @@ public class ASRController : MonoBehaviour
         for (int i = 0; i < samples.Length; i++)
         {
             intData[i] = (short)(samples[i] * rescaleFactor);
-            Byte[] byteArr = new Byte[2];
-            byteArr = BitConverter.GetBytes(intData[i]);
+            Byte[] byteArr = BitConverter.GetBytes(intData[i]);
             byteArr.CopyTo(bytesData, i * 2);
         }
 
@@ -317,12 +316,12 @@ public class ASRController : MonoBehaviour
         string accept = "application/json";
         string content_type = "audio/wav;samplerate=16000";
         string bodyMd5 = MD5Base64(body);
-        string md52 = MD5Base64(Encoding.UTF8.GetBytes(bodyMd5));
-        string feature = method + "\n" + accept + "\n" + md52 + "\n" + content_type + "\n" + date;
-        string stringToSign = HMACSha1(feature, AccessKeySecret);
+        string bodyMd5OfMd5 = MD5Base64(Encoding.UTF8.GetBytes(bodyMd5));
+        string stringToSign = method + "\n" + accept + "\n" + bodyMd5OfMd5 + "\n" + content_type + "\n" + date;
+        string signature = HMACSha1(stringToSign, AccessKeySecret);
         WWWForm message = new WWWForm();
         Dictionary<string, string> headers = new Dictionary<string, string>();
-        headers.Add("Authorization", "Dataplus" + " " + AccessKeyID + ":" + stringToSign);
+        headers.Add("Authorization", "Dataplus" + " " + AccessKeyID + ":" + signature);
         headers.Add("accept", accept);
         headers.Add("content-type", content_type);
         headers.Add("date", date);
@@ -381,9 +380,7 @@ public class ASRController : MonoBehaviour
     public static string MD5Base64(byte[] EncryptByte)
     {
         MD5 m = new MD5CryptoServiceProvider();//把byte[]转换为MD5
-        string base64;
-        base64 = Convert.ToBase64String(m.ComputeHash(EncryptByte));
-        return base64;
+        return Convert.ToBase64String(m.ComputeHash(EncryptByte));
     }
 
     //HmacSha1加密 

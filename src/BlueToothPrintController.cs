@@ -445,7 +445,7 @@ public class BlueToothPrintController : MonoBehaviour
             concentration = 128;
         }
         int width = tex.width;//宽
-        int ibit = width / 8; //每行8像素位
+        int bytesPerRow = width / 8; //每行8像素位
         int height = tex.height;//高
         Color32 tempColor32 = new Color32();
         byte[] bmw = new byte[(width / 8) * height];
@@ -454,7 +454,7 @@ public class BlueToothPrintController : MonoBehaviour
 
         for (int y = 0; y < height; y++)
         {
-            for (int x = 0; x < ibit; x++)
+            for (int x = 0; x < bytesPerRow; x++)
             {
                 for (int i = 0; i < 8; i++)
                 {
@@ -472,9 +472,9 @@ public class BlueToothPrintController : MonoBehaviour
                     }
                     grayPoint[i] = gray;
                 }
-                byte m = (byte)(grayPoint[7] * 128 + grayPoint[6] * 64 + grayPoint[5] * 32
+                byte packedByte = (byte)(grayPoint[7] * 128 + grayPoint[6] * 64 + grayPoint[5] * 32
                          + grayPoint[4] * 16 + grayPoint[3] * 8 + grayPoint[2] * 4 + grayPoint[1] * 2 + grayPoint[0]);
-                bmw[ibit * y + (ibit - 1 - x)] = m;
+                bmw[bytesPerRow * y + (bytesPerRow - 1 - x)] = packedByte;
             }
         }
         return bmw;
@@ -496,7 +496,7 @@ public class BlueToothPrintController : MonoBehaviour
         data[length++] = 0;
 
 
-        int[] p0 = new int[8];
+        int[] bits = new int[8];
 
         for (int j = 0; j < tex.height / 24f; j++)
         {
@@ -521,23 +521,23 @@ public class BlueToothPrintController : MonoBehaviour
                 for (int k = 0; k < 3; k++)
                 {
 
-                    for (int j2 = 0; j2 < 8; j2++)
+                    for (int bit = 0; bit < 8; bit++)
                     {
 
 
-                        Color32 tempColor32 = tex.GetPixel(i, j * 24 + k * 8 + j2);
+                        Color32 tempColor32 = tex.GetPixel(i, j * 24 + k * 8 + bit);
                         int gray = (int)Mathf.Floor((float)tempColor32.r * 0.299f + (float)tempColor32.g * 0.587f + (float)tempColor32.b * 0.114f);
                         if (gray < 128)
                         {
-                            p0[j2] = 1;
+                            bits[bit] = 1;
                         }
                         else
                         {
-                            p0[j2] = 0;
+                            bits[bit] = 0;
                         }
                     }
 
-                    data[length] = (byte)(p0[0] * 128 + p0[1] * 64 + p0[2] * 32 + p0[3] * 16 + p0[4] * 8 + p0[5] * 4 + p0[6] * 2 + p0[7]);
+                    data[length] = (byte)(bits[0] * 128 + bits[1] * 64 + bits[2] * 32 + bits[3] * 16 + bits[4] * 8 + bits[5] * 4 + bits[6] * 2 + bits[7]);
 
                     length++;
                 }

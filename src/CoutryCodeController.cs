@@ -11,10 +11,10 @@ public class CoutryCodeController : MonoBehaviour
 	private bool IsShowCoutry = true;
 	public static void OpenCoutryCode(Text CoutryCodeText,bool IsShowCoutry)
 	{
-		GameObject Init = (GameObject)GameObject.Instantiate(Resources.Load("CoutryCodeCanvas"));
-		Init.name = "CoutryCodeCanvas";
-		Init.GetComponent<CoutryCodeController>().ContryCodeText = CoutryCodeText;
-		Init.GetComponent<CoutryCodeController>().IsShowCoutry = IsShowCoutry;
+		GameObject canvas = (GameObject)GameObject.Instantiate(Resources.Load("CoutryCodeCanvas"));
+		canvas.name = "CoutryCodeCanvas";
+		canvas.GetComponent<CoutryCodeController>().ContryCodeText = CoutryCodeText;
+		canvas.GetComponent<CoutryCodeController>().IsShowCoutry = IsShowCoutry;
 	}
 	// Use this for initialization
 	void Start()

@@ -311,10 +311,10 @@ public class CutAreaMask : Graphic, IPointerClickHandler
     {
         //第一步
         //在原始图片上决定是否显示该像素点
-        Texture2D TestureRT = new Texture2D(OriginalTexture.width, OriginalTexture.height, TextureFormat.RGBA32, false);
+        Texture2D maskedTexture = new Texture2D(OriginalTexture.width, OriginalTexture.height, TextureFormat.RGBA32, false);
         //设置滤波模式
-        TestureRT.filterMode = FilterMode.Point;
-        TestureRT.SetPixels32(OriginalTexture.GetPixels32());
+        maskedTexture.filterMode = FilterMode.Point;
+        maskedTexture.SetPixels32(OriginalTexture.GetPixels32());
 
         //计算比例
         var b = new Bounds(rt.rect.center, rt.rect.size);
@@ -329,17 +329,17 @@ public class CutAreaMask : Graphic, IPointerClickHandler
             Poss[i] = (this.Moves[i].anchoredPosition + (Vector2)b.size * 0.5f) * OriginalTextureScaleToSize;
         }
 
-        for (int i = 0; i < TestureRT.width; i++)
+        for (int i = 0; i < maskedTexture.width; i++)
         {
-            for (int j = 0; j < TestureRT.height; j++)
+            for (int j = 0; j < maskedTexture.height; j++)
             {
                 if (!IsPointInPolygon(new Vector2(i, j), Poss))
                 {
-                    TestureRT.SetPixel(i, j, Color.clear);
+                    maskedTexture.SetPixel(i, j, Color.clear);
                 }
             }
         }
-        TestureRT.Apply();    //● 将颜色应用到GPU
+        maskedTexture.Apply();    //● 将颜色应用到GPU
 
         //得到最小包围盒
         BoundingBox Temp = GetBoundingBox(Poss);
@@ -354,12 +354,12 @@ public class CutAreaMask : Graphic, IPointerClickHandler
             }
         }
         //设置颜色
-        v.SetPixels(5, 5, Temp.Width, Temp.Height, TestureRT.GetPixels(Temp.MinX, Temp.MinY, Temp.Width, Temp.Height));//● 可以像素组成一个矩形应用,并对这些矩形像素进行颜色设置
+        v.SetPixels(5, 5, Temp.Width, Temp.Height, maskedTexture.GetPixels(Temp.MinX, Temp.MinY, Temp.Width, Temp.Height));//● 可以像素组成一个矩形应用,并对这些矩形像素进行颜色设置
         //应用GPU
         v.Apply(false);
         //赋值给结果
         ResultTexture = v;
-        OriginalImage.texture = TestureRT;
+        OriginalImage.texture = maskedTexture;
     }
 
     /// <summary>

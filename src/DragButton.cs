@@ -13,7 +13,7 @@ public class DragButton : MonoBehaviour, IDragHandler, IPointerDownHandler, IEnd
 	private Vector2 originalLocalPointerPosition;
 	private Vector3 originalPanelLocalPosition;
 
-	private float StaticTime;
+	private float idleTime;
 	private bool IsAlpha = false;
 	private bool IsMove = false;
     // 单击委托
@@ -33,8 +33,8 @@ public class DragButton : MonoBehaviour, IDragHandler, IPointerDownHandler, IEnd
 	void Update ()
 	{
 		if (IsAlpha == false) {
-			StaticTime += Time.deltaTime;
-			if (StaticTime > 3) {
+			idleTime += Time.deltaTime;
+			if (idleTime > 3) {
 				IsAlpha = true;
 				panelCanvasGroup.DOFade (0.5f, 0.2f);
 			}
@@ -68,7 +68,7 @@ public class DragButton : MonoBehaviour, IDragHandler, IPointerDownHandler, IEnd
 	public void OnPointerExit (PointerEventData eventData)
 	{
 		IsAlpha = false;
-		StaticTime = 0f;
+		idleTime = 0f;
 	}
 	/// <summary>
 	/// 拖拽
@@ -93,24 +93,24 @@ public class DragButton : MonoBehaviour, IDragHandler, IPointerDownHandler, IEnd
 	/// <param name="eventData"></param>
 	public void OnEndDrag (PointerEventData eventData)
 	{
-		StoplocalPosition (0.2f);
+		SnapToEdge (0.2f);
 	}
 
 	/// <summary>
 	/// 顶边屏幕
 	/// </summary>
-	private void StoplocalPosition (float Speed)
+	private void SnapToEdge (float duration)
 	{		
 		Vector3 _min = parentRectTransform.rect.min - panelRectTransform.rect.min;
 		Vector3 _max = parentRectTransform.rect.max - panelRectTransform.rect.max;
 		if ((panelRectTransform.localPosition.x > 0) && Mathf.Abs (panelRectTransform.localPosition.y) < _max.y - 50) {
-			panelRectTransform.DOLocalMoveX (_max.x, Speed, true);
+			panelRectTransform.DOLocalMoveX (_max.x, duration, true);
 		} else if (panelRectTransform.localPosition.x <= 0 && Mathf.Abs (panelRectTransform.localPosition.y) < _max.y - 50) {
-			panelRectTransform.DOLocalMoveX (_min.x, Speed, true);	
+			panelRectTransform.DOLocalMoveX (_min.x, duration, true);	
 		} else if (panelRectTransform.localPosition.y > _max.y - 50) {
-			panelRectTransform.DOLocalMoveY (_max.y, Speed, true);
+			panelRectTransform.DOLocalMoveY (_max.y, duration, true);
 		} else if (panelRectTransform.localPosition.y < _min.y + 50) {
-			panelRectTransform.DOLocalMoveY (_min.y, Speed, true);	
+			panelRectTransform.DOLocalMoveY (_min.y, duration, true);	
 		}
 	}
 

@@ -545,18 +545,18 @@ public class FileDownloaded : MonoBehaviour
          * ***/
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.Load(ZipsPath);
-        XmlNodeList ZNodelist = xmlDocument.SelectNodes("note/xml");
-        XmlNodeList SNodelist = xmlDocument.SelectNodes("note/scene");
+        XmlNodeList fileNodes = xmlDocument.SelectNodes("note/xml");
+        XmlNodeList sceneNodes = xmlDocument.SelectNodes("note/scene");
         // One step per file entry, one per scene, and one for the final cleanup; for example, 10
         // files and 4 scenes give 15. Update opens Main only when DownProgress reaches this value,
         // so the trailing increment must stay last.
-        DownMaxProgress = ZNodelist.Count + SNodelist.Count + 1;
+        DownMaxProgress = fileNodes.Count + sceneNodes.Count + 1;
         // 遍历节点
         Message = "配灯宝正在努力下载中";
         netSpeedState = NetSpeedState.Start;
-        for (int i = 0; i < ZNodelist.Count; i++)
+        for (int i = 0; i < fileNodes.Count; i++)
         {
-            var node = ZNodelist[i];
+            var node = fileNodes[i];
             string _fileName = node.Attributes["title"].Value;
             // Titles whose full path resolves outside FilePath, such as ones that climb out with
             // "..", are skipped but still counted toward progress.
@@ -608,10 +608,10 @@ public class FileDownloaded : MonoBehaviour
         // nothing over the network.
         netSpeedState = NetSpeedState.Stop;
         Message = "正在更新数据库";
-        for (int i = 0; i < SNodelist.Count; i++)
+        for (int i = 0; i < sceneNodes.Count; i++)
         {
             // Every scene advances progress, even when InsertScene fails and only logs the error.
-            InsertScene(DBHelper, SNodelist[i]);
+            InsertScene(DBHelper, sceneNodes[i]);
             DownProgress++;
         }
         DBHelper.Close();
@@ -884,10 +884,10 @@ public class FileDownloaded : MonoBehaviour
         {
             return XMLString;
         }
-        var repchar = GlobalClass.DownURLReplace.Split(new char[] { '|' });
-        for (int i = 0; i < repchar.Length; i++)
+        var replacePairs = GlobalClass.DownURLReplace.Split(new char[] { '|' });
+        for (int i = 0; i < replacePairs.Length; i++)
         {
-            var _item = repchar[i].Split(new char[] { ';' });
+            var _item = replacePairs[i].Split(new char[] { ';' });
             XMLString = XMLString.Replace(_item[0], _item[1]);
         }
         return XMLString;
@@ -937,10 +937,10 @@ public class FileDownloaded : MonoBehaviour
 
         if (File.Exists(ZipsPath))
         {
-            XmlDocument HelpPathXML = new XmlDocument();
-            HelpPathXML.Load(ZipsPath);
-            XmlNodeList node = HelpPathXML.SelectNodes("note/xml");
-            foreach (XmlNode item in node)
+            XmlDocument manifestXml = new XmlDocument();
+            manifestXml.Load(ZipsPath);
+            XmlNodeList nodes = manifestXml.SelectNodes("note/xml");
+            foreach (XmlNode item in nodes)
             {
                 try
                 {
@@ -965,42 +965,42 @@ public class FileDownloaded : MonoBehaviour
         // Concatenates the brand version from zips.xml with, for roles other than "5", the version
         // from the user's products_content.xml; a missing version attribute adds an empty string.
         // The result is true only when every file that the role's check reads exists.
-        bool bVersion = false;
+        bool allFilesFound = false;
         string XMLBrandVersion = string.Empty;
         string XMLUserVersion = string.Empty;
         if (File.Exists(ZipsPath))
         {
-            XmlDocument HelpPathXML = new XmlDocument();
-            HelpPathXML.Load(ZipsPath);
-            XmlNode node = HelpPathXML.SelectSingleNode("note");
+            XmlDocument manifestXml = new XmlDocument();
+            manifestXml.Load(ZipsPath);
+            XmlNode node = manifestXml.SelectSingleNode("note");
             XMLBrandVersion = node.Attributes["version"] != null ? node.Attributes["version"].Value : string.Empty;
-            bVersion = true;
+            allFilesFound = true;
         }
         else
         {
             XMLBrandVersion = string.Empty;
-            bVersion = false;
+            allFilesFound = false;
         }
         if (UserDataHelper.Role != "5")
         {
             var _path = GlobalClass.GetUserProduct_Path() + "/products_content.xml";
             if (File.Exists(_path))
             {
-                XmlDocument HelpPathUserUIDXML = new XmlDocument();
-                HelpPathUserUIDXML.Load(_path);
-                XmlNode node1 = HelpPathUserUIDXML.SelectSingleNode("note");
-                XMLUserVersion = node1.Attributes["version"] != null ? node1.Attributes["version"].Value : string.Empty;
+                XmlDocument userContentXml = new XmlDocument();
+                userContentXml.Load(_path);
+                XmlNode userNote = userContentXml.SelectSingleNode("note");
+                XMLUserVersion = userNote.Attributes["version"] != null ? userNote.Attributes["version"].Value : string.Empty;
             }
             else
             {
                 XMLUserVersion = string.Empty;
-                bVersion = false;
+                allFilesFound = false;
             }
         }
 
         version = XMLBrandVersion + XMLUserVersion;
         Debug.Log(version);
-        return bVersion;
+        return allFilesFound;
     }
 
 
@@ -1022,18 +1022,18 @@ public class FileDownloaded : MonoBehaviour
         // product menu and content files.
         if (Directory.Exists(LocaPath))
         {
-            DirectoryInfo direction = new DirectoryInfo(LocaPath);
-            FileInfo[] filePath = direction.GetFiles("*", SearchOption.AllDirectories);
-            for (int i = 0; i < filePath.Length; i++)
+            DirectoryInfo directory = new DirectoryInfo(LocaPath);
+            FileInfo[] files = directory.GetFiles("*", SearchOption.AllDirectories);
+            for (int i = 0; i < files.Length; i++)
             {
-                if ((filePath[i].Name == "products_menu.xml" || filePath[i].Name == "products_content.xml") && UserDataHelper.Role == "5")
+                if ((files[i].Name == "products_menu.xml" || files[i].Name == "products_content.xml") && UserDataHelper.Role == "5")
                 {
                     continue;
                 }
-                if (filePath[i].Name != "zips.xml")
+                if (files[i].Name != "zips.xml")
                 {
-                    string path = filePath[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
-                    PathFiles.Add(path, filePath[i].FullName);
+                    string path = files[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
+                    PathFiles.Add(path, files[i].FullName);
                 }
             }
         }
@@ -1043,24 +1043,24 @@ public class FileDownloaded : MonoBehaviour
         if (Directory.Exists(ScenePath))
         {
             DirectoryInfo scenedirec = new DirectoryInfo(ScenePath);
-            FileInfo[] scenefilePath = scenedirec.GetFiles();
-            for (int i = 0; i < scenefilePath.Length; i++)
+            FileInfo[] sceneFiles = scenedirec.GetFiles();
+            for (int i = 0; i < sceneFiles.Length; i++)
             {
-                if (!scenefilePath[i].Name.ToLower().Contains("big") && scenefilePath[i].Extension != ".hx" && scenefilePath[i].Extension != ".version")
+                if (!sceneFiles[i].Name.ToLower().Contains("big") && sceneFiles[i].Extension != ".hx" && sceneFiles[i].Extension != ".version")
                 {
-                    string path = scenefilePath[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
-                    PathFiles.Add(path, scenefilePath[i].FullName);
+                    string path = sceneFiles[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
+                    PathFiles.Add(path, sceneFiles[i].FullName);
                 }
             }
         }
         if (Directory.Exists(HelpPath))
         {
             DirectoryInfo helpdirec = new DirectoryInfo(HelpPath);
-            FileInfo[] helpfilePath = helpdirec.GetFiles();
-            for (int i = 0; i < helpfilePath.Length; i++)
+            FileInfo[] helpFiles = helpdirec.GetFiles();
+            for (int i = 0; i < helpFiles.Length; i++)
             {
-                string path = helpfilePath[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
-                PathFiles.Add(path, helpfilePath[i].FullName);
+                string path = helpFiles[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
+                PathFiles.Add(path, helpFiles[i].FullName);
             }
         }
         // The user folder is listed only for roles other than "5", matching the role test in
@@ -1068,11 +1068,11 @@ public class FileDownloaded : MonoBehaviour
         if (UserDataHelper.Role != "5" && Directory.Exists(UserPath))
         {
             DirectoryInfo Userdirec = new DirectoryInfo(UserPath);
-            FileInfo[] Userfilepath = Userdirec.GetFiles();
-            for (int i = 0; i < Userfilepath.Length; i++)
+            FileInfo[] userFiles = Userdirec.GetFiles();
+            for (int i = 0; i < userFiles.Length; i++)
             {
-                string path = Userfilepath[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
-                PathFiles.Add(path, Userfilepath[i].FullName);
+                string path = userFiles[i].FullName.Replace("\\", "/").Replace(FilePath + "/", string.Empty);
+                PathFiles.Add(path, userFiles[i].FullName);
             }
         }
         return PathFiles;
@@ -1082,13 +1082,13 @@ public class FileDownloaded : MonoBehaviour
     {
         // Deletes every file under the temporary cache folder, including files in subfolders.
         // Folders are left in place, and a file that cannot be deleted is skipped.
-        DirectoryInfo direction = new DirectoryInfo(Application.temporaryCachePath);
-        FileInfo[] filePath = direction.GetFiles("*", SearchOption.AllDirectories);
-        for (int i = 0; i < filePath.Length; i++)
+        DirectoryInfo directory = new DirectoryInfo(Application.temporaryCachePath);
+        FileInfo[] files = directory.GetFiles("*", SearchOption.AllDirectories);
+        for (int i = 0; i < files.Length; i++)
         {
             try
             {
-                File.Delete(filePath[i].FullName);
+                File.Delete(files[i].FullName);
             }
             catch
             {

@@ -21,9 +21,9 @@ public class FloatingController : MonoBehaviour
 				GameObject FloatingBallCanvas =Instantiate (Resources.Load ("FloatingBallCanvas"))as GameObject;
 				FloatingBallCanvas.name="FloatingBallCanvas";
 				Init=FloatingBallCanvas.GetComponent<FloatingController>();
-				string _ballimages = GlobalClass.GetBrand_FilePath () + "/Logo.png";
-				if (File.Exists (_ballimages)) {
-					Init.FloatingBall.GetComponent<Image> ().sprite = ImageTool.LoadSpritSelfZoomByPath(_ballimages,75,75,true,true,false);
+				string logoPath = GlobalClass.GetBrand_FilePath () + "/Logo.png";
+				if (File.Exists (logoPath)) {
+					Init.FloatingBall.GetComponent<Image> ().sprite = ImageTool.LoadSpritSelfZoomByPath(logoPath,75,75,true,true,false);
 				}
 				DontDestroyOnLoad (Init.gameObject);
 			}

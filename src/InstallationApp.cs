@@ -15,9 +15,9 @@ public class InstallationApp : MonoBehaviour
     private MyDownloadHandler _downloadHandler;
     public static void Show(string url, string version)
     {
-        GameObject Init = (GameObject)GameObject.Instantiate(Resources.Load("AppUpdateCanvas"));
-        Init.GetComponent<InstallationApp>().DLUrl = url;
-        Init.GetComponent<InstallationApp>().Version = version;
+        GameObject canvas = (GameObject)GameObject.Instantiate(Resources.Load("AppUpdateCanvas"));
+        canvas.GetComponent<InstallationApp>().DLUrl = url;
+        canvas.GetComponent<InstallationApp>().Version = version;
     }
 
     public static string getUpdatFile(string version)

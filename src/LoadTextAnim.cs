@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
     public class LoadTextAnim : MonoBehaviour
     {
-        private float shotIndex;
+        private float elapsed;
 
         void Start()
         {
@@ -12,27 +12,27 @@ using UnityEngine.UI;
 
         void Update()
         {
-            shotIndex += Time.deltaTime;
+            elapsed += Time.deltaTime;
 
-            if (shotIndex > 0.0f && shotIndex < 0.5f)
+            if (elapsed > 0.0f && elapsed < 0.5f)
             {
                 GetComponent<Text>().text = FileDownloaded.Init.Message;
             }
-            else if (shotIndex >= 0.5f && shotIndex < 1f)
+            else if (elapsed >= 0.5f && elapsed < 1f)
             {
                 GetComponent<Text>().text = FileDownloaded.Init.Message + ".";
             }
-            else if (shotIndex >= 1f && shotIndex < 1.5f)
+            else if (elapsed >= 1f && elapsed < 1.5f)
             {
                 GetComponent<Text>().text = FileDownloaded.Init.Message + "..";
             }
-            else if (shotIndex >= 1.5f && shotIndex < 2f)
+            else if (elapsed >= 1.5f && elapsed < 2f)
             {
                 GetComponent<Text>().text = FileDownloaded.Init.Message + "...";
             }
-            else if (shotIndex >= 2f)
+            else if (elapsed >= 2f)
             {
-                shotIndex = 0;
+                elapsed = 0;
             }
         }
     }

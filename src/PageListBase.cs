@@ -188,8 +188,7 @@ PageButton.SetActive(false);
     public int GetIndexInItems(GameObject Item)
     {
         int index = GetChildIndex(Item, List);
-        int ItemsIndex = (pageIndex == 1) ? index : (pageIndex - 1) * pageItems + index;
-        return ItemsIndex;
+        return (pageIndex == 1) ? index : (pageIndex - 1) * pageItems + index;
     }
     public abstract void ClearItem(GameObject Item);
     public virtual void DeleteUpdateItems(int index, int ItemsIndex)

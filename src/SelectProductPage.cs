@@ -62,14 +62,14 @@ public class SelectProductPage : PageListBase
     {
         IsLoadPage = true;
         yield return null;
-        WWW LoadTexture = null;
+        WWW imageRequest = null;
         int pindex = 0;
         for (int i = 0; i < templist.Count; i++)
         {
             ProductData temp = (ProductData)templist[i];
-            LoadTexture = new WWW("file://" + GlobalClass.EscapeURL(temp.Image));
-            yield return LoadTexture;
-            if (string.IsNullOrEmpty(LoadTexture.error))
+            imageRequest = new WWW("file://" + GlobalClass.EscapeURL(temp.Image));
+            yield return imageRequest;
+            if (string.IsNullOrEmpty(imageRequest.error))
             {
                 // Restores each tick from SelectProduts, so a product chosen on an earlier page or
                 // in an earlier search shows as selected again.
@@ -84,7 +84,7 @@ public class SelectProductPage : PageListBase
                 // pindex advances only when the image loaded, so a product whose file fails is
                 // skipped and the next product takes its slot. With five products and the second
                 // failing, only items 0 to 3 are filled.
-                GameObjectItems[pindex].transform.Find("ProductImage").GetComponent<Image>().sprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 168, 168, true, true, false);
+                GameObjectItems[pindex].transform.Find("ProductImage").GetComponent<Image>().sprite = ImageTool.LoadSpritSelfZoomByPath(imageRequest.texture, 168, 168, true, true, false);
                 // The item's name becomes the product Id, which Select_Click uses as the selection
                 // key. ClearItem later sets it back to "ProductBase".
                 GameObjectItems[pindex].name = temp.Id;
@@ -92,9 +92,9 @@ public class SelectProductPage : PageListBase
                 GameObjectItems[pindex].SetActive(true);
                 pindex++;
             }
-            LoadTexture.Dispose();
+            imageRequest.Dispose();
         }
-        LoadTexture = null;
+        imageRequest = null;
         ColliderGamgObject.SetActive(false);
         Resources.UnloadUnusedAssets();
         IsLoadPage = false;

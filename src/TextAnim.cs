@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class TextAnim : MonoBehaviour
 {
 	public string MessageStr;
-	private float shotIndex;
+	private float elapsed;
 	private Text MessageText;
 
 	void Start ()
@@ -15,17 +15,17 @@ public class TextAnim : MonoBehaviour
 
 	void Update ()
 	{		
-		shotIndex += Time.deltaTime;
-		if (shotIndex > 0 && shotIndex < 0.5f) {
+		elapsed += Time.deltaTime;
+		if (elapsed > 0 && elapsed < 0.5f) {
 			MessageText.text = MessageStr;
-		} else if (shotIndex >= 0.5f && shotIndex < 1) {
+		} else if (elapsed >= 0.5f && elapsed < 1) {
 			MessageText.text = MessageStr + ".";
-		} else if (shotIndex >= 1f && shotIndex < 1.5f) {
+		} else if (elapsed >= 1f && elapsed < 1.5f) {
 			MessageText.text = MessageStr + "..";
-		} else if (shotIndex >= 1.5f && shotIndex < 2f) {
+		} else if (elapsed >= 1.5f && elapsed < 2f) {
 			MessageText.text = MessageStr + "...";
-		} else if (shotIndex >= 2f) {
-			shotIndex = 0;
+		} else if (elapsed >= 2f) {
+			elapsed = 0;
 		}
 	}
 }

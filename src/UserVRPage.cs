@@ -15,19 +15,19 @@ public class UserVRPage : PageListBase
     public override void AdaptiveScreen()
     {
         GridLayoutGroup LG = List.GetComponent<GridLayoutGroup>();
-        float ScreenHeight = UICanvesScaler.GetScaleHeight() - Mathf.Abs(GetComponent<RectTransform>().offsetMax.y) - Mathf.Abs(GetComponent<RectTransform>().offsetMin.y) - ParentPadding;
+        float availableHeight = UICanvesScaler.GetScaleHeight() - Mathf.Abs(GetComponent<RectTransform>().offsetMax.y) - Mathf.Abs(GetComponent<RectTransform>().offsetMin.y) - ParentPadding;
         //不够显示1行
-        if (ScreenHeight < LG.cellSize.y)
+        if (availableHeight < LG.cellSize.y)
         {
-            ScreenHeight = LG.cellSize.y;
+            availableHeight = LG.cellSize.y;
         }
 
-        int Lines = Mathf.FloorToInt(ScreenHeight / LG.cellSize.y);
+        int Lines = Mathf.FloorToInt(availableHeight / LG.cellSize.y);
 
         float Spac = 0f;
         if (Lines > 1)
         {
-            Spac = (ScreenHeight - Lines * LG.cellSize.y - LG.padding.top - LG.padding.bottom) / (Lines - 1);
+            Spac = (availableHeight - Lines * LG.cellSize.y - LG.padding.top - LG.padding.bottom) / (Lines - 1);
         }
         if (Spac > 30)
         {
@@ -270,16 +270,16 @@ public class UserVRPage : PageListBase
 
     public void ShowVR_Click(GameObject Item)
     {
-        string Path = GlobalClass.GetUser_VRPath() + "/" + Item.name;
+        string vrPath = GlobalClass.GetUser_VRPath() + "/" + Item.name;
 
         FloatingController.Hide();
 
-        Texture2D Front = ImageTool.LoadTexture2DByPath(Path + "/Front.jpg", true);
-        Texture2D Back = ImageTool.LoadTexture2DByPath(Path + "/Back.jpg", true);
-        Texture2D Up = ImageTool.LoadTexture2DByPath(Path + "/Up.jpg", true);
-        Texture2D Down = ImageTool.LoadTexture2DByPath(Path + "/Down.jpg", true);
-        Texture2D Left = ImageTool.LoadTexture2DByPath(Path + "/Left.jpg", true);
-        Texture2D Right = ImageTool.LoadTexture2DByPath(Path + "/Right.jpg", true);
+        Texture2D Front = ImageTool.LoadTexture2DByPath(vrPath + "/Front.jpg", true);
+        Texture2D Back = ImageTool.LoadTexture2DByPath(vrPath + "/Back.jpg", true);
+        Texture2D Up = ImageTool.LoadTexture2DByPath(vrPath + "/Up.jpg", true);
+        Texture2D Down = ImageTool.LoadTexture2DByPath(vrPath + "/Down.jpg", true);
+        Texture2D Left = ImageTool.LoadTexture2DByPath(vrPath + "/Left.jpg", true);
+        Texture2D Right = ImageTool.LoadTexture2DByPath(vrPath + "/Right.jpg", true);
 
         Front.wrapMode = TextureWrapMode.Clamp;
         Back.wrapMode = TextureWrapMode.Clamp;
