@@ -205,30 +205,30 @@ public class AppUpdate : MonoBehaviour
 
     bool NeedUpdate(string ServerVersion)
     {
-        string[] cArray = ServerVersion.Split('.');
-        string[] k_Array = GlobalClass.AppVersion.Split('.');
+        string[] serverParts = ServerVersion.Split('.');
+        string[] localParts = GlobalClass.AppVersion.Split('.');
 
         int i = 0;
 
-        for (; i < k_Array.Length; i++)
+        for (; i < localParts.Length; i++)
         {
-            if (i > cArray.Length - 1)
+            if (i > serverParts.Length - 1)
             {
                 return false;
             }
 
-            if (int.Parse(k_Array[i]) < int.Parse(cArray[i]))
+            if (int.Parse(localParts[i]) < int.Parse(serverParts[i]))
             {
                 return true;
 
             }
-            else if (int.Parse(k_Array[i]) > int.Parse(cArray[i]))
+            else if (int.Parse(localParts[i]) > int.Parse(serverParts[i]))
             {
                 return false;
             }
         }
 
-        if (i < cArray.Length && !string.IsNullOrEmpty(cArray[cArray.Length - 1]))
+        if (i < serverParts.Length && !string.IsNullOrEmpty(serverParts[serverParts.Length - 1]))
         {
             return true;
         }

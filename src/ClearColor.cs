@@ -22,10 +22,10 @@ public class ClearColor : MonoBehaviour {
     /// </summary>
     public void CreatBtn () {
         if (ImageMask.OriginalImage.texture != null) {
-            Texture2D Texture = new Texture2D (ImageMask.OriginalImage.texture.width, ImageMask.OriginalImage.texture.height, TextureFormat.ARGB32, false);
-            Texture.SetPixels (((Texture2D) ImageMask.OriginalImage.texture).GetPixels ());
-            Texture.Apply ();
-            Creat (Texture);
+            Texture2D copy = new Texture2D (ImageMask.OriginalImage.texture.width, ImageMask.OriginalImage.texture.height, TextureFormat.ARGB32, false);
+            copy.SetPixels (((Texture2D) ImageMask.OriginalImage.texture).GetPixels ());
+            copy.Apply ();
+            Creat (copy);
         }
     }
     #endregion
@@ -59,13 +59,13 @@ public class ClearColor : MonoBehaviour {
         Texture2D CutTexture = new Texture2D (TextureWidth, TextureHeigth);
         CutTexture.SetPixels32 (Texture.GetPixels32 ());
         CutTexture.filterMode = FilterMode.Point;
-        Vector3 Hsl = RGBToHSB (ColorKey);
-        Debug.Log (Hsl);
+        Vector3 keyHsb = RGBToHSB (ColorKey);
+        Debug.Log (keyHsb);
         for (int i = 0; i < TextureWidth; i++) {
             for (int j = 0; j < TextureHeigth; j++) {
                 Color pixcolor = CutTexture.GetPixel (i, j);
-                Vector3 pixhsl = RGBToHSB (pixcolor);
-                if (pixhsl.x <= Hsl.x + deltaH && pixhsl.x >= Hsl.x - deltaH && pixhsl.y <= Hsl.y + deltaS && pixhsl.y >= Hsl.y - deltaS && pixhsl.z <= Hsl.z + deltaV && pixhsl.z >= Hsl.z - deltaV) {
+                Vector3 pixelHsb = RGBToHSB (pixcolor);
+                if (pixelHsb.x <= keyHsb.x + deltaH && pixelHsb.x >= keyHsb.x - deltaH && pixelHsb.y <= keyHsb.y + deltaS && pixelHsb.y >= keyHsb.y - deltaS && pixelHsb.z <= keyHsb.z + deltaV && pixelHsb.z >= keyHsb.z - deltaV) {
                     CutTexture.SetPixel (i, j, Color.clear);
                 }
             }
@@ -97,11 +97,11 @@ public class ClearColor : MonoBehaviour {
         yield return new WaitForEndOfFrame ();
 
         //根据鼠标点击位置读取颜色
-        Texture2D Texture = new Texture2D (Screen.width, Screen.height);
+        Texture2D screenshot = new Texture2D (Screen.width, Screen.height);
         int x = Mathf.FloorToInt (Input.mousePosition.x);
         int y = Mathf.FloorToInt (Input.mousePosition.y);
-        Texture.ReadPixels (new Rect (Vector2.zero, new Vector2 (Screen.width, Screen.height)), 0, 0, false);
-        ColorImage.color = Texture.GetPixel (x, y);
+        screenshot.ReadPixels (new Rect (Vector2.zero, new Vector2 (Screen.width, Screen.height)), 0, 0, false);
+        ColorImage.color = screenshot.GetPixel (x, y);
         ColorKey = ColorImage.color;
     }
     #endregion

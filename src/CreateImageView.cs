@@ -15,10 +15,10 @@ public class CreateImageView : MonoBehaviour
         {
             if (Init == null)
             {
-                GameObject Camera = (GameObject)GameObject.Instantiate(Resources.Load("CreateImageCamera"));
-                Camera.GetComponent<CreateImageView>().ShowImage.texture = _Texture;
-                Camera.GetComponent<CreateImageView>().Title.text = _title;
-                Camera.GetComponent<CreateImageView>().CallBack = _callback;
+                GameObject cameraObject = (GameObject)GameObject.Instantiate(Resources.Load("CreateImageCamera"));
+                cameraObject.GetComponent<CreateImageView>().ShowImage.texture = _Texture;
+                cameraObject.GetComponent<CreateImageView>().Title.text = _title;
+                cameraObject.GetComponent<CreateImageView>().CallBack = _callback;
             }
             else
             {
@@ -51,16 +51,16 @@ public class CreateImageView : MonoBehaviour
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         RenderTexture.active = RTexture;
-        Texture2D _Texture2D = null;
+        Texture2D snapshot = null;
         int h = RTexture.height;
         int w = RTexture.width;
-        _Texture2D = new Texture2D(w, h, TextureFormat.RGB24, false);
-        _Texture2D.ReadPixels(new Rect(0, 0, w, h), 0, 0);
+        snapshot = new Texture2D(w, h, TextureFormat.RGB24, false);
+        snapshot.ReadPixels(new Rect(0, 0, w, h), 0, 0);
 
         RenderTexture.active = null;
-        _Texture2D.filterMode = FilterMode.Point;
-        _Texture2D.Apply();
-        CallBack(_Texture2D);
+        snapshot.filterMode = FilterMode.Point;
+        snapshot.Apply();
+        CallBack(snapshot);
         Destroy(Init.gameObject);
     }
 }

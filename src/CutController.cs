@@ -30,9 +30,9 @@ public class CutController : MonoBehaviour {
                 float x = 300;
                 float y = Texture.height * x / Texture.width;
                 Product.sizeDelta = new Vector2(x, y);
-                float Areay = Screen.height * x / Screen.width;
-                if (Areay > y)  Areay = y;
-                Area.sizeDelta = new Vector2(x, Areay);
+                float areaHeight = Screen.height * x / Screen.width;
+                if (areaHeight > y)  areaHeight = y;
+                Area.sizeDelta = new Vector2(x, areaHeight);
                 Area.anchoredPosition3D = Vector3.zero;
 
 
@@ -42,9 +42,9 @@ public class CutController : MonoBehaviour {
                 float y = 300;
                 float x = Texture.width * y / Texture.height;
                 Product.sizeDelta = new Vector2(x, y);
-                float Areay = Screen.height * x / Screen.width;
-                if (Areay > y) Areay = y;
-                Area.sizeDelta = new Vector2(x, Areay);
+                float areaHeight = Screen.height * x / Screen.width;
+                if (areaHeight > y) areaHeight = y;
+                Area.sizeDelta = new Vector2(x, areaHeight);
                 Area.anchoredPosition3D = Vector3.zero;
             }
         });

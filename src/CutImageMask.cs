@@ -35,13 +35,6 @@ public class CutImageMask : Graphic, IDragHandler
             float aspY = height / MaxMaskSize.y;
             float asp = Mathf.Max(aspX, aspY);
             OriginalImage.GetComponent<RectTransform>().sizeDelta = new Vector2(width / asp, height / asp);
-
-            Bounds bounds = new Bounds(rt.rect.center, rt.rect.size);
-            Vector2 mSize = bounds.size;
-            float aspect1 = (float)OriginalImage.texture.width / ((Vector2)mSize).x;
-            float aspect2 = (float)OriginalImage.texture.height / ((Vector2)mSize).y;
-            int mImgWidth = Mathf.FloorToInt((Move7.anchoredPosition - Move3.anchoredPosition).magnitude * aspect1);
-            int mImgHeight = Mathf.FloorToInt((Move1.anchoredPosition - Move5.anchoredPosition).magnitude * aspect2);
         }
     }
     [ContextMenu("Awake")]
@@ -161,27 +154,27 @@ public class CutImageMask : Graphic, IDragHandler
         
      
         vh.Clear();
-        UIVertex Center_Point = UIVertex.simpleVert;
-        Center_Point.color = color;
+        UIVertex vertex = UIVertex.simpleVert;
+        vertex.color = color;
         //添加点
-        Center_Point.position = Move0.anchoredPosition;
-        vh.AddVert(Center_Point);
-        Center_Point.position = Move2.anchoredPosition;
-        vh.AddVert(Center_Point);
+        vertex.position = Move0.anchoredPosition;
+        vh.AddVert(vertex);
+        vertex.position = Move2.anchoredPosition;
+        vh.AddVert(vertex);
 
-        Center_Point.position = Move4.anchoredPosition;
-        vh.AddVert(Center_Point);
-        Center_Point.position = Move6.anchoredPosition;
-        vh.AddVert(Center_Point);
+        vertex.position = Move4.anchoredPosition;
+        vh.AddVert(vertex);
+        vertex.position = Move6.anchoredPosition;
+        vh.AddVert(vertex);
 
-        Center_Point.position = Self0;
-        vh.AddVert(Center_Point);
-        Center_Point.position = Self1;
-        vh.AddVert(Center_Point);
-        Center_Point.position = Self2;
-        vh.AddVert(Center_Point);
-        Center_Point.position = Self3;
-        vh.AddVert(Center_Point);
+        vertex.position = Self0;
+        vh.AddVert(vertex);
+        vertex.position = Self1;
+        vh.AddVert(vertex);
+        vertex.position = Self2;
+        vh.AddVert(vertex);
+        vertex.position = Self3;
+        vh.AddVert(vertex);
 
         //添加四个顶角
         vh.AddTriangle(0, 4, 5);
@@ -194,30 +187,30 @@ public class CutImageMask : Graphic, IDragHandler
         vh.AddTriangle(3, 4, 0);
 
 
-        Center_Point.position = Move0.anchoredPosition + new Vector2(-0.5f * LineThicknes, 0.5f * LineThicknes);
-        Center_Point.color = LineColor;
-        vh.AddVert(Center_Point);
-        Center_Point.position = Move2.anchoredPosition + new Vector2(0.5f * LineThicknes, 0.5f * LineThicknes);
-        vh.AddVert(Center_Point);
-        Center_Point.position = Move2.anchoredPosition + new Vector2(-0.5f * LineThicknes, -0.5f * LineThicknes);
-        vh.AddVert(Center_Point);
-        Center_Point.position = Move0.anchoredPosition + new Vector2(0.5f * LineThicknes, -0.5f * LineThicknes);
-        vh.AddVert(Center_Point);
+        vertex.position = Move0.anchoredPosition + new Vector2(-0.5f * LineThicknes, 0.5f * LineThicknes);
+        vertex.color = LineColor;
+        vh.AddVert(vertex);
+        vertex.position = Move2.anchoredPosition + new Vector2(0.5f * LineThicknes, 0.5f * LineThicknes);
+        vh.AddVert(vertex);
+        vertex.position = Move2.anchoredPosition + new Vector2(-0.5f * LineThicknes, -0.5f * LineThicknes);
+        vh.AddVert(vertex);
+        vertex.position = Move0.anchoredPosition + new Vector2(0.5f * LineThicknes, -0.5f * LineThicknes);
+        vh.AddVert(vertex);
 
         vh.AddTriangle(8, 9, 10);
         vh.AddTriangle(8, 10, 11);
         
-        Center_Point.position = Move4.anchoredPosition + new Vector2(0.5f * LineThicknes, -0.5f * LineThicknes);
-        vh.AddVert(Center_Point);
-        Center_Point.position = Move4.anchoredPosition + new Vector2(-0.5f * LineThicknes, 0.5f * LineThicknes);
-        vh.AddVert(Center_Point);
+        vertex.position = Move4.anchoredPosition + new Vector2(0.5f * LineThicknes, -0.5f * LineThicknes);
+        vh.AddVert(vertex);
+        vertex.position = Move4.anchoredPosition + new Vector2(-0.5f * LineThicknes, 0.5f * LineThicknes);
+        vh.AddVert(vertex);
         vh.AddTriangle(9, 12, 13);
         vh.AddTriangle(9, 13, 10);
 
-        Center_Point.position = Move6.anchoredPosition + new Vector2(-0.5f * LineThicknes, -0.5f * LineThicknes);
-        vh.AddVert(Center_Point);
-        Center_Point.position = Move6.anchoredPosition + new Vector2(0.5f * LineThicknes, 0.5f * LineThicknes);
-        vh.AddVert(Center_Point);
+        vertex.position = Move6.anchoredPosition + new Vector2(-0.5f * LineThicknes, -0.5f * LineThicknes);
+        vh.AddVert(vertex);
+        vertex.position = Move6.anchoredPosition + new Vector2(0.5f * LineThicknes, 0.5f * LineThicknes);
+        vh.AddVert(vertex);
         vh.AddTriangle(12, 14, 15);
         vh.AddTriangle(12, 15, 13);
 
@@ -227,13 +220,13 @@ public class CutImageMask : Graphic, IDragHandler
 
     public void DragMove(RectTransform Move,Vector2 Delta)
     {
-        Vector2 W_Point =Move.anchoredPosition+ Delta;
+        Vector2 targetPosition =Move.anchoredPosition+ Delta;
         
         Bounds bounds = new Bounds(rt.rect.center, rt.rect.size);
-        float endX = W_Point.x;
-        float endY = W_Point.y;
+        float endX = targetPosition.x;
+        float endY = targetPosition.y;
         //小于并且不相等
-        if (!bounds.Contains(W_Point))
+        if (!bounds.Contains(targetPosition))
         {
             if (endX > bounds.max.x)
             {
@@ -258,13 +251,13 @@ public class CutImageMask : Graphic, IDragHandler
         switch (Move.name)
         {
             case "LeftTop"://我的宽度不可小于右上角的宽度
-                float bx1x = Move2.anchoredPosition.x - endX;
-                if (bx1x < Move.sizeDelta.x * 2)
+                float leftTopWidth = Move2.anchoredPosition.x - endX;
+                if (leftTopWidth < Move.sizeDelta.x * 2)
                 {
                     endX = Move2.anchoredPosition.x - Move.sizeDelta.x * 2;
                 }
-                float bx1y = endY - Move6.anchoredPosition.y;
-                if (bx1y < Move.sizeDelta.y * 2)
+                float leftTopHeight = endY - Move6.anchoredPosition.y;
+                if (leftTopHeight < Move.sizeDelta.y * 2)
                 {
                     endY = Move6.anchoredPosition.y + Move.sizeDelta.y * 2;
                 }
@@ -272,56 +265,53 @@ public class CutImageMask : Graphic, IDragHandler
                 Move6.anchoredPosition = new Vector2(endX, Move6.anchoredPosition.y);
                 break;
             case "RightTop":
-                float by0 = endX - Move0.anchoredPosition.x;
-                if (by0 < Move.sizeDelta.x * 2)
+                float rightTopWidth = endX - Move0.anchoredPosition.x;
+                if (rightTopWidth < Move.sizeDelta.x * 2)
                 {
                     endX = Move0.anchoredPosition.x + Move.sizeDelta.x * 2;
                 }
-                float by2 = endY - Move4.anchoredPosition.y;
-                if (by2 < Move.sizeDelta.y * 2)
+                float rightTopHeight = endY - Move4.anchoredPosition.y;
+                if (rightTopHeight < Move.sizeDelta.y * 2)
                 {
                     endY = Move4.anchoredPosition.y + Move.sizeDelta.y * 2;
                 }
-                W_Point = new Vector2(endX,endY);
 
                 Move0.anchoredPosition = new Vector2(Move0.anchoredPosition.x, endY);
                 Move4.anchoredPosition = new Vector2(endX, Move4.anchoredPosition.y);
                 break;
             case "RightBottom":
-                float by2x = endX - Move6.anchoredPosition.x;
-                if (by2x < Move.sizeDelta.x * 2)
+                float rightBottomWidth = endX - Move6.anchoredPosition.x;
+                if (rightBottomWidth < Move.sizeDelta.x * 2)
                 {
                     endX = Move6.anchoredPosition.x + Move.sizeDelta.x * 2;
                 }
-                float by2y = Move2.anchoredPosition.y - endY;
-                if (by2y < Move.sizeDelta.y * 2)
+                float rightBottomHeight = Move2.anchoredPosition.y - endY;
+                if (rightBottomHeight < Move.sizeDelta.y * 2)
                 {
                     endY = Move2.anchoredPosition.y - Move.sizeDelta.y * 2;
                 }
-                W_Point = new Vector2(endX, endY);
                 Move6.anchoredPosition = new Vector2(Move6.anchoredPosition.x, endY);
                 Move2.anchoredPosition = new Vector2(endX, Move2.anchoredPosition.y);
                 break;
             case "LeftBottom":
-                float b4x = Move4.anchoredPosition.x - endX;
-                if (b4x < Move.sizeDelta.x * 2)
+                float leftBottomWidth = Move4.anchoredPosition.x - endX;
+                if (leftBottomWidth < Move.sizeDelta.x * 2)
                 {
                     endX = Move2.anchoredPosition.x - Move.sizeDelta.x * 2;
                 }
-                float b4y = Move0.anchoredPosition.y - endY;
-                if (b4y < Move.sizeDelta.y * 2)
+                float leftBottomHeight = Move0.anchoredPosition.y - endY;
+                if (leftBottomHeight < Move.sizeDelta.y * 2)
                 {
                     endY = Move0.anchoredPosition.y - Move.sizeDelta.y * 2;
                 }
-                W_Point = new Vector2(endX, endY);
                 Move4.anchoredPosition = new Vector2(Move4.anchoredPosition.x, endY);
                 Move0.anchoredPosition = new Vector2(endX, Move0.anchoredPosition.y);
                 break;
 
             case "MiddleTop":
                 //我的宽度不可小于右上角的宽度
-                float By1 = endY - Move5.anchoredPosition.y;
-                if (By1 < Move.sizeDelta.y * 2)
+                float middleTopHeight = endY - Move5.anchoredPosition.y;
+                if (middleTopHeight < Move.sizeDelta.y * 2)
                 {
                     endY = Move5.anchoredPosition.y + Move.sizeDelta.y * 2;
                 }
@@ -332,8 +322,8 @@ public class CutImageMask : Graphic, IDragHandler
             case "MiddleBottom":
 
                 //我的宽度不可小于右上角的宽度
-                float By2 = Move1.anchoredPosition.y - endY;
-                if (By2 < Move.sizeDelta.y * 2)
+                float middleBottomHeight = Move1.anchoredPosition.y - endY;
+                if (middleBottomHeight < Move.sizeDelta.y * 2)
                 {
                     endY = Move1.anchoredPosition.y - Move.sizeDelta.y * 2;
                 }
@@ -344,8 +334,8 @@ public class CutImageMask : Graphic, IDragHandler
             case "RightMiddle":
 
                 //我的宽度不可小于右上角的宽度
-                float Bx2 = endX - Move7.anchoredPosition.x;
-                if (Bx2 < Move.sizeDelta.y * 2)
+                float rightMiddleWidth = endX - Move7.anchoredPosition.x;
+                if (rightMiddleWidth < Move.sizeDelta.y * 2)
                 {
                     endX = Move7.anchoredPosition.x + Move.sizeDelta.y * 2;
                 }
@@ -355,8 +345,8 @@ public class CutImageMask : Graphic, IDragHandler
                 break;
             case "LeftMiddle":
                 //我的宽度不可小于右上角的宽度
-                float B7x = Move3.anchoredPosition.x - endX;
-                if (B7x < Move.sizeDelta.y * 2)
+                float leftMiddleWidth = Move3.anchoredPosition.x - endX;
+                if (leftMiddleWidth < Move.sizeDelta.y * 2)
                 {
                     endX = Move3.anchoredPosition.x - Move.sizeDelta.y * 2;
                 }
@@ -366,8 +356,8 @@ public class CutImageMask : Graphic, IDragHandler
                 break;
         }
 
-        W_Point = new Vector2(endX, endY);
-        Move.anchoredPosition = W_Point;
+        targetPosition = new Vector2(endX, endY);
+        Move.anchoredPosition = targetPosition;
         if (Move.name != Move1.name)
         {
             Move1.anchoredPosition = ((Move2.anchoredPosition - Move0.anchoredPosition).normalized * 0.5f * (Move2.anchoredPosition - Move0.anchoredPosition).magnitude) + Move0.anchoredPosition;
@@ -385,10 +375,10 @@ public class CutImageMask : Graphic, IDragHandler
             Move5.anchoredPosition = ((Move4.anchoredPosition - Move6.anchoredPosition).normalized * 0.5f * (Move4.anchoredPosition - Move6.anchoredPosition).magnitude) + Move6.anchoredPosition;
         }
         float aspect1 = (float)OriginalImage.texture.width /bounds.size.x;
-        Vector2 GoPos = new Vector2(Move.anchoredPosition.x + bounds.size.x * 0.5f, Move.anchoredPosition.y + bounds.size.y * 0.5f) * aspect1;
-        var rti = BigImage.GetComponent<RectTransform>();
+        Vector2 texturePosition = new Vector2(Move.anchoredPosition.x + bounds.size.x * 0.5f, Move.anchoredPosition.y + bounds.size.y * 0.5f) * aspect1;
+        var bigImageRect = BigImage.GetComponent<RectTransform>();
         //根据比例
-        rti.anchoredPosition = -(GoPos)*rti.sizeDelta.x/(float)OriginalImage.texture.width; //小图偏移 计算后为-  因为方向需要偏移
+        bigImageRect.anchoredPosition = -(texturePosition)*bigImageRect.sizeDelta.x/(float)OriginalImage.texture.width; //小图偏移 计算后为-  因为方向需要偏移
         RefreshImageSize();
         SetAllDirty();
     }
@@ -396,7 +386,7 @@ public class CutImageMask : Graphic, IDragHandler
     {
         //根据x大小   1024*1024屏幕分辨率
         float aspect = 1024f / Screen.width;
-        Vector2 EventPositon = eventData.delta * aspect;
+        Vector2 dragDelta = eventData.delta * aspect;
         float maskwidth = (Move7.anchoredPosition - Move3.anchoredPosition).magnitude;
         float maskheight = (Move1.anchoredPosition - Move5.anchoredPosition).magnitude;
         Vector2 mMaskPosition = (Move0.anchoredPosition - Move4.anchoredPosition).normalized * 0.5f * (Move0.anchoredPosition - Move4.anchoredPosition).magnitude + Move4.anchoredPosition;
@@ -404,14 +394,14 @@ public class CutImageMask : Graphic, IDragHandler
         if (!Mathf.Approximately(maskwidth, bounds.size.x) || !Mathf.Approximately(maskheight, bounds.size.y))
         {
             ////根据鼠标拖拽移动计算
-            Vector2 Conter = mMaskPosition + EventPositon; //新的位置
-            SetMovesPosition(Conter, new Vector2(maskwidth, maskheight));
+            Vector2 center = mMaskPosition + dragDelta; //新的位置
+            SetMovesPosition(center, new Vector2(maskwidth, maskheight));
         }
     }
-    private void SetMovesPosition(Vector2 Conter, Vector2 Size)
+    private void SetMovesPosition(Vector2 center, Vector2 Size)
     {
-        float centerx = Conter.x;
-        float centery = Conter.y; //矩影心
+        float centerx = center.x;
+        float centery = center.y; //矩影心
         Bounds bounds = new Bounds(rt.rect.center, rt.rect.size);
         float maskwidth = Size.x;
         float maskheight = Size.y; //遮罩大小 维持状态不变
@@ -455,15 +445,15 @@ public class CutImageMask : Graphic, IDragHandler
         float maskheight = (Move1.anchoredPosition - Move5.anchoredPosition).magnitude;
         Vector2 MaskPosition = (Move1.anchoredPosition - Move5.anchoredPosition).normalized * 0.5f * (Move1.anchoredPosition - Move5.anchoredPosition).magnitude + Move5.anchoredPosition;
         //创建一个这样大小的bound
-        Bounds rect;
-        rect = new Bounds();
-        rect.center = MaskPosition;
-        rect.size = new Vector2(maskwidth, maskheight);
+        Bounds maskBounds;
+        maskBounds = new Bounds();
+        maskBounds.center = MaskPosition;
+        maskBounds.size = new Vector2(maskwidth, maskheight);
         Vector2 local;
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, sp, eventCamera, out local))
         {
             //包含
-            if (rect.Contains(local))
+            if (maskBounds.Contains(local))
             {
                 //返回可点击
                 return true;
@@ -483,32 +473,32 @@ public class CutImageMask : Graphic, IDragHandler
         if (OriginalImage.texture != null)
         {
             //遮罩大小
-            var OriginalTexture=OriginalImage.texture as Texture2D;
-            var W = Mathf.FloorToInt((Move7.anchoredPosition - Move3.anchoredPosition).magnitude);
-            var H = Mathf.FloorToInt((Move1.anchoredPosition - Move5.anchoredPosition).magnitude);//截取遮罩大小
+            var currentTexture=OriginalImage.texture as Texture2D;
+            var maskWidth = Mathf.FloorToInt((Move7.anchoredPosition - Move3.anchoredPosition).magnitude);
+            var maskHeight = Mathf.FloorToInt((Move1.anchoredPosition - Move5.anchoredPosition).magnitude);//截取遮罩大小
             Vector2 MaskPosition = (Move0.anchoredPosition - Move4.anchoredPosition).normalized * 0.5f * (Move0.anchoredPosition - Move4.anchoredPosition).magnitude + Move4.anchoredPosition;
             //根据遮罩矩影  取得原遮罩大小值
             Bounds bounds = new Bounds(rt.rect.center, rt.rect.size);
             Vector2 mSize = bounds.size;
-            if (!Mathf.Approximately(W, bounds.size.x) || !Mathf.Approximately(H, bounds.size.y))
+            if (!Mathf.Approximately(maskWidth, bounds.size.x) || !Mathf.Approximately(maskHeight, bounds.size.y))
             {
                 //比例
-                float aspect1 = (float)OriginalTexture.width / mSize.x;
-                int CW = Mathf.FloorToInt(W * aspect1);
-                int CH = Mathf.FloorToInt(H * aspect1);
+                float aspect1 = (float)currentTexture.width / mSize.x;
+                int cutWidth = Mathf.FloorToInt(maskWidth * aspect1);
+                int cutHeight = Mathf.FloorToInt(maskHeight * aspect1);
 
                 Debug.Log(Move6.anchoredPosition + ":" + (Vector2)bounds.size + ":" + aspect1);
                 Vector2 Pos = new Vector2(Move6.anchoredPosition.x + bounds.size.x * 0.5f, Move6.anchoredPosition.y + bounds.size.y * 0.5f) * aspect1;
                 //xy坐标
                 int X = Mathf.FloorToInt(Pos.x);
                 int Y = Mathf.FloorToInt(Pos.y);
-                if (X + CW > OriginalTexture.width)
+                if (X + cutWidth > currentTexture.width)
                 {
-                    X = OriginalTexture.width - CW;
+                    X = currentTexture.width - cutWidth;
                 }
-                if (Y + CH > OriginalTexture.height)
+                if (Y + cutHeight > currentTexture.height)
                 {
-                    Y = OriginalTexture.height - CH;
+                    Y = currentTexture.height - cutHeight;
                 }
                 if (X < 0)
                 {
@@ -519,14 +509,14 @@ public class CutImageMask : Graphic, IDragHandler
                     Y = 0;
                 }                //获得新图
                 
-                Texture2D new_t = new Texture2D(CW, CH, TextureFormat.ARGB32, false);
-                new_t.filterMode = FilterMode.Trilinear;
-                Color[] rect = OriginalTexture.GetPixels(X, Y, CW, CH);
-                new_t.SetPixels(rect);
-                new_t.Apply();
+                Texture2D cutTexture = new Texture2D(cutWidth, cutHeight, TextureFormat.ARGB32, false);
+                cutTexture.filterMode = FilterMode.Trilinear;
+                Color[] pixels = currentTexture.GetPixels(X, Y, cutWidth, cutHeight);
+                cutTexture.SetPixels(pixels);
+                cutTexture.Apply();
 
-                OriginalImage.texture = new_t;
-                BigImage.texture = new_t;
+                OriginalImage.texture = cutTexture;
+                BigImage.texture = cutTexture;
                 RefreshImageSize();
                 BigImage.GetComponent<RectTransform>().sizeDelta = OriginalImage.GetComponent<RectTransform>().sizeDelta * 3f;
                 SetAdjustPoint();

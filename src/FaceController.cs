@@ -342,7 +342,6 @@ public class FaceController : MonoBehaviour
             }
         }
         rotatedTexture.Apply();
-        tex = rotatedTexture;
-        return tex;
+        return rotatedTexture;
     }
 }

@@ -31,16 +31,16 @@ public class FeedBack : MonoBehaviour {
     /// <summary>
     /// 提交反馈信息
     /// </summary>
-    private IEnumerator SumbitFeedBack(string UserID, string Title, string Content)
+    private IEnumerator SumbitFeedBack(string userName, string Title, string Content)
     {
         UguiWaitingBox.Show("信息提交中...");
         WWWForm message = new WWWForm();
         message.AddField("a", "feedback");
         message.AddField("title", Title);
         message.AddField("content", Content);
-        message.AddField("name", UserID);
+        message.AddField("name", userName);
 
-        Debug.Log(Title + ":" + Content + ":" + UserID);
+        Debug.Log(Title + ":" + Content + ":" + userName);
 
         WWW NetWorkObject = new WWW(GlobalClass.NetworkApi, message);
         yield return NetWorkObject;

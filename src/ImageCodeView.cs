@@ -20,12 +20,12 @@ public class ImageCodeView : MonoBehaviour
 	/// <param name="_callback">回调</param>
 	public static void Show (string countryCode, string phoneNumber, UnityAction<string> _callback)
 	{
-		GameObject __go = Instantiate (Resources.Load ("ImageCodeCanvas")) as GameObject;
-        __go.name = "ImageCodeCanvas";
-		__go.GetComponent<ImageCodeView> ().CallBack = _callback;
-		__go.GetComponent<ImageCodeView> ().CountryCode = countryCode;
-		__go.GetComponent<ImageCodeView> ().PhoneNumber = phoneNumber;
-		__go.GetComponent<ImageCodeView> ().GetPhoneImage ();
+		GameObject go = Instantiate (Resources.Load ("ImageCodeCanvas")) as GameObject;
+        go.name = "ImageCodeCanvas";
+		go.GetComponent<ImageCodeView> ().CallBack = _callback;
+		go.GetComponent<ImageCodeView> ().CountryCode = countryCode;
+		go.GetComponent<ImageCodeView> ().PhoneNumber = phoneNumber;
+		go.GetComponent<ImageCodeView> ().GetPhoneImage ();
 	}
 	/// <summary>
 	/// 用户验证图片
@@ -34,11 +34,11 @@ public class ImageCodeView : MonoBehaviour
 	/// <param name="_callback">回调</param>
 	public static void Show (string userName, UnityAction<string> _callback)
 	{
-		GameObject __go = Instantiate (Resources.Load ("ImageCodeCanvas")) as GameObject;
-        __go.name = "ImageCodeCanvas";
-		__go.GetComponent<ImageCodeView> ().CallBack = _callback;
-		__go.GetComponent<ImageCodeView> ().UserName = userName;
-		__go.GetComponent<ImageCodeView> ().GetUserImage ();
+		GameObject go = Instantiate (Resources.Load ("ImageCodeCanvas")) as GameObject;
+        go.name = "ImageCodeCanvas";
+		go.GetComponent<ImageCodeView> ().CallBack = _callback;
+		go.GetComponent<ImageCodeView> ().UserName = userName;
+		go.GetComponent<ImageCodeView> ().GetUserImage ();
 	}
 	/// <summary>
 	/// 手机验证

@@ -319,7 +319,6 @@ public class LightMainController : MonoBehaviour
                 contentXml += "/>";
             }
         }
-        string xml = StrXml.Replace("content", contentXml);
-        return xml;
+        return StrXml.Replace("content", contentXml);
     }
 }

@@ -34,10 +34,10 @@ public class LightModeBase : MonoBehaviour, IBeginDragHandler, IDragHandler, IPo
 
     public void SetButtonPosition()
     {
-        Vector2 TPos = ProductImage.GetComponent<RectTransform>().sizeDelta;
-        LeftButton.anchoredPosition = new Vector2(-TPos.x * Scale * 0.5f, 0);
-        RightButton.anchoredPosition = new Vector2(TPos.x * Scale * 0.5f, 0);
-        BottomButton.anchoredPosition = new Vector2(0, -TPos.y * Scale * 0.5f);
+        Vector2 imageSize = ProductImage.GetComponent<RectTransform>().sizeDelta;
+        LeftButton.anchoredPosition = new Vector2(-imageSize.x * Scale * 0.5f, 0);
+        RightButton.anchoredPosition = new Vector2(imageSize.x * Scale * 0.5f, 0);
+        BottomButton.anchoredPosition = new Vector2(0, -imageSize.y * Scale * 0.5f);
     }
     /// <summary>
     /// 判断大小是否满足要求
@@ -82,12 +82,12 @@ public class LightModeBase : MonoBehaviour, IBeginDragHandler, IDragHandler, IPo
         {
             return;
         }
-        Vector3 MenuPosition;
+        Vector3 worldPosition;
         if (ScreenRect.Contains(eventData.position))
         {
-            if (RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), eventData.position, eventData.pressEventCamera, out MenuPosition))
+            if (RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), eventData.position, eventData.pressEventCamera, out worldPosition))
             {
-                this.transform.position = MenuPosition;
+                this.transform.position = worldPosition;
             }
         }
     }
@@ -118,7 +118,7 @@ public class LightModeBase : MonoBehaviour, IBeginDragHandler, IDragHandler, IPo
                 {
                     Vector2 tempPosition1 = Input.GetTouch(0).position;
                     Vector2 tempPosition2 = Input.GetTouch(1).position;
-                    if (isEnlarge(oldPosition1, oldPosition2, tempPosition1, tempPosition2))
+                    if (isPinchIn(oldPosition1, oldPosition2, tempPosition1, tempPosition2))
                     {
                         if (Scale > MinZoomScale)
                         {
@@ -185,11 +185,11 @@ public class LightModeBase : MonoBehaviour, IBeginDragHandler, IDragHandler, IPo
         Scale = Mathf.Clamp(scale, MinZoomScale, MaxZoomScale);
         UpdateScale();
     }
-    private bool isEnlarge(Vector2 old1, Vector2 old2, Vector2 new1, Vector2 new2)
+    private bool isPinchIn(Vector2 old1, Vector2 old2, Vector2 new1, Vector2 new2)
     {
-        float leng1 = Mathf.Sqrt((old1.x - old2.x) * (old1.x - old2.x) + (old1.y - old2.y) * (old1.y - old2.y));
-        float leng2 = Mathf.Sqrt((new1.x - new2.x) * (new1.x - new2.x) + (new1.y - new2.y) * (new1.y - new2.y));
-        if (leng1 < leng2)
+        float oldDistance = Mathf.Sqrt((old1.x - old2.x) * (old1.x - old2.x) + (old1.y - old2.y) * (old1.y - old2.y));
+        float newDistance = Mathf.Sqrt((new1.x - new2.x) * (new1.x - new2.x) + (new1.y - new2.y) * (new1.y - new2.y));
+        if (oldDistance < newDistance)
         {
             return false;
         }

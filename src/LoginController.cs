@@ -89,16 +89,16 @@ public class LoginController : MonoBehaviour
 
     private bool FileExists()
     {
-        bool Sign = true;
+        bool allFilesExist = true;
         for (int i = 0; i < SkyImages.Length; i++)
         {
             if (!File.Exists(GlobalClass.GetApp_FilePath() + "/BackGround/" + SkyImages[i] + ".jpg"))
             {
-                Sign = false;
+                allFilesExist = false;
                 break;
             }
         }
-        return Sign;
+        return allFilesExist;
     }
 
     void Start()
@@ -362,8 +362,8 @@ public class LoginController : MonoBehaviour
         string RegistUrl = GetFreeRegistUrl();
         CreateImageView.Creat(QRTool.CreatQRTextureForString(RegistUrl, 1), "配灯宝合伙人", delegate (Texture2D texture)
         {
-            byte[] dates = texture.EncodeToJPG(100);
-            if (ImageViewer.SaveImage(dates, "peidengbao"))
+            byte[] jpgBytes = texture.EncodeToJPG(100);
+            if (ImageViewer.SaveImage(jpgBytes, "peidengbao"))
             {
                 UguiNoticeBox.Show("二维码保存成功");
             }
@@ -707,10 +707,10 @@ public class LoginController : MonoBehaviour
     /// </summary>
     private void GetSceneClick()
     {
-        WWWForm scenetypeWF = new WWWForm();
-        scenetypeWF.AddField("a", "sceneuse");
-        WWW scenetypeWWW = new WWW(GlobalClass.NetworkApi, scenetypeWF);
-        UguiWaitingBox.Show("获取数据...", scenetypeWWW, SceneClickCallBack);
+        WWWForm form = new WWWForm();
+        form.AddField("a", "sceneuse");
+        WWW request = new WWW(GlobalClass.NetworkApi, form);
+        UguiWaitingBox.Show("获取数据...", request, SceneClickCallBack);
     }
 
     /// <summary>
@@ -849,13 +849,13 @@ public class LoginController : MonoBehaviour
     /// <param name="UserName">User name.</param>
     /// <param name="PeopleName">People name.</param>
     /// <param name="sex">Sex.</param>
-    /// <param name="Type">Type.</param>
+    /// <param name="role">Role.</param>
     /// <param name="Password">Password.</param>
     /// <param name="CoutryCode">Coutry code.</param>
     /// <param name="PhoneNumber">Phone number.</param>
     /// <param name="invitecode">Invitecode.</param>
     /// <param name="verificationcode">Verificationcode.</param>
-    private void SumbitRegistInfromation(string UserName, string PeopleName, string sex, string Type, string Password, string CoutryCode, string PhoneNumber, string invitecode, string verificationcode)
+    private void SumbitRegistInfromation(string UserName, string PeopleName, string sex, string role, string Password, string CoutryCode, string PhoneNumber, string invitecode, string verificationcode)
     {
         WWWForm WF = new WWWForm();
         WF.AddField("a", "m_reg");
@@ -865,7 +865,7 @@ public class LoginController : MonoBehaviour
         WF.AddField("coutrycode", CoutryCode);
         WF.AddField("tel", PhoneNumber);
         WF.AddField("password", Password);
-        WF.AddField("type", Type);
+        WF.AddField("type", role);
         WF.AddField("InviteCode", invitecode);
         WF.AddField("VerificationCode", verificationcode);
         WF.AddField("VerificationId", VerificationCodeID);

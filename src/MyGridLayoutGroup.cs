@@ -30,16 +30,16 @@ public class MyGridLayoutGroup : LayoutGroup
         int rank = 0;//行数 = rank+1
         float width = rectTransform.rect.size.x;
 
-        float currentH = padding.left;
+        float cursorX = padding.left;
 
         for (int i = 0, length = rectChildren.Count; i < length; i++)
         {
             float itemW = rectChildren[i].GetComponent<LayoutElement>().preferredWidth;
 
-            if (currentH == padding.left)//每行开始第一个物体
+            if (cursorX == padding.left)//每行开始第一个物体
             {
-                currentH += itemW;
-                if (currentH > width)
+                cursorX += itemW;
+                if (cursorX > width)
                 {
                     Debug.LogWarning("单个子物体宽度大于容器宽度");
                     return;
@@ -47,24 +47,24 @@ public class MyGridLayoutGroup : LayoutGroup
             }
             else//余下的物体
             {
-                currentH += spacing.x;
-                if (currentH >= width)
+                cursorX += spacing.x;
+                if (cursorX >= width)
                 {
                     rank++;
-                    currentH = padding.left + itemW;
+                    cursorX = padding.left + itemW;
                 }
                 else
                 {
-                    currentH += itemW;
-                    if (currentH > width)
+                    cursorX += itemW;
+                    if (cursorX > width)
                     {
                         rank++;
-                        currentH = padding.left + itemW;
+                        cursorX = padding.left + itemW;
                     }
-                    else if (currentH == width)
+                    else if (cursorX == width)
                     {
                         rank++;
-                        currentH = padding.left;
+                        cursorX = padding.left;
                     }
                 }
             }
@@ -111,8 +111,8 @@ public class MyGridLayoutGroup : LayoutGroup
         int rank = 0;//行数 = rank+1
         float width = rectTransform.rect.size.x;
 
-        float currentH = padding.left;
-        float currentY = 0;
+        float cursorX = padding.left;
+        float itemX = 0;
         float YIndex = 0;
 
         for (int i = 0, length = rectChildren.Count; i < length; i++)
@@ -120,60 +120,58 @@ public class MyGridLayoutGroup : LayoutGroup
             YIndex = rank;
             float itemW = rectChildren[i].GetComponent<LayoutElement>().preferredWidth;
 
-            if (currentH == padding.left)//每行开始第一个物体
+            if (cursorX == padding.left)//每行开始第一个物体
             {
-                currentH += itemW;
-                if (currentH > width)
+                cursorX += itemW;
+                if (cursorX > width)
                 {
                     Debug.LogWarning("单个子物体宽度大于容器宽度");
                     return;
                 }
-                currentY = currentH - itemW;
+                itemX = cursorX - itemW;
             }
             else//余下的物体
             {
-                currentH += spacing.x;
-                if (currentH >= width)
+                cursorX += spacing.x;
+                if (cursorX >= width)
                 {
                     rank++;
                     YIndex = rank;
-                    currentH = padding.left + itemW;
-                    currentY = currentH - itemW;
+                    cursorX = padding.left + itemW;
+                    itemX = cursorX - itemW;
                 }
                 else
                 {
-                    currentH += itemW;
-                    if (currentH > width)
+                    cursorX += itemW;
+                    if (cursorX > width)
                     {
                         rank++;
                         YIndex = rank;
-                        currentH = padding.left + itemW;
-                        currentY = currentH - itemW;
+                        cursorX = padding.left + itemW;
+                        itemX = cursorX - itemW;
                     }
-                    else if (currentH == width)
+                    else if (cursorX == width)
                     {
                         rank++;
-                        currentY = currentH-itemW;
-                        currentH = padding.left;
-                        Debug.Log(rectChildren[i].name+":"+currentY);
+                        itemX = cursorX-itemW;
+                        cursorX = padding.left;
+                        Debug.Log(rectChildren[i].name+":"+itemX);
                     }
                     else
                     {
-                        currentY = currentH - itemW;
+                        itemX = cursorX - itemW;
                     }
                 }
             }
 
             RectTransform rectChild = rectChildren[i];
-            float min = LayoutUtility.GetMinSize(rectChild, axis);
-            float preferred = LayoutUtility.GetPreferredSize(rectChild, axis);
             float width1 = rectChild.GetComponent<LayoutElement>().preferredWidth;
 
             rectChild.anchorMin = Vector2.up;
             rectChild.anchorMax = Vector2.up;
             rectChild.pivot = new Vector2(0.5f, 0.5f);
             rectChild.sizeDelta = new Vector2(width1, cellHeight);
-            SetChildAlongAxis(rectChild, 0, currentY, width1);
+            SetChildAlongAxis(rectChild, 0, itemX, width1);
             SetChildAlongAxis(rectChildren[i], 1, padding.top + (cellHeight + this.spacing[1]) * YIndex, cellHeight);
         }
     }

@@ -36,7 +36,7 @@ public class PlanProgramList : MonoBehaviour
     public GameObject NullText;
     public void RefreshPlan()
     {
-        ArrayList ProductCode = new ArrayList();
+        ArrayList plans = new ArrayList();
         DataTable PT = UserDataHelper.GetPlan();
         for (int i = 0; i < PT.Rows.Count; i++)
         {
@@ -46,10 +46,10 @@ public class PlanProgramList : MonoBehaviour
             string Plan_Scene_Number = PT.Rows[i]["scene_title"].ToString();
             string Plan_Time = PT.Rows[i]["plan_time"].ToString();
             string Plan_Path = GlobalClass.GetUserPlan_Path() + "/" + Plan_Name;
-            ProductCode.Add(new PlanData(Plan_Id, Plan_Name, Plan_Scene_Id, Plan_Scene_Number, Plan_Path, Plan_Time));
+            plans.Add(new PlanData(Plan_Id, Plan_Name, Plan_Scene_Id, Plan_Scene_Number, Plan_Path, Plan_Time));
         }
-        NullText.SetActive(ProductCode.Count == 0);
-        PList.SetItems(ProductCode);
+        NullText.SetActive(plans.Count == 0);
+        PList.SetItems(plans);
     }
 
     /// <summary>
@@ -198,11 +198,11 @@ public class PlanProgramList : MonoBehaviour
         string Plan_Name = Item.name.Split('*')[1];
         string Scene_Number = Item.transform.Find("SceneNumber").GetComponent<Text>().text;
         string dirPath = GlobalClass.GetUserPlan_Path() + "/" + Plan_Name;
-        WWWForm From = new WWWForm();
-        From.AddField("a", "ordergetcode");
-        From.AddField("username", UserDataHelper.User_Name);
-        From.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
-        WWW GetCode = new WWW(GlobalClass.NetworkApi, From);
+        WWWForm form = new WWWForm();
+        form.AddField("a", "ordergetcode");
+        form.AddField("username", UserDataHelper.User_Name);
+        form.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
+        WWW GetCode = new WWW(GlobalClass.NetworkApi, form);
         UguiWaitingBox.Show("处理中...", GetCode, delegate (WWW ResultWWW)
             {
                 Debug.Log(ResultWWW.text);

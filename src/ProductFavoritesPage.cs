@@ -99,8 +99,8 @@ public class ProductFavoritesPage : PageListBase {
     {
         // Part 0 of the slot name is the favourite record's Id, which is what the server's delete
         // action takes.
-        string[] Name = Item.name.Split('*');
-        string ID = Name[0];
+        string[] nameParts = Item.name.Split('*');
+        string ID = nameParts[0];
         WWWForm Form = new WWWForm();
         Form.AddField("a", "Del_Userfavorite");
         Form.AddField("id", ID);
@@ -115,9 +115,9 @@ public class ProductFavoritesPage : PageListBase {
                 // The reply's first '*'-separated field decides the result: "1" removes the slot,
                 // "-1" shows a failure box, and any other reply or a network error only closes the
                 // waiting box.
-                string[] text = WWWResult.text.Split('*');
+                string[] replyParts = WWWResult.text.Split('*');
 
-                switch (text[0])
+                switch (replyParts[0])
                 {
                     case "1":
                         DeleteItem(Item);
@@ -187,8 +187,8 @@ public class ProductFavoritesPage : PageListBase {
         
         // Part 1 of the slot name is the product key; this lookup has no ContainsKey check, so a
         // key missing from ProductDictionary throws here.
-        string[] Name = Item.name.Split('*');
-        string id = Name[1];
+        string[] nameParts = Item.name.Split('*');
+        string id = nameParts[1];
         ProductData ItemData = GlobalClass.ProductDictionary[id];
 
         string _loadPath = "file://" + GlobalClass.EscapeURL(ItemData.BigImage);

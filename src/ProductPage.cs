@@ -176,11 +176,11 @@ public class ProductPage : PageListBase
         {
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(GlobalClass.GetUserProduct_Path() + "/products_content.xml");
-            XmlNode xncontxt = xmlDoc.SelectSingleNode("note");
+            XmlNode noteNode = xmlDoc.SelectSingleNode("note");
 
-            if (xncontxt.Attributes["version"] != null)
+            if (noteNode.Attributes["version"] != null)
             {
-                version = xncontxt.Attributes["version"].Value;
+                version = noteNode.Attributes["version"].Value;
             }
         }
 
@@ -216,15 +216,15 @@ public class ProductPage : PageListBase
 
                                 XmlNodeList list = xmlDoc.SelectSingleNode("note").ChildNodes;
 
-                                XmlNode xncontxt = xmlDoc.SelectSingleNode("note");
+                                XmlNode noteNode = xmlDoc.SelectSingleNode("note");
 
-                                if (xncontxt.Attributes["version"] != null)
+                                if (noteNode.Attributes["version"] != null)
                                 {
-                                    xncontxt.Attributes["version"].Value = s[1];
+                                    noteNode.Attributes["version"].Value = s[1];
                                 }
                                 else
                                 {
-                                    XmlElement xe = (XmlElement)xncontxt;
+                                    XmlElement xe = (XmlElement)noteNode;
                                     xe.SetAttribute("version", s[1]);
                                 }
 
@@ -239,13 +239,13 @@ public class ProductPage : PageListBase
                                         {
                                             string xmlpath = GlobalClass.GetBrand_FilePath() + "/zips.xml";
 
-                                            XmlDocument xmldoc_1 = new XmlDocument();
+                                            XmlDocument zipsDoc = new XmlDocument();
 
-                                            xmldoc_1.Load(xmlpath);
+                                            zipsDoc.Load(xmlpath);
 
-                                            XmlNodeList pathlist = xmldoc_1.SelectNodes("note/xml");
+                                            XmlNodeList pathlist = zipsDoc.SelectNodes("note/xml");
 
-                                            XmlNode pathroot = xmldoc_1.SelectSingleNode("note");
+                                            XmlNode pathroot = zipsDoc.SelectSingleNode("note");
 
                                             int k = 0;
 
@@ -262,7 +262,7 @@ public class ProductPage : PageListBase
                                                     break;
                                             }
 
-                                            xmldoc_1.Save(GlobalClass.GetBrand_FilePath() + "/zips.xml");
+                                            zipsDoc.Save(GlobalClass.GetBrand_FilePath() + "/zips.xml");
                                         }
                                         catch
                                         {
