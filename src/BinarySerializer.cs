@@ -26,20 +26,19 @@ public class PressData
     //序列化
     public static byte[] Serialization<T>(T temp)
     {
-        byte[] b_plan = null;
+        byte[] bytes = null;
         BinaryFormatter serializer = new BinaryFormatter();
         MemoryStream ms = new MemoryStream();
         serializer.Serialize(ms, temp);
-        b_plan = ms.ToArray();
+        bytes = ms.ToArray();
         ms.Close();
         ms.Dispose();
-        return b_plan;
+        return bytes;
     }
     //反序列化
     public static T DescSerialization<T>(byte[] temp)
     {
-        MemoryStream ms = new MemoryStream();
-        ms = new MemoryStream(temp);
+        MemoryStream ms = new MemoryStream(temp);
         ms.Position = 0;
 
 

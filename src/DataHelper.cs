@@ -101,18 +101,18 @@ public class DataHelper
     /// <summary>
     /// 客户端初始化专用方法(执行无返回结果的SQL)
     /// </summary>
-    /// <param name="strsq"></param>
+    /// <param name="sql"></param>
     /// <returns></returns>
-    public bool ExecuteNonQueryInit(string strsq, bool IsCloseConn = true)
+    public bool ExecuteNonQueryInit(string sql, bool IsCloseConn = true)
     {
-        return ExecuteNonQueryInit(strsq, IsCloseConn, new string[0]);
+        return ExecuteNonQueryInit(sql, IsCloseConn, new string[0]);
     }
 
-    private bool ExecuteNonQueryInit(string strsq, bool IsCloseConn, params string[] values)
+    private bool ExecuteNonQueryInit(string sql, bool IsCloseConn, params string[] values)
     {
         try
         {
-            SqliteCommand cmmd = CreateCommand(strsq, SqlConn, values);
+            SqliteCommand cmmd = CreateCommand(sql, SqlConn, values);
             cmmd.ExecuteNonQuery();
 
             if (IsCloseConn)
@@ -244,8 +244,8 @@ public class DataHelper
         if (dh.ExistsUserName(User_Name))
         {
             string sql = "select role from userbrand where user_name=@p0";
-            DataTable tableretun = dh.ExecuteDataBase(sql, true, User_Name);
-            return tableretun.Rows[0][0].ToString();
+            DataTable table = dh.ExecuteDataBase(sql, true, User_Name);
+            return table.Rows[0][0].ToString();
         }
         else
         {
@@ -260,8 +260,8 @@ public class DataHelper
         if (dh.ExistsUserName(User_Name))
         {
             string sql = "select permissions from userbrand where user_name=@p0";
-            DataTable tableretun = dh.ExecuteDataBase(sql, true, User_Name);
-            return tableretun.Rows[0][0].ToString();
+            DataTable table = dh.ExecuteDataBase(sql, true, User_Name);
+            return table.Rows[0][0].ToString();
         }
         else
         {
@@ -278,8 +278,8 @@ public class DataHelper
             string sql = "select exptime from userbrand where user_name=@p0";
             try
             {
-                DataTable tableretun = dh.ExecuteDataBase(sql, true, User_Name);
-                return tableretun.Rows[0][0].ToString();
+                DataTable table = dh.ExecuteDataBase(sql, true, User_Name);
+                return table.Rows[0][0].ToString();
             }
             catch
             {
@@ -535,17 +535,17 @@ public class DataHelper
     {
         SetConnString();
         string dbversion = "4.0";
-        string sql1 = "DROP TABLE IF EXISTS [scenelist];" + "CREATE TABLE [scenelist]\r\n                                   ([id] [varcher](20) NOT NULL," + "[scene_number] [text] NOT NULL, " + "[scene_image] [text] NOT NULL ,\r\n                                   [scene_text] [text] NOT NULL," +
+        string createSceneListSql = "DROP TABLE IF EXISTS [scenelist];" + "CREATE TABLE [scenelist]\r\n                                   ([id] [varcher](20) NOT NULL," + "[scene_number] [text] NOT NULL, " + "[scene_image] [text] NOT NULL ,\r\n                                   [scene_text] [text] NOT NULL," +
             " [space_type] [text],\r\n                                   [space_style] [text]," + "[house_type] [text],[scene_url] [text] Not Null," +
             "[scene_path] [text] NOT NULL,[scene_layout][vercher](2) NOT NULL," + "[scene_clicksum][int](10), [scene_area][varcher](20))";
 
-        string sql222 = "DROP TABLE IF EXISTS [userbrand];" + "CREATE TABLE [userbrand]\r\n                                   ([id] INTEGER PRIMARY KEY," +
+        string createUserBrandSql = "DROP TABLE IF EXISTS [userbrand];" + "CREATE TABLE [userbrand]\r\n                                   ([id] INTEGER PRIMARY KEY," +
             "[user_name] [text] NOT NULL," + "[password][vercher](32) NOT NULL, [brand_id] [varcher](20) NOT NULL," +
             "[brand_name] [text] NOT NULL," + "[permissions] [text] NOT NULL," +
             "[exptime][text],[role][vercher](1) NOT NULL,[offlinenum][vercher](2) NOT NULL)";
 
         //记录用户登录信息
-        string sql333 = "DROP TABLE IF EXISTS [userlogin];"
+        string createUserLoginSql = "DROP TABLE IF EXISTS [userlogin];"
             + "CREATE TABLE [userlogin] ([id] INTEGER PRIMARY KEY,[user_name][text],[password][text])";
 
         string sqlVersion = "DROP TABLE IF EXISTS [dbversion];" + "CREATE TABLE [dbversion]\r\n                                   ([id] INTEGER PRIMARY KEY," +
@@ -564,7 +564,7 @@ public class DataHelper
                 builder.DataSource = dbname;
 
                 DataHelper dh = new DataHelper();
-                string sql = sqlVersion + ";insert into dbversion (version) values ('" + dbversion + "');" + sql1 + ";" + sql222 + ";" + sql333 + ";" + "insert into userlogin (user_name,password) values ('','')";
+                string sql = sqlVersion + ";insert into dbversion (version) values ('" + dbversion + "');" + createSceneListSql + ";" + createUserBrandSql + ";" + createUserLoginSql + ";" + "insert into userlogin (user_name,password) values ('','')";
                 dh.ExecuteNonQueryInit(sql);
             }
             else
@@ -573,7 +573,7 @@ public class DataHelper
                 string olddb = dh.GetDBVersion(false);
                 if (olddb != dbversion)
                 {
-                    string sql = sqlVersion + ";insert into dbversion (version) values ('" + dbversion + "');" + sql1 + ";" + sql222 + ";" + sql333 + ";" + "insert into userlogin (user_name,password) values ('','')";
+                    string sql = sqlVersion + ";insert into dbversion (version) values ('" + dbversion + "');" + createSceneListSql + ";" + createUserBrandSql + ";" + createUserLoginSql + ";" + "insert into userlogin (user_name,password) values ('','')";
                     dh.ExecuteNonQueryInit(sql);
                 }
                 else
@@ -598,8 +598,7 @@ public class DataHelper
         string sql = "select version from dbversion where id=1";
         try
         {
-            string result = ExecuteDataBase(sql, IsCloseConn).Rows[0][0].ToString();
-            return result;
+            return ExecuteDataBase(sql, IsCloseConn).Rows[0][0].ToString();
         }
         catch
         {
@@ -614,20 +613,20 @@ public class DataHelper
     /// <summary>
     /// 通用方法
     /// </summary>
-    /// <param name="strsq"></param>
+    /// <param name="sql"></param>
     /// <returns></returns>
-    public static bool ExecuteNonQuery(string strsq)
+    public static bool ExecuteNonQuery(string sql)
     {
-        return ExecuteNonQuery(strsq, new string[0]);
+        return ExecuteNonQuery(sql, new string[0]);
     }
 
-    private static bool ExecuteNonQuery(string strsq, params string[] values)
+    private static bool ExecuteNonQuery(string sql, params string[] values)
     {
         SqliteConnection SqlConn = new SqliteConnection(Strcn);
         try
         {
             SqlConn.Open();
-            SqliteCommand cmmd = CreateCommand(strsq, SqlConn, values);
+            SqliteCommand cmmd = CreateCommand(sql, SqlConn, values);
             cmmd.ExecuteNonQuery();
             SqlConn.Close();
             return true;
@@ -720,18 +719,18 @@ public class UserDataHelper
 
     #region 通用方法
 
-    public static bool ExecuteNonQuery(string strsq)
+    public static bool ExecuteNonQuery(string sql)
     {
-        return ExecuteNonQuery(strsq, new string[0]);
+        return ExecuteNonQuery(sql, new string[0]);
     }
 
-    private static bool ExecuteNonQuery(string strsq, params string[] values)
+    private static bool ExecuteNonQuery(string sql, params string[] values)
     {
         SqliteConnection SqlConn = new SqliteConnection(GetConnString());
         try
         {
             SqlConn.Open();
-            SqliteCommand cmmd = DataHelper.CreateCommand(strsq, SqlConn, values);
+            SqliteCommand cmmd = DataHelper.CreateCommand(sql, SqlConn, values);
             cmmd.ExecuteNonQuery();
             SqlConn.Close();
             return true;
@@ -869,9 +868,9 @@ public class UserDataHelper
                 builder.DataSource = dbname;
 
                 //方案
-                string sql222 = "DROP TABLE IF EXISTS [userplan];" + "CREATE TABLE [userplan]\r\n                                   ([id] INTEGER PRIMARY KEY," + "[user_brand] [text] NOT NULL," + "[plan_name] [text] NOT NULL,[scene_id] [text] NOT NULL,[scene_title] [text] NOT NULL,[plan_time] [text] NOT NULL)";
+                string createUserPlanSql = "DROP TABLE IF EXISTS [userplan];" + "CREATE TABLE [userplan]\r\n                                   ([id] INTEGER PRIMARY KEY," + "[user_brand] [text] NOT NULL," + "[plan_name] [text] NOT NULL,[scene_id] [text] NOT NULL,[scene_title] [text] NOT NULL,[plan_time] [text] NOT NULL)";
 
-                CreateTable(sql222);
+                CreateTable(createUserPlanSql);
             }
         }
         catch (System.Exception ex)

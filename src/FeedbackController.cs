@@ -24,7 +24,7 @@ public class FeedbackController : MonoBehaviour
     #region 初始化
     public static void Show ()
     {
-        GameObject FeedbackCanvas = Instantiate(Resources.Load("FeedbackCanvas")) as GameObject;
+        Instantiate(Resources.Load("FeedbackCanvas"));
     }
 
     /// <summary>

@@ -35,8 +35,7 @@ public class ImageViewer : MonoBehaviour
 	/// <param name="ImageName">保存名字.</param>
 	public static bool SaveImage(string ImagePath ,string ImageName)
 	{
-		ImagePicker IP = new ImagePicker ();
-		if (IP.SaveImage (ImagePath, ImageName)) {
+		if (new ImagePicker ().SaveImage (ImagePath, ImageName)) {
 			return true;
 		} else {
 			return false;
@@ -56,8 +55,7 @@ public class ImageViewer : MonoBehaviour
 	}
 	private void GetImage ()
 	{
-			ImagePicker IP = new ImagePicker ();    
-			IP.OpenAlbum(gameObject.name,"OpenImagePickerCallBack");
+			new ImagePicker ().OpenAlbum(gameObject.name,"OpenImagePickerCallBack");
 	}
 	/// <summary>
 	/// 相册返回值函数
@@ -83,14 +81,14 @@ public class ImageViewer : MonoBehaviour
 	/// 加载图片
 	/// </summary>
 	/// <returns>The image.</returns>
-	/// <param name="result">Result.</param>
-	IEnumerator LoadImage (string result)
+	/// <param name="imagePath">Result.</param>
+	IEnumerator LoadImage (string imagePath)
 	{        
-		if (!string.IsNullOrEmpty (result)) {
-			WWW loadtexture = new WWW ("file://" + result);
+		if (!string.IsNullOrEmpty (imagePath)) {
+			WWW loadtexture = new WWW ("file://" + imagePath);
 			yield return loadtexture;
 			if (string.IsNullOrEmpty (loadtexture.error) && loadtexture.texture != null) {
-				Texture2D _newimage = (Texture2D)loadtexture.texture;
+				Texture2D _newimage = loadtexture.texture;
 				_newimage.filterMode = FilterMode.Trilinear;
 				if (CallBack != null) {
 					CallBack (_newimage);
@@ -119,7 +117,6 @@ public class ImageViewer : MonoBehaviour
     /// </summary>
     private void GetCameraImage()
     {
-        ImagePicker IP = new ImagePicker();
-        IP.OpenCamera(gameObject.name, "OpenImagePickerCallBack");
+        new ImagePicker().OpenCamera(gameObject.name, "OpenImagePickerCallBack");
     }
 }

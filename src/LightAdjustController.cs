@@ -18,7 +18,6 @@ public class LightAdjustController : MonoBehaviour {
              RectTransform parentRect = transform.parent.GetComponent<RectTransform>();
            RectTransform AdjustWindowRect = GetComponent<RectTransform>();
            Vector2 ToPosition = new Vector2(parentRect.rect.max.x - AdjustWindowRect.rect.max.x, parentRect.rect.min.y - AdjustWindowRect.rect.min.y);
-           GetComponent<RectTransform>().anchoredPosition = ToPosition;
            if (LightMB.GetComponent<RectTransform>().anchoredPosition.x > 0f)
               ToPosition = new Vector2(parentRect.rect.min.x - AdjustWindowRect.rect.min.x, parentRect.rect.min.y - AdjustWindowRect.rect.min.y);  
            for(int i=0;i< LightMB.Lights.Count;i++)

@@ -112,14 +112,14 @@ public class ManageMenu : MonoBehaviour
                 Destroy(this.ShowContentObject);
                 if (Resources.Load("Manage/JSQPanel") != null)
                 {
-                    GameObject go2 = Instantiate(Resources.Load("Manage/JSQPanel")) as GameObject;
-                    go2.name = "JSQPanel";
-                    go2.transform.SetParent(this.ContentPanel, false);
-                    this.ShowContentObject = go2;
-                    go2.transform.localScale = new Vector3(1f, 1f, 1f);
-                    go2.GetComponent<RectTransform>().offsetMax = new Vector2(0f, 0f);
-                    go2.GetComponent<RectTransform>().offsetMin = new Vector2(0f, 0f);
-                    go2.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;                   
+                    GameObject go = Instantiate(Resources.Load("Manage/JSQPanel")) as GameObject;
+                    go.name = "JSQPanel";
+                    go.transform.SetParent(this.ContentPanel, false);
+                    this.ShowContentObject = go;
+                    go.transform.localScale = new Vector3(1f, 1f, 1f);
+                    go.GetComponent<RectTransform>().offsetMax = new Vector2(0f, 0f);
+                    go.GetComponent<RectTransform>().offsetMin = new Vector2(0f, 0f);
+                    go.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;                   
                 }
                 else
                 {
@@ -140,15 +140,15 @@ public class ManageMenu : MonoBehaviour
                 Destroy(this.ShowContentObject);
                 if (Resources.Load("Manage/OrderManage") != null)
                 {
-                    GameObject go3 = Instantiate(Resources.Load("Manage/OrderManage")) as GameObject;
-                    go3.name = "OrderManage";
-                    go3.transform.SetParent(this.ContentPanel, false);
-                    this.ShowContentObject = go3;
-                    go3.transform.localScale = new Vector3(1f, 1f, 1f);
-                    go3.GetComponent<RectTransform>().offsetMax = new Vector2(0f, 0f);
-                    go3.GetComponent<RectTransform>().offsetMin = new Vector2(0f, 0f);
-                    go3.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-                    go3.GetComponent<ManageOrderAdmin>().GetOrder(name.Replace("Order", string.Empty));
+                    GameObject go = Instantiate(Resources.Load("Manage/OrderManage")) as GameObject;
+                    go.name = "OrderManage";
+                    go.transform.SetParent(this.ContentPanel, false);
+                    this.ShowContentObject = go;
+                    go.transform.localScale = new Vector3(1f, 1f, 1f);
+                    go.GetComponent<RectTransform>().offsetMax = new Vector2(0f, 0f);
+                    go.GetComponent<RectTransform>().offsetMin = new Vector2(0f, 0f);
+                    go.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                    go.GetComponent<ManageOrderAdmin>().GetOrder(name.Replace("Order", string.Empty));
                 }
                 else
                 {
@@ -171,14 +171,14 @@ public class ManageMenu : MonoBehaviour
                 Destroy(this.ShowContentObject);
                 if (Resources.Load("Manage/" + name) != null)
                 {
-                    GameObject go4 = Instantiate(Resources.Load("Manage/" + name)) as GameObject;
-                    go4.name = name;
-                    go4.transform.SetParent(this.ContentPanel, false);
-                    this.ShowContentObject = go4;
-                    go4.transform.localScale = new Vector3(1, 1, 1);
-                    go4.GetComponent<RectTransform>().offsetMax = new Vector2(0, 0);
-                    go4.GetComponent<RectTransform>().offsetMin = new Vector2(0, 0);
-                    go4.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                    GameObject go = Instantiate(Resources.Load("Manage/" + name)) as GameObject;
+                    go.name = name;
+                    go.transform.SetParent(this.ContentPanel, false);
+                    this.ShowContentObject = go;
+                    go.transform.localScale = new Vector3(1, 1, 1);
+                    go.GetComponent<RectTransform>().offsetMax = new Vector2(0, 0);
+                    go.GetComponent<RectTransform>().offsetMin = new Vector2(0, 0);
+                    go.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
                 }
                 else
                 {

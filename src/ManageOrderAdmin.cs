@@ -333,13 +333,13 @@ public class ManageOrderAdmin : MonoBehaviour
             if (string.IsNullOrEmpty(WWWResult.error))
             {
                 Debug.Log(WWWResult.text);
-                string[] cuts_0 = WWWResult.text.Trim().Split('*');
-                switch (cuts_0[0])
+                string[] parts = WWWResult.text.Trim().Split('*');
+                switch (parts[0])
                 {
                     case "1":
-                        if (cuts_0[1] != string.Empty)
+                        if (parts[1] != string.Empty)
                         {
-                            PayController.Show(cuts_0[1], this.OrderNumber, delegate(string oid, bool success)
+                            PayController.Show(parts[1], this.OrderNumber, delegate(string oid, bool success)
                             {
                                 if (success)
                                 {
@@ -356,7 +356,7 @@ public class ManageOrderAdmin : MonoBehaviour
                         break;
 
                     case "-1":
-                        UguiMessageBox.Show("提示", cuts_0[1]);
+                        UguiMessageBox.Show("提示", parts[1]);
                         break;
                 }
             }

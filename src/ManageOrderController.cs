@@ -134,15 +134,15 @@ public class ManageOrderController : MonoBehaviour {
         if (GlobalClass.ProductDictionary.ContainsKey(uuid))
         {
             ProductData data = GlobalClass.ProductDictionary[uuid];
-            string id = data.Name;
-            string name = data.Size;
-            if (!string.IsNullOrEmpty(id))
+            string productCode = data.Name;
+            string productSize = data.Size;
+            if (!string.IsNullOrEmpty(productCode))
             {
-                Information = "产品编号：" + id + "        ";
+                Information = "产品编号：" + productCode + "        ";
             }
-            if (!string.IsNullOrEmpty(name))
+            if (!string.IsNullOrEmpty(productSize))
             {
-                Information += "产品尺寸：" + name;
+                Information += "产品尺寸：" + productSize;
             }
             showUrl = "file://" + GlobalClass.EscapeURL(data.BigImage);
             uguiShowProduct.Show(showUrl, Information);
@@ -191,7 +191,7 @@ public class ManageOrderController : MonoBehaviour {
             #region 创建列表
             foreach (XmlNode xn in nodes)
             {
-                node = xn as XmlNode;
+                node = xn;
                 if (node.Name == "product")
                 {
                     string ProductId = node.Attributes["name"].Value.Split('*')[0];
@@ -463,13 +463,13 @@ public class ManageOrderController : MonoBehaviour {
             if (i != ProductList.childCount - 1) pro += "$";
         }
 
-        byte[] Image = File.ReadAllBytes(PlanPath + "/SceneImage.jpg");
-        byte[] Xml = File.ReadAllBytes(PlanPath + "/ProgramList.xml");
+        byte[] imageBytes = File.ReadAllBytes(PlanPath + "/SceneImage.jpg");
+        byte[] xmlBytes = File.ReadAllBytes(PlanPath + "/ProgramList.xml");
 
         WWWForm message = new WWWForm();
         message.AddField("a", "orderadd");
-        message.AddBinaryData("post", Image);
-        message.AddBinaryData("paving", Xml, "ProgramList.xml");
+        message.AddBinaryData("post", imageBytes);
+        message.AddBinaryData("paving", xmlBytes, "ProgramList.xml");
         message.AddField("pro", pro);
         message.AddField("shipping", Way);
         message.AddField("other", OtherExpenses.text);
@@ -480,7 +480,7 @@ public class ManageOrderController : MonoBehaviour {
         message.AddField("total", OrderTotal.ToString("0.00"));
         message.AddField("username", UserDataHelper.User_Name);
 
-        Debug.Log("post:" + Image.Length + "\npro:" + pro + "\nshipping:" + Way + "\nother:" + OtherExpenses.text + "\nremaks:" + NoteInput.text
+        Debug.Log("post:" + imageBytes.Length + "\npro:" + pro + "\nshipping:" + Way + "\nother:" + OtherExpenses.text + "\nremaks:" + NoteInput.text
             + "\nsname:" + CustomerName + "\nsaddress:" + CustomerAddress + "\nstel:" + CustomerPhone + "\ntotal:" + OrderTotal + "\nusername:" + UserDataHelper.User_Name);
 
         WWW NetworkObject = new WWW(GlobalClass.NetworkApi, message);
@@ -569,9 +569,9 @@ public class ManageOrderController : MonoBehaviour {
                             return;
                         }
                     }
-                    ArrayList Result1 = new ArrayList();
-                    Result1.Add(uuid);
-                    StartCoroutine(CreatProduct(Result1));
+                    ArrayList productIds = new ArrayList();
+                    productIds.Add(uuid);
+                    StartCoroutine(CreatProduct(productIds));
                 }
             }
         });
@@ -641,9 +641,9 @@ public class ManageOrderController : MonoBehaviour {
         {
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.LoadXml(Result);
-            XmlNode PaveXml = xmldoc.SelectSingleNode("note/xml");
-            SetAddress(PaveXml.Attributes["name"].Value, PaveXml.Attributes["tel"].Value, PaveXml.Attributes["address"].Value);
-            NoteInput.text = PaveXml.Attributes["rem"].Value;
+            XmlNode addressNode = xmldoc.SelectSingleNode("note/xml");
+            SetAddress(addressNode.Attributes["name"].Value, addressNode.Attributes["tel"].Value, addressNode.Attributes["address"].Value);
+            NoteInput.text = addressNode.Attributes["rem"].Value;
         });
     }
 

@@ -252,7 +252,7 @@ public class MyComboBox : MonoBehaviour
     }
 
 
-    void fa()
+    void HideItemsPanel()
     {
         ItemsPanel.gameObject.SetActive(false);
     }

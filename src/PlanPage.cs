@@ -170,19 +170,19 @@ public class PlanPage : PageListBase
     /// </summary>
     public override void DeleteUpdateItems(int index, int ItemsIndex)
     {
-        for (int item = index; item < pageItems; item++)
+        for (int slot = index; slot < pageItems; slot++)
         {
             //判断数据库的项目是否已经全部加载到界面
             if (ItemsIndex < Items.Count)
             {
-                if (item < pageItems - 1)
+                if (slot < pageItems - 1)
                 {
-                    GameObjectItems[item].name = GameObjectItems[item + 1].name;
-                    GameObjectItems[item].transform.Find("PlanNumber").GetComponent<Text>().text = ("方案：" + (item + 1));
-                    GameObjectItems[item].transform.Find("SceneNumber").GetComponent<Text>().text = GameObjectItems[item + 1].transform.Find("SceneNumber").GetComponent<Text>().text;
-                    GameObjectItems[item].transform.Find("PlanTime").GetComponent<Text>().text = GameObjectItems[item + 1].transform.Find("PlanTime").GetComponent<Text>().text;
-                    GameObjectItems[item].transform.Find("PlanImage").GetComponent<Image>().sprite = GameObjectItems[item + 1].transform.Find("PlanImage").GetComponent<Image>().sprite;
-                    GameObjectItems[item].SetActive(true);
+                    GameObjectItems[slot].name = GameObjectItems[slot + 1].name;
+                    GameObjectItems[slot].transform.Find("PlanNumber").GetComponent<Text>().text = ("方案：" + (slot + 1));
+                    GameObjectItems[slot].transform.Find("SceneNumber").GetComponent<Text>().text = GameObjectItems[slot + 1].transform.Find("SceneNumber").GetComponent<Text>().text;
+                    GameObjectItems[slot].transform.Find("PlanTime").GetComponent<Text>().text = GameObjectItems[slot + 1].transform.Find("PlanTime").GetComponent<Text>().text;
+                    GameObjectItems[slot].transform.Find("PlanImage").GetComponent<Image>().sprite = GameObjectItems[slot + 1].transform.Find("PlanImage").GetComponent<Image>().sprite;
+                    GameObjectItems[slot].SetActive(true);
                 }
                 else
                 {
@@ -191,7 +191,7 @@ public class PlanPage : PageListBase
             }
             else
             {
-                ClearItem(GameObjectItems[item]);
+                ClearItem(GameObjectItems[slot]);
                 break;
             }
             ItemsIndex++;
@@ -253,13 +253,13 @@ public class PlanPage : PageListBase
                 }
                 else
                 {
-                    DataTable DT = DataHelper.SelectSceneBySceneId(temp.Scene_Id);
-                    string Filepath = GlobalClass.GetApp_FilePath() + "/" + DT.Rows[0]["scene_path"].ToString();
+                    DataTable sceneTable = DataHelper.SelectSceneBySceneId(temp.Scene_Id);
+                    string Filepath = GlobalClass.GetApp_FilePath() + "/" + sceneTable.Rows[0]["scene_path"].ToString();
                     if (File.Exists(Filepath))
                     {
                         MainController.SceneId = temp.Scene_Id;
                         MainController.DefaultBackGroud = ImageTool.LoadTexture2DByPath(Filepath, true);
-                        MainController.DefaultBackGroud.name = DT.Rows[0]["scene_number"].ToString();
+                        MainController.DefaultBackGroud.name = sceneTable.Rows[0]["scene_number"].ToString();
                         GlobalClass.HideSceneName = SceneManager.GetActiveScene().name;
                         SceneManager.LoadScene("DIY", LoadSceneMode.Additive);
                     }
