@@ -286,32 +286,32 @@ public class DownSceneController : MonoBehaviour  //该脚本挂载在StartCanva
         }
         XmlDocument XmlDoc = new XmlDocument();
         XmlDoc.Load(FilePath_xml);
-        XmlNodeList xmlNode = XmlDoc.SelectSingleNode("note").ChildNodes;
-        for (int i = 0; i < xmlNode.Count; i++)
+        XmlNodeList nodes = XmlDoc.SelectSingleNode("note").ChildNodes;
+        for (int i = 0; i < nodes.Count; i++)
         {
-            if (xmlNode[i].Attributes["type"] != null)
+            if (nodes[i].Attributes["type"] != null)
             {
-                if (xmlNode[i].Attributes["type"].Value == "Scene")
+                if (nodes[i].Attributes["type"].Value == "Scene")
                 {
-                    HTList.Add(new DownScene(xmlNode[i].Attributes["id"].Value, xmlNode[i].Attributes["number"].Value, 0));
+                    HTList.Add(new DownScene(nodes[i].Attributes["id"].Value, nodes[i].Attributes["number"].Value, 0));
                 }
                 else
                 {
-                    if(GlobalClass.HXLayout.Contains(xmlNode[i].Attributes["id"].Value))
+                    if(GlobalClass.HXLayout.Contains(nodes[i].Attributes["id"].Value))
                     {
-                        XmlNodeList NodeList = ((XmlNode)GlobalClass.HXLayout[xmlNode[i].Attributes["id"].Value]).ChildNodes;
+                        XmlNodeList NodeList = ((XmlNode)GlobalClass.HXLayout[nodes[i].Attributes["id"].Value]).ChildNodes;
                         ArrayList Arr = new ArrayList();
                         foreach (XmlNode Node in NodeList)
                         {
                             Arr.Add(Node.Attributes["scene"].Value);
                         }
-                        HTList.Add(new DownScene(xmlNode[i].Attributes["id"].Value, xmlNode[i].Attributes["number"].Value, 0, Arr));
+                        HTList.Add(new DownScene(nodes[i].Attributes["id"].Value, nodes[i].Attributes["number"].Value, 0, Arr));
                     }
                 }
             }
             else
             {
-                HTList.Add(new DownScene(xmlNode[i].Attributes["id"].Value, xmlNode[i].Attributes["scenenumber"].Value, 0));
+                HTList.Add(new DownScene(nodes[i].Attributes["id"].Value, nodes[i].Attributes["scenenumber"].Value, 0));
             }
         }
         if (HTList.Count > 0)
@@ -495,15 +495,15 @@ public class DownSceneController : MonoBehaviour  //该脚本挂载在StartCanva
         XmlDoc.Load(FilePath_xml);
         XmlNode xns = XmlDoc.SelectSingleNode("note");
         //创建节点
-        XmlElement xn1 = XmlDoc.CreateElement("xml");
+        XmlElement element = XmlDoc.CreateElement("xml");
 
         //给节点添加属性
 
-        xn1.SetAttribute("id", Id);
-        xn1.SetAttribute("number", Number);
-        xn1.SetAttribute("type", Type);
-        //把xn1添加到xmlDoc内存中
-        xns.AppendChild(xn1);
+        element.SetAttribute("id", Id);
+        element.SetAttribute("number", Number);
+        element.SetAttribute("type", Type);
+        //把element添加到xmlDoc内存中
+        xns.AppendChild(element);
         //xml文件保存
         XmlDoc.Save(FilePath_xml);
     }

@@ -13,9 +13,9 @@ public class HXBase : MonoBehaviour
     public void CreatBase(HXFile hxfile)
     {
 
-        RectTransform Rect = GetComponent<RectTransform>();
+        RectTransform rectTransform = GetComponent<RectTransform>();
 
-        Rect.sizeDelta = GlobalClass.StringToVector2(hxfile.HXSize);
+        rectTransform.sizeDelta = GlobalClass.StringToVector2(hxfile.HXSize);
         Texture2D HXTexture = new Texture2D(0, 0, TextureFormat.RGBA32, false);
 
         if (HXTexture.LoadImage(hxfile.HXImage, true))
@@ -27,7 +27,7 @@ public class HXBase : MonoBehaviour
         {
             HXFPointInformation FPoint = hxfile.Points[i];
             GameObject Icon = (GameObject)GameObject.Instantiate(Resources.Load("MIVETRO/PointBase"));
-            Icon.transform.SetParent(Rect, false);
+            Icon.transform.SetParent(rectTransform, false);
             Icon.GetComponent<RectTransform>().anchoredPosition = GlobalClass.StringToVector2(FPoint.Position);
             Icon.name = FPoint.Name;
             Icon.transform.Find("TextBG/Label").GetComponent<Text>().text = FPoint.Text;
@@ -41,16 +41,16 @@ public class HXBase : MonoBehaviour
 
     public void Icon_Click(Button Btn)
     {
-        string Text = Btn.transform.Find("TextBG/Label").GetComponent<Text>().text;
+        string label = Btn.transform.Find("TextBG/Label").GetComponent<Text>().text;
       
         if (GlobalClass.HXLayout.Contains(this.name))
         {
-            XmlNodeList ChildNod = ((XmlNode)((Hashtable)GlobalClass.HXLayout)[this.name]).ChildNodes;
+            XmlNodeList pointNodes = ((XmlNode)GlobalClass.HXLayout[this.name]).ChildNodes;
           
-            foreach (XmlNode Node in ChildNod)
+            foreach (XmlNode Node in pointNodes)
             {
 
-                if (Node.Attributes["title"].Value == Text) {
+                if (Node.Attributes["title"].Value == label) {
                     LoadScene(Node.Attributes["scene"].Value);
                     break;
                 }

@@ -118,10 +118,10 @@ public class ImageTool
                 //设置纹理格式支持Alpha
                 format = TextureFormat.ARGB32;
             }
-            byte[] fs = File.ReadAllBytes(filePath);
+            byte[] fileBytes = File.ReadAllBytes(filePath);
 
             Texture2D tempTex = new Texture2D(1, 1, format, false);
-            tempTex.LoadImage(fs);
+            tempTex.LoadImage(fileBytes);
             tempTex.Apply();
             tempTex = ZoomTextureByTexture(tempTex, width, height, false, markNonReadable);
             return Sprite.Create(tempTex, new Rect(0, 0, tempTex.width, tempTex.height), new Vector2(0, 0));
@@ -160,10 +160,10 @@ public class ImageTool
                 //设置纹理格式支持Alpha
                 format = TextureFormat.ARGB32;
             }
-            byte[] fs = File.ReadAllBytes(filePath);
+            byte[] fileBytes = File.ReadAllBytes(filePath);
 
             Texture2D tempTex = new Texture2D(1, 1, format, false);
-            tempTex.LoadImage(fs);
+            tempTex.LoadImage(fileBytes);
             tempTex.Apply();
             if (KeepProportion)
             {

@@ -56,7 +56,6 @@ public class LightColorController : MonoBehaviour {
             RectTransform parentRect = AdjustColorWindow.parent.GetComponent<RectTransform>();
             RectTransform AdjustWindowRect = AdjustColorWindow;
             Vector2 ToPosition = new Vector2(parentRect.rect.max.x - AdjustWindowRect.rect.max.x, parentRect.rect.min.y - AdjustWindowRect.rect.min.y);
-            AdjustColorWindow.anchoredPosition = ToPosition;
             if (LightMB.GetComponent<RectTransform>().anchoredPosition.x > 0f)
                 ToPosition = new Vector2(parentRect.rect.min.x - AdjustWindowRect.rect.min.x, parentRect.rect.min.y - AdjustWindowRect.rect.min.y);
             AdjustColorWindow.anchoredPosition = ToPosition;

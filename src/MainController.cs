@@ -259,9 +259,9 @@ public class MainController : MonoBehaviour {
         Scene scene = SceneManager.GetSceneByName(GlobalClass.HideSceneName);
 
         if (scene.IsValid()) {
-            Scene scene2 = SceneManager.GetSceneByName("DIY");
+            Scene diyScene = SceneManager.GetSceneByName("DIY");
             Destroy(EventSystemObject);
-            SceneManager.UnloadSceneAsync(scene2);
+            SceneManager.UnloadSceneAsync(diyScene);
             SceneManager.SetActiveScene(scene);
 
             GameObject[] gameObjects = scene.GetRootGameObjects();
@@ -301,20 +301,20 @@ public class MainController : MonoBehaviour {
 
                 //本地列表里没有产品
                 if (filePath == string.Empty) {
-                    WWW LoadTexture = new WWW(text + "&type=peidengbao");
+                    WWW pathRequest = new WWW(text + "&type=peidengbao");
 
                     UguiWaitingBox.Show("下载中...",
-                        LoadTexture,
+                        pathRequest,
                         (WWW WWWResult) => {
                             UguiWaitingBox.Close();
                             if (string.IsNullOrEmpty(WWWResult.error)) {
-                                filePath = LoadTexture.text;
+                                filePath = pathRequest.text;
                             }
                             else {
                                 UguiMessageBox.Show("提示", "下载文件失败，文件可能不存在");
                             }
                         });
-                    yield return LoadTexture;
+                    yield return pathRequest;
                     yield return null;
                 }
                 else {
@@ -331,17 +331,17 @@ public class MainController : MonoBehaviour {
                             Vector3 localPosition = Vector3.zero;
                             Vector3 localScale = Vector3.one;
 
-                            string[] ExtensionPath = filePath.Split('.');
-                            string Extension = ExtensionPath[ExtensionPath.Length - 1].ToLower();
-                            ModeTool.ModeType ED = ModeTool.ModeType.bluec;
+                            string[] pathParts = filePath.Split('.');
+                            string Extension = pathParts[pathParts.Length - 1].ToLower();
+                            ModeTool.ModeType modeType = ModeTool.ModeType.bluec;
                             if (Extension == "bluecs") {
-                                ED = ModeTool.ModeType.bluecs;
+                                modeType = ModeTool.ModeType.bluecs;
                             }
                             else if (Extension == "png") {
-                                ED = ModeTool.ModeType.png;
+                                modeType = ModeTool.ModeType.png;
                             }
 
-                            GameObject mode = ModeTool.CreatModeObject(LoadTexture.bytes, ED, mode_id, localPosition, localScale, ProductController.Init.LightPanel, 0);
+                            GameObject mode = ModeTool.CreatModeObject(LoadTexture.bytes, modeType, mode_id, localPosition, localScale, ProductController.Init.LightPanel, 0);
 
                             if (mode != null) {
                                 SetMode(mode);

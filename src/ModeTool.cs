@@ -23,14 +23,14 @@ public class ModeTool : MonoBehaviour
     public static GameObject CreatModeObject(string GOName, string FilePath, Vector3 localpositon, Vector3 scale, Transform ParentTransform, int PlanIndex = 0)
     {
         FileInfo info = new FileInfo(FilePath);
-        GameObject SuccessPngGameobject = Instantiate(Resources.Load("LightMode")) as GameObject;
-        SuccessPngGameobject.name = GOName;
-        SuccessPngGameobject.transform.SetParent(ParentTransform, false);
-        SuccessPngGameobject.transform.localPosition = localpositon;
-        SuccessPngGameobject.GetComponent<ModeBase>().ProductImage.transform.localScale = scale;
+        GameObject modeObject = Instantiate(Resources.Load("LightMode")) as GameObject;
+        modeObject.name = GOName;
+        modeObject.transform.SetParent(ParentTransform, false);
+        modeObject.transform.localPosition = localpositon;
+        modeObject.GetComponent<ModeBase>().ProductImage.transform.localScale = scale;
 
         Texture2D NowTexturePng2d = new Texture2D(1, 1, TextureFormat.RGBA32, false);
-        byte[] f = null;
+        byte[] imageBytes = null;
 
 
         //导入bluec文件
@@ -38,16 +38,16 @@ public class ModeTool : MonoBehaviour
         {
             try
             {
-                MySaveFile ick = PressData.DescSerialization<MySaveFile>(File.ReadAllBytes(FilePath));
-                f = ick.Image;
-                NowTexturePng2d.LoadImage(ick.Image, true);
-                List<LightPlanInformation> listlpi = new List<LightPlanInformation>();
-                listlpi.Add(new LightPlanInformation("默认方案", ick.Xml, null));
-                SuccessPngGameobject.GetComponent<ModeBase>().ModePlans = listlpi;
+                MySaveFile saveFile = PressData.DescSerialization<MySaveFile>(File.ReadAllBytes(FilePath));
+                imageBytes = saveFile.Image;
+                NowTexturePng2d.LoadImage(saveFile.Image, true);
+                List<LightPlanInformation> plans = new List<LightPlanInformation>();
+                plans.Add(new LightPlanInformation("默认方案", saveFile.Xml, null));
+                modeObject.GetComponent<ModeBase>().ModePlans = plans;
             }
             catch (Exception)
             {
-                Destroy(SuccessPngGameobject);
+                Destroy(modeObject);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }
@@ -57,30 +57,30 @@ public class ModeTool : MonoBehaviour
         {
             try
             {
-                MySaveFiles ikc = PressData.DescSerialization<MySaveFiles>(File.ReadAllBytes(FilePath));
-                f = ikc.Image;
+                MySaveFiles saveFiles = PressData.DescSerialization<MySaveFiles>(File.ReadAllBytes(FilePath));
+                imageBytes = saveFiles.Image;
 
-                if (ikc.Plans.Count > 0)
+                if (saveFiles.Plans.Count > 0)
                 {
-                    if (ikc.Plans[PlanIndex].PlanImage.Length > 0)
+                    if (saveFiles.Plans[PlanIndex].PlanImage.Length > 0)
                     {
-                        NowTexturePng2d.LoadImage(ikc.Plans[PlanIndex].PlanImage, true);
+                        NowTexturePng2d.LoadImage(saveFiles.Plans[PlanIndex].PlanImage, true);
                     }
                     else
                     {
-                        NowTexturePng2d.LoadImage(ikc.Image, true);
+                        NowTexturePng2d.LoadImage(saveFiles.Image, true);
                     }
-                    SuccessPngGameobject.GetComponent<ModeBase>().ModePlans = ikc.Plans;
+                    modeObject.GetComponent<ModeBase>().ModePlans = saveFiles.Plans;
                 }
                 else
                 {
-                    Destroy(SuccessPngGameobject);
+                    Destroy(modeObject);
                     return null;
                 }
             }
             catch (Exception)
             {
-                Destroy(SuccessPngGameobject);
+                Destroy(modeObject);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }
@@ -88,18 +88,18 @@ public class ModeTool : MonoBehaviour
         //png
         else if (info.Extension.ToLower() == ".png")
         {
-            f = File.ReadAllBytes(FilePath);
-            NowTexturePng2d.LoadImage(f, true);
+            imageBytes = File.ReadAllBytes(FilePath);
+            NowTexturePng2d.LoadImage(imageBytes, true);
         }
 
 
-        SuccessPngGameobject.GetComponent<ModeBase>().DefaultImage = f;
-        SuccessPngGameobject.GetComponent<ModeBase>().PlanIndex = PlanIndex;
-        SuccessPngGameobject.GetComponent<ModeBase>().ProductImage.sprite = ImageTool.CreatSprite(NowTexturePng2d);
-        SuccessPngGameobject.GetComponent<ModeBase>().ProductImage.GetComponent<RectTransform>().sizeDelta = new Vector2(NowTexturePng2d.width / 2f, NowTexturePng2d.height / 2f);
+        modeObject.GetComponent<ModeBase>().DefaultImage = imageBytes;
+        modeObject.GetComponent<ModeBase>().PlanIndex = PlanIndex;
+        modeObject.GetComponent<ModeBase>().ProductImage.sprite = ImageTool.CreatSprite(NowTexturePng2d);
+        modeObject.GetComponent<ModeBase>().ProductImage.GetComponent<RectTransform>().sizeDelta = new Vector2(NowTexturePng2d.width / 2f, NowTexturePng2d.height / 2f);
 
 
-        return SuccessPngGameobject;
+        return modeObject;
 
     }
     /// <summary>
@@ -116,14 +116,14 @@ public class ModeTool : MonoBehaviour
     public static GameObject CreatModeObject(byte[] bytes, ModeType type, string GOName, Vector3 positon, Vector3 scale, Transform ParentTransform, int PlanIndex = 0)
     {
 
-        GameObject SuccessPngGameobject = Instantiate(Resources.Load("LightMode")) as GameObject;
-        SuccessPngGameobject.name = GOName;
-        SuccessPngGameobject.transform.SetParent(ParentTransform, false);
-        SuccessPngGameobject.transform.localPosition = positon;
-        SuccessPngGameobject.GetComponent<ModeBase>().ProductImage.transform.localScale = scale;
+        GameObject modeObject = Instantiate(Resources.Load("LightMode")) as GameObject;
+        modeObject.name = GOName;
+        modeObject.transform.SetParent(ParentTransform, false);
+        modeObject.transform.localPosition = positon;
+        modeObject.GetComponent<ModeBase>().ProductImage.transform.localScale = scale;
 
         Texture2D NowTexturePng2d = new Texture2D(1, 1, TextureFormat.RGBA32, false);
-        byte[] f = null;
+        byte[] imageBytes = null;
 
 
         //导入bluec文件
@@ -131,16 +131,16 @@ public class ModeTool : MonoBehaviour
         {
             try
             {
-                MySaveFile ick = PressData.DescSerialization<MySaveFile>(bytes);
-                f = ick.Image;
-                NowTexturePng2d.LoadImage(ick.Image, true);
-                List<LightPlanInformation> listlpi = new List<LightPlanInformation>();
-                listlpi.Add(new LightPlanInformation("默认方案", ick.Xml, null));
-                SuccessPngGameobject.GetComponent<ModeBase>().ModePlans = listlpi;
+                MySaveFile saveFile = PressData.DescSerialization<MySaveFile>(bytes);
+                imageBytes = saveFile.Image;
+                NowTexturePng2d.LoadImage(saveFile.Image, true);
+                List<LightPlanInformation> plans = new List<LightPlanInformation>();
+                plans.Add(new LightPlanInformation("默认方案", saveFile.Xml, null));
+                modeObject.GetComponent<ModeBase>().ModePlans = plans;
             }
             catch (Exception)
             {
-                Destroy(SuccessPngGameobject);
+                Destroy(modeObject);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }
@@ -150,30 +150,30 @@ public class ModeTool : MonoBehaviour
         {
             try
             {
-                MySaveFiles ikc = PressData.DescSerialization<MySaveFiles>(bytes);
-                f = ikc.Image;
+                MySaveFiles saveFiles = PressData.DescSerialization<MySaveFiles>(bytes);
+                imageBytes = saveFiles.Image;
 
-                if (ikc.Plans.Count > 0)
+                if (saveFiles.Plans.Count > 0)
                 {
-                    if (ikc.Plans[PlanIndex].PlanImage.Length > 0)
+                    if (saveFiles.Plans[PlanIndex].PlanImage.Length > 0)
                     {
-                        NowTexturePng2d.LoadImage(ikc.Plans[PlanIndex].PlanImage, true);
+                        NowTexturePng2d.LoadImage(saveFiles.Plans[PlanIndex].PlanImage, true);
                     }
                     else
                     {
-                        NowTexturePng2d.LoadImage(ikc.Image, true);
+                        NowTexturePng2d.LoadImage(saveFiles.Image, true);
                     }
-                    SuccessPngGameobject.GetComponent<ModeBase>().ModePlans = ikc.Plans;
+                    modeObject.GetComponent<ModeBase>().ModePlans = saveFiles.Plans;
                 }
                 else
                 {
-                    Destroy(SuccessPngGameobject);
+                    Destroy(modeObject);
                     return null;
                 }
             }
             catch (Exception)
             {
-                Destroy(SuccessPngGameobject);
+                Destroy(modeObject);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }
@@ -181,17 +181,17 @@ public class ModeTool : MonoBehaviour
         //png
         else if (type == ModeType.png)
         {
-            f = bytes;
-            NowTexturePng2d.LoadImage(f, true);
+            imageBytes = bytes;
+            NowTexturePng2d.LoadImage(imageBytes, true);
         }
 
 
-        SuccessPngGameobject.GetComponent<ModeBase>().DefaultImage = f;
-        SuccessPngGameobject.GetComponent<ModeBase>().PlanIndex = PlanIndex;
-        SuccessPngGameobject.GetComponent<ModeBase>().ProductImage.sprite = ImageTool.CreatSprite(NowTexturePng2d);
-        SuccessPngGameobject.GetComponent<ModeBase>().ProductImage.GetComponent<RectTransform>().sizeDelta = new Vector2(NowTexturePng2d.width / 2f, NowTexturePng2d.height / 2f);
+        modeObject.GetComponent<ModeBase>().DefaultImage = imageBytes;
+        modeObject.GetComponent<ModeBase>().PlanIndex = PlanIndex;
+        modeObject.GetComponent<ModeBase>().ProductImage.sprite = ImageTool.CreatSprite(NowTexturePng2d);
+        modeObject.GetComponent<ModeBase>().ProductImage.GetComponent<RectTransform>().sizeDelta = new Vector2(NowTexturePng2d.width / 2f, NowTexturePng2d.height / 2f);
 
 
-        return SuccessPngGameobject;
+        return modeObject;
     }
 }

@@ -71,41 +71,41 @@ public class PeiDengController : MonoBehaviour
             GlobalClass.GetSceneType();
         }
         Object Base = Resources.Load("PeiDeng/TypeBase");
-        GameObject Setting = Instantiate(Base) as GameObject;
-        Setting.name = "all";
-        Setting.transform.Find("Label").GetComponent<Text>().text = "全部";
-        Setting.GetComponent<Toggle>().isOn = true;
-        Setting.GetComponent<Toggle>().interactable = false;
-        Setting.GetComponent<Toggle>().group = HouseList.GetComponent<ToggleGroup>();
-        Setting.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(HouseChange);
-        Setting.transform.SetParent(HouseList, false);
+        GameObject allToggle = Instantiate(Base) as GameObject;
+        allToggle.name = "all";
+        allToggle.transform.Find("Label").GetComponent<Text>().text = "全部";
+        allToggle.GetComponent<Toggle>().isOn = true;
+        allToggle.GetComponent<Toggle>().interactable = false;
+        allToggle.GetComponent<Toggle>().group = HouseList.GetComponent<ToggleGroup>();
+        allToggle.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(HouseChange);
+        allToggle.transform.SetParent(HouseList, false);
         for (int i = 0; i < GlobalClass.SceneTypeNodes.Count; i++)
         {
-            XmlNode Type = GlobalClass.SceneTypeNodes[i];
+            XmlNode typeNode = GlobalClass.SceneTypeNodes[i];
             GameObject Temp = Instantiate(Base) as GameObject;
-            Temp.name = Type.Attributes["id"].Value;
-            Temp.transform.Find("Label").GetComponent<Text>().text = Type.Attributes["name"].Value;
+            Temp.name = typeNode.Attributes["id"].Value;
+            Temp.transform.Find("Label").GetComponent<Text>().text = typeNode.Attributes["name"].Value;
             Temp.GetComponent<Toggle>().isOn = false;
             Temp.GetComponent<Toggle>().interactable = true;
-            switch (Type.Attributes["parentid"].Value)
+            switch (typeNode.Attributes["parentid"].Value)
             {
                 case "0":
                     Temp.name = "0-" + Temp.name;
                     Temp.GetComponent<Toggle>().group = SpaceType0List.GetComponent<ToggleGroup>();
                     Temp.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(SpaceTypeChange);
                     Temp.transform.SetParent(SpaceType0List, false);
-                    if (!Function0Dictionary.ContainsKey(Type.Attributes["name"].Value))
+                    if (!Function0Dictionary.ContainsKey(typeNode.Attributes["name"].Value))
                     {
-                        Function0Dictionary.Add(Type.Attributes["name"].Value, Type.Attributes["id"].Value);
+                        Function0Dictionary.Add(typeNode.Attributes["name"].Value, typeNode.Attributes["id"].Value);
                     }
                     break;
                 case "2":
                     Temp.GetComponent<Toggle>().group = SpaceStyleList.GetComponent<ToggleGroup>();
                     Temp.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(SpaceStyleChange);
                     Temp.transform.SetParent(SpaceStyleList, false);
-                    if (!StyleDictionary.ContainsKey(Type.Attributes["name"].Value))
+                    if (!StyleDictionary.ContainsKey(typeNode.Attributes["name"].Value))
                     {
-                        StyleDictionary.Add(Type.Attributes["name"].Value, Type.Attributes["id"].Value);
+                        StyleDictionary.Add(typeNode.Attributes["name"].Value, typeNode.Attributes["id"].Value);
                     }
                     break;
                 case "1":
@@ -113,45 +113,45 @@ public class PeiDengController : MonoBehaviour
                     Temp.GetComponent<Toggle>().group = SpaceType0List.GetComponent<ToggleGroup>();
                     Temp.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(SpaceTypeChange);
                     Temp.transform.SetParent(SpaceType1List, false);
-                    if (!Function1Dictionary.ContainsKey(Type.Attributes["name"].Value))
+                    if (!Function1Dictionary.ContainsKey(typeNode.Attributes["name"].Value))
                     {
-                        Function1Dictionary.Add(Type.Attributes["name"].Value, Type.Attributes["id"].Value);
+                        Function1Dictionary.Add(typeNode.Attributes["name"].Value, typeNode.Attributes["id"].Value);
                     }
                     break;
                 case "5":
                     Temp.GetComponent<Toggle>().group = HuXingList.GetComponent<ToggleGroup>();
                     Temp.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(SpaceTypeChange);
                     Temp.transform.SetParent(HuXingList, false);
-                    if (!HuXingDictionary.ContainsKey(Type.Attributes["name"].Value))
+                    if (!HuXingDictionary.ContainsKey(typeNode.Attributes["name"].Value))
                     {
-                        HuXingDictionary.Add(Type.Attributes["name"].Value, Type.Attributes["id"].Value);
+                        HuXingDictionary.Add(typeNode.Attributes["name"].Value, typeNode.Attributes["id"].Value);
                     }
                     break;
                 case "6":
                     Temp.GetComponent<Toggle>().group = HXStyleList.GetComponent<ToggleGroup>();
                     Temp.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(SpaceStyleChange);
                     Temp.transform.SetParent(HXStyleList, false);
-                    if (!HXStyleDictionary.ContainsKey(Type.Attributes["name"].Value))
+                    if (!HXStyleDictionary.ContainsKey(typeNode.Attributes["name"].Value))
                     {
-                        HXStyleDictionary.Add(Type.Attributes["name"].Value, Type.Attributes["id"].Value);
+                        HXStyleDictionary.Add(typeNode.Attributes["name"].Value, typeNode.Attributes["id"].Value);
                     }
                     break;
                 case "7":
                     Temp.GetComponent<Toggle>().group = CityList.GetComponent<ToggleGroup>();
                     Temp.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(City_ValueChange);
                     Temp.transform.SetParent(CityList, false);
-                    if (!CityDictionary.ContainsKey(Type.Attributes["name"].Value))
+                    if (!CityDictionary.ContainsKey(typeNode.Attributes["name"].Value))
                     {
-                        CityDictionary.Add(Type.Attributes["name"].Value, Type.Attributes["id"].Value);
+                        CityDictionary.Add(typeNode.Attributes["name"].Value, typeNode.Attributes["id"].Value);
                     }
                     break;
                 default:
                     Temp.GetComponent<Toggle>().group = HouseList.GetComponent<ToggleGroup>();
                     Temp.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(HouseChange);
                     Temp.transform.SetParent(HouseList, false);
-                    if (!HouseDictionary.ContainsKey(Type.Attributes["name"].Value))
+                    if (!HouseDictionary.ContainsKey(typeNode.Attributes["name"].Value))
                     {
-                        HouseDictionary.Add(Type.Attributes["name"].Value, Type.Attributes["id"].Value);
+                        HouseDictionary.Add(typeNode.Attributes["name"].Value, typeNode.Attributes["id"].Value);
                     }
                     break;
             }
@@ -173,43 +173,43 @@ public class PeiDengController : MonoBehaviour
             //清空右侧的楼盘
             GlobalClass.ClearList(HouseList);
             Object Base = Resources.Load("PeiDeng/TypeBase");
-            GameObject Setting = Instantiate(Base) as GameObject;
-            Setting.name = "all";
-            Setting.transform.Find("Label").GetComponent<Text>().text = "全部";
+            GameObject allToggle = Instantiate(Base) as GameObject;
+            allToggle.name = "all";
+            allToggle.transform.Find("Label").GetComponent<Text>().text = "全部";
 
-            Setting.GetComponent<Toggle>().isOn = true;
-            Setting.GetComponent<Toggle>().interactable = false;
+            allToggle.GetComponent<Toggle>().isOn = true;
+            allToggle.GetComponent<Toggle>().interactable = false;
             House = "all";
 
-            Setting.GetComponent<Toggle>().group = HouseList.GetComponent<ToggleGroup>();
-            Setting.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(HouseChange);
-            Setting.transform.SetParent(HouseList, false);
+            allToggle.GetComponent<Toggle>().group = HouseList.GetComponent<ToggleGroup>();
+            allToggle.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(HouseChange);
+            allToggle.transform.SetParent(HouseList, false);
 
             for (int i = 0; i < GlobalClass.SceneTypeNodes.Count; i++)
             {
-                XmlNode Type = GlobalClass.SceneTypeNodes[i];
-                bool Contains = false;
-                string Ptype = Type.Attributes["parentid"].Value;
+                XmlNode typeNode = GlobalClass.SceneTypeNodes[i];
+                bool inCity = false;
+                string parentId = typeNode.Attributes["parentid"].Value;
                 if (Tog.name == "all")
                 {
-                    if (Ptype != "0" && Ptype != "1" && Ptype != "2" && Ptype != "5" && Ptype != "6" && Ptype != "7")
+                    if (parentId != "0" && parentId != "1" && parentId != "2" && parentId != "5" && parentId != "6" && parentId != "7")
                     {
-                        Contains = true;
+                        inCity = true;
                     }
                 }
                 else
                 {
-                    if (Tog.name == Ptype)
+                    if (Tog.name == parentId)
                     {
-                        Contains = true;
+                        inCity = true;
                     }
                 }
 
-                if (Contains)
+                if (inCity)
                 {
                     GameObject Temp = Instantiate(Base) as GameObject;
-                    Temp.name = Type.Attributes["id"].Value;
-                    Temp.transform.Find("Label").GetComponent<Text>().text = Type.Attributes["name"].Value;
+                    Temp.name = typeNode.Attributes["id"].Value;
+                    Temp.transform.Find("Label").GetComponent<Text>().text = typeNode.Attributes["name"].Value;
                     Temp.GetComponent<Toggle>().isOn = false;
                     Temp.GetComponent<Toggle>().interactable = true;
 
@@ -455,13 +455,13 @@ public class PeiDengController : MonoBehaviour
         else if (Index == 2)
         {
             //城市与楼盘
-            string GetCity = "all";
-            string Gethouse = "all";
+            string cityId = "all";
+            string houseId = "all";
             foreach (string Key in CityDictionary.Keys)
             {
                 if (InputText.Contains(Key))
                 {
-                    GetCity = CityDictionary[Key];
+                    cityId = CityDictionary[Key];
                     break;
                 }
             }
@@ -469,25 +469,25 @@ public class PeiDengController : MonoBehaviour
             {
                 if (InputText.Contains(Key))
                 {
-                    Gethouse = HouseDictionary[Key];
+                    houseId = HouseDictionary[Key];
                     break;
                 }
             }
 
-            if (GetCity != "all" || Gethouse != "all")
+            if (cityId != "all" || houseId != "all")
             {
                 string HouseAndCity = string.Empty;
-                if (GetCity == "all")
+                if (cityId == "all")
                 {
-                    HouseAndCity = "-" + Gethouse;
+                    HouseAndCity = "-" + houseId;
                 }
-                else if (Gethouse == "all")
+                else if (houseId == "all")
                 {
-                    HouseAndCity = GetCity + "-";
+                    HouseAndCity = cityId + "-";
                 }
                 else
                 {
-                    HouseAndCity = GetCity + "-" + Gethouse;
+                    HouseAndCity = cityId + "-" + houseId;
                 }
 
                 ArrayList TempList = new ArrayList();

@@ -166,16 +166,16 @@ public class PrintListController : MonoBehaviour
 
     private bool ContainsBlueToothName(string BlueToothName)
     {
-        bool bvalue = false;
+        bool found = false;
         for (int i = 0; i < BlueToothNames.Count; i++)
         {
             if (BlueToothName.ToLower().Contains(BlueToothNames[i].ToLower()))
             {
-                bvalue = true;
+                found = true;
                 break;
             }
         }
-        return bvalue;
+        return found;
     }
 
     private void AddDeviceItem(string deviceName, string deviceAddress)
@@ -312,7 +312,7 @@ public class PrintListController : MonoBehaviour
         }
     }
 
-    public void DeleteItem(GameObject Item)
+    public void DeleteItem(GameObject itemObject)
     {
         XmlDocument doc = new XmlDocument();
         doc.Load(XMLPath);
@@ -321,11 +321,11 @@ public class PrintListController : MonoBehaviour
         for (int i = 0; i < list.Count; i++)
         {
             XmlNode node = list[i];
-            if (node.Attributes["id"].Value.ToString() == Item.name)
+            if (node.Attributes["id"].Value.ToString() == itemObject.name)
             {
                 File.Delete(GlobalClass.GetUser_PrintPath() + "/" + node.Attributes["filename"].Value.ToString());
                 root.RemoveChild(node);
-                Destroy(Item.gameObject);
+                Destroy(itemObject.gameObject);
                 break;
             }
         }
@@ -412,7 +412,7 @@ public class PrintListController : MonoBehaviour
         int byteWidth = width / 8;
         int height = tex.height;
         byte[] bmw = new byte[byteWidth * height];//存储BMW图像的数组
-        int[] windows = new int[8];//定义每8个像素块的数组
+        int[] pixelBits = new int[8];//定义每8个像素块的数组
 
         for (int h = 0; h < height; h++)
         {//高度
@@ -430,11 +430,10 @@ public class PrintListController : MonoBehaviour
                     {//否则标记为白色
                         gray = 1;
                     }
-                    windows[i] = gray;
+                    pixelBits[i] = gray;
                 }
                 //将单色数组转换成一个byte数据
-                byte by = (byte)((windows[7] * 128) + (windows[6] * 64) + (windows[5] * 32) + (windows[4] * 16) + (windows[3] * 8) + (windows[2] * 4) + (windows[1] * 2) + (windows[0]));
-                bmw[byteWidth * h + (byteWidth - 1 - bw)] = by;//图片数据存储完成
+                bmw[byteWidth * h + (byteWidth - 1 - bw)] = (byte)((pixelBits[7] * 128) + (pixelBits[6] * 64) + (pixelBits[5] * 32) + (pixelBits[4] * 16) + (pixelBits[3] * 8) + (pixelBits[2] * 4) + (pixelBits[1] * 2) + (pixelBits[0]));//图片数据存储完成
             }
         }
         return bmw;//返回BMW图像数组

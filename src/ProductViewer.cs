@@ -23,7 +23,7 @@ public class ProductViewer : MonoBehaviour
     /// Keys are product Ids that are left out of both the series lists and the search results. The
     /// table is empty unless the first Show overload replaces it.
     /// </summary>
-    Hashtable ToruleoutProductList = new Hashtable();
+    Hashtable excludedProducts = new Hashtable();
     
     /// <summary>
     /// 选择产品，可继续选择指定的颜色
@@ -34,7 +34,7 @@ public class ProductViewer : MonoBehaviour
         // This overload sets no limit, so PList.SelectCount keeps its default of -1 and any number
         // of products may be chosen.
         GameObject s = Instantiate(Resources.Load("ProductViewerCanvas")) as GameObject;
-        s.GetComponent<ProductViewer>().ToruleoutProductList = ToruleoutProduct;
+        s.GetComponent<ProductViewer>().excludedProducts = ToruleoutProduct;
         s.GetComponent<ProductViewer>().CallBack = callback;
     }
     /// <summary>
@@ -77,7 +77,7 @@ public class ProductViewer : MonoBehaviour
             ProductData temp = GlobalClass.ProductDictionary[k];
             // Scans the whole dictionary on every click. A product is listed when its ParentId
             // equals the menu id and its Id is not in the exclusion table.
-            if (temp.ParentId == parentid && !ToruleoutProductList.Contains(temp.Id))
+            if (temp.ParentId == parentid && !excludedProducts.Contains(temp.Id))
             {
                 products.Add(temp);
             }
@@ -110,7 +110,7 @@ public class ProductViewer : MonoBehaviour
             ProductData temp = GlobalClass.ProductDictionary[k];
             // Matching is a case-insensitive substring test on Name, so a search for "ab" finds
             // "XAB-1".
-            if (temp.Name.ToUpper().Contains(SelectText.ToUpper()) && !ToruleoutProductList.Contains(temp.Id))
+            if (temp.Name.ToUpper().Contains(SelectText.ToUpper()) && !excludedProducts.Contains(temp.Id))
             {
                 products.Add(temp);
             }

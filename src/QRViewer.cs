@@ -19,15 +19,15 @@ public class QRViewer : MonoBehaviour
     [System.NonSerialized] public string CameraResultText = string.Empty;//摄像头二维码数据
     [System.NonSerialized] public string InputResultText = string.Empty;//输入二维码数据
 
-    private int W;
-    private int H;
+    private int frameWidth;
+    private int frameHeight;
     [System.NonSerialized] public Quaternion baseRotation;
 
     private ZXing.BarcodeReader QR = null;// 二维码扫描API
 
     [System.NonSerialized] public volatile bool ScanQRState = false;//扫描状态
     [System.NonSerialized] public bool StartInput = false;//输入开关
-    private bool Stop = false;
+    private bool stopRequested = false;
     private bool IsWrite;
     private float FrameTime;
     private string inputTemp = string.Empty;
@@ -63,7 +63,7 @@ public class QRViewer : MonoBehaviour
     }
     IEnumerator Launch()
     {
-        Stop = false;
+        stopRequested = false;
         WebCamDevice[] devices = WebCamTexture.devices;
         if (devices.Length > 0)//检测到摄像机存在的情况下
         {
@@ -75,14 +75,14 @@ public class QRViewer : MonoBehaviour
             }
             CameraTexture.Play();//开始扫描
 
-            float B = CameraTexture.videoVerticallyMirrored ? -1f : 1f;
-            DisplayPicture.GetComponent<RectTransform>().localScale = new Vector3(1f, B, 1f);
-            while (!Stop)
+            float scaleY = CameraTexture.videoVerticallyMirrored ? -1f : 1f;
+            DisplayPicture.GetComponent<RectTransform>().localScale = new Vector3(1f, scaleY, 1f);
+            while (!stopRequested)
             {
                 if (CameraTexture.didUpdateThisFrame && !ScanQRState)
                 {
-                    W = CameraTexture.width;
-                    H = CameraTexture.height;
+                    frameWidth = CameraTexture.width;
+                    frameHeight = CameraTexture.height;
                     ScanQRState = true;//开始扫描二维码
                     if (DisplayPicture.texture == null)
                         DisplayPicture.texture = CameraTexture;
@@ -109,7 +109,7 @@ public class QRViewer : MonoBehaviour
                         QR.Options.TryHarder = false;
                     }
                     //识别扫描到的数据
-                    CameraResultText = QR.Decode(Picturecolor, W, H).Text;
+                    CameraResultText = QR.Decode(Picturecolor, frameWidth, frameHeight).Text;
                     if (!string.IsNullOrEmpty(CameraResultText))
                         break;
                 }
@@ -140,7 +140,7 @@ public class QRViewer : MonoBehaviour
 
     void StopScanQR()//退出二维码扫描
     {
-        Stop = true;
+        stopRequested = true;
         StartInput = false;
         ScanQRState = false;
         CameraResultText = string.Empty;

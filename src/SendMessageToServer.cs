@@ -73,10 +73,10 @@ public class SendMessageToServer : MonoBehaviour {
         yield return NetworkObject;
         if (string.IsNullOrEmpty(NetworkObject.error))
         {
-            string[] Str = NetworkObject.text.Split('*');
-            if (Str.Length == 2 && Str[0] == "1")
+            string[] parts = NetworkObject.text.Split('*');
+            if (parts.Length == 2 && parts[0] == "1")
             {
-                OpenSceneId = Str[1];
+                OpenSceneId = parts[1];
                 //添加点击统计
                 if (GlobalClass.SceneClicks.Contains(Scene_id))
                 {

@@ -13,7 +13,7 @@ public class Server : MonoBehaviour
 {
 	public GameObject UI;
 	public Text MessageText;
-	private float shotIndex;
+	private float elapsed;
     [SerializeField,Header("是否支持触摸")]
     public bool EnableTouch = false;//是否支持触摸
 
@@ -34,8 +34,7 @@ public class Server : MonoBehaviour
         if (!File.Exists(FilePath))
         {
             UI.SetActive(true);
-            string Text = Resources.Load<TextAsset>("TextAssets/Url").text;
-            string urls = GlobalClass.DESCodePHP(Text,Key);
+            string urls = GlobalClass.DESCodePHP(Resources.Load<TextAsset>("TextAssets/Url").text,Key);
             URLS = urls.Split(new char[] { '*' });
 
             GetURL();
@@ -47,19 +46,18 @@ public class Server : MonoBehaviour
             {
                 string urlsTmp = System.IO.File.ReadAllText(FilePath);
                 string urls = GlobalClass.DESCodePHP(urlsTmp,GlobalClass.MD5Encrypt(UserDataHelper.AppBrand).Substring(0, 8).ToUpper());
-                string[] url = urls.Split(new char[] { '*' });
+                string[] urlParts = urls.Split(new char[] { '*' });
 
-                GlobalClass.NetworkUrl = url[0];
-                GlobalClass.AppUpdateUrl = url[1];
-                GlobalClass.DownURLReplace = url[2];
+                GlobalClass.NetworkUrl = urlParts[0];
+                GlobalClass.AppUpdateUrl = urlParts[1];
+                GlobalClass.DownURLReplace = urlParts[2];
                 SceneManager.LoadScene("Login");
             }
             catch
             {
                 UI.SetActive(true);
-                string Text = Resources.Load<TextAsset>("TextAssets/Url").text;
-                string Url = GlobalClass.DESCodePHP(Text,Key);
-                URLS = Url.Split(new char[] { '*' });
+                string urls = GlobalClass.DESCodePHP(Resources.Load<TextAsset>("TextAssets/Url").text,Key);
+                URLS = urls.Split(new char[] { '*' });
                 GetURL();
             }
         }
@@ -71,11 +69,11 @@ public class Server : MonoBehaviour
 	private void GetURL()
 	{
 
-        StartCoroutine(Net(0));
+        StartCoroutine(RequestDomain(0));
 
 	}
 
-    IEnumerator Net(int i)
+    IEnumerator RequestDomain(int i)
     {
         Debug.Log(i);
         WWWForm message = new WWWForm();
@@ -141,7 +139,7 @@ public class Server : MonoBehaviour
 
         i++;
 
-        StartCoroutine(Net(i));
+        StartCoroutine(RequestDomain(i));
 
     }
 
@@ -157,25 +155,25 @@ public class Server : MonoBehaviour
 
     void Update()
 	{
-		shotIndex += Time.deltaTime;
-		if (shotIndex > 0 && shotIndex < 0.5f)
+		elapsed += Time.deltaTime;
+		if (elapsed > 0 && elapsed < 0.5f)
 		{
 			MessageText.text = Message;
 		}
-		else if (shotIndex >= 0.5f && shotIndex < 1f)
+		else if (elapsed >= 0.5f && elapsed < 1f)
 		{
 			MessageText.text = Message + ".";
 		}
-		else if (shotIndex >= 1f && shotIndex < 1.5f)
+		else if (elapsed >= 1f && elapsed < 1.5f)
 		{
 			MessageText.text = Message + "..";
 		}
-		else if (shotIndex >= 1.5f && shotIndex < 2f)
+		else if (elapsed >= 1.5f && elapsed < 2f)
 		{
 			MessageText.text =  Message + "...";
 		}
 		else {
-			if (shotIndex >= 2f) shotIndex = 0;
+			if (elapsed >= 2f) elapsed = 0;
 		}
 	}
 }

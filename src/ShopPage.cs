@@ -102,8 +102,8 @@ public class ShopPage : PageListBase
 
             GameObjectItems[i].transform.Find("Collection").GetComponent<Toggle>().isOn = data.Favorite;
             GameObjectItems[i].transform.Find("Collection/Text").GetComponent<Text>().text = data.Favorite ? "已收藏" : "未收藏";
-            string[] urls = data.ImagePath.Split('/');
-            string FileName = urls[urls.Length - 1];
+            string[] pathParts = data.ImagePath.Split('/');
+            string FileName = pathParts[pathParts.Length - 1];
             string TempFilePath = GlobalClass.GetApp_Temp() + "/" + FileName;
             if (!File.Exists(TempFilePath))
             {

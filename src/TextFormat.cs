@@ -14,11 +14,6 @@ public class TextFormat : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        bool flag = Placeholder.enabled;
-        FormatText.enabled = flag;
-        if (flag)
-        {
-            FormatText.enabled = Placeholder.enabled;
-        }
+        FormatText.enabled = Placeholder.enabled;
 	}
 }
