@@ -21,7 +21,6 @@ public class AdjustColorController : MonoBehaviour
         var parentRect = transform.parent.GetComponent<RectTransform>();
         var mRect = GetComponent<RectTransform>();
         Vector2 MoveValue = new Vector2(parentRect.rect.max.x - mRect.rect.max.x, parentRect.rect.min.y - mRect.rect.min.y);
-        GetComponent<RectTransform>().anchoredPosition = MoveValue;
         if (LightMB.GetComponent<RectTransform>().anchoredPosition.x > 0)//在右边
         {
             MoveValue = new Vector2(parentRect.rect.min.x - mRect.rect.min.x, parentRect.rect.min.y - mRect.rect.min.y);

@@ -17,7 +17,7 @@ public class ApplicationController : MonoBehaviour {
     public static ApplicationController Init;
      
 
-    Thread UpdateClick;
+    Thread updateClickThread;
 
     /// <summary>
     /// 创建应用全局控制器
@@ -82,8 +82,8 @@ public class ApplicationController : MonoBehaviour {
                     clickResult.Add(SceneNode.Attributes["id"].Value, SceneNode.Attributes["usenum"].Value);
                 }
             }
-            UpdateClick = new Thread(new ParameterizedThreadStart(UpdateSceneClick));
-            UpdateClick.Start(clickResult);
+            updateClickThread = new Thread(new ParameterizedThreadStart(UpdateSceneClick));
+            updateClickThread.Start(clickResult);
             GlobalClass.SceneClicks = results;
         }
         yield return StartCoroutine("GetSceneClickCount");
@@ -91,12 +91,12 @@ public class ApplicationController : MonoBehaviour {
     /// <summary>
     /// 更新场景浏览次数
     /// </summary>
-    /// <param name="List"></param>
-    void UpdateSceneClick(object List)
+    /// <param name="clickCounts"></param>
+    void UpdateSceneClick(object clickCounts)
     {
         DataHelper dataHelper = new DataHelper();
-        Hashtable SceneList = (Hashtable)List;
-        foreach (DictionaryEntry de in SceneList)
+        Hashtable sceneClicks = (Hashtable)clickCounts;
+        foreach (DictionaryEntry de in sceneClicks)
         {
             dataHelper.UpdateSceneClick(de.Key.ToString(), de.Value.ToString());
         }
@@ -105,9 +105,9 @@ public class ApplicationController : MonoBehaviour {
 
     private void OnDestroy()
     {
-        if (UpdateClick != null)
+        if (updateClickThread != null)
         {
-            UpdateClick.Abort();
+            updateClickThread.Abort();
         }
     }
         

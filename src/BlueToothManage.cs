@@ -119,10 +119,10 @@ public class BlueToothManage
         }
     }
 
-    Quaternion qpq(Vector3 axis, Quaternion rotaion, float c)
+    Quaternion RotateAroundAxis(Vector3 axis, Quaternion rotaion, float angleDegrees)
     {
-        axis *= Mathf.Sin(Mathf.Deg2Rad * (c / 2));
-        Quaternion rot = new Quaternion(axis.x, axis.y, axis.z, Mathf.Cos(Mathf.Deg2Rad * (c / 2)));
+        axis *= Mathf.Sin(Mathf.Deg2Rad * (angleDegrees / 2));
+        Quaternion rot = new Quaternion(axis.x, axis.y, axis.z, Mathf.Cos(Mathf.Deg2Rad * (angleDegrees / 2)));
         return rot * rotaion;
     }
 }

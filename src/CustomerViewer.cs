@@ -12,8 +12,8 @@ public class CustomerViewer : MonoBehaviour {
     ArrayList MainItems = new ArrayList();
     string SelectText = string.Empty;
     public static void Show(UnityAction<string[]> callback) {
-        GameObject Item = Instantiate(Resources.Load("CustomerCanvas")) as GameObject;
-        Item.GetComponent<CustomerViewer>().CallBack = callback;
+        GameObject canvas = Instantiate(Resources.Load("CustomerCanvas")) as GameObject;
+        canvas.GetComponent<CustomerViewer>().CallBack = callback;
     }
     void Start() {
         StartCoroutine(IStart());
@@ -39,8 +39,8 @@ public class CustomerViewer : MonoBehaviour {
                     xml.LoadXml(WWWResult.text);
                     XmlNodeList xnl = xml.SelectSingleNode("note").ChildNodes;
                     MainItems.Clear();
-                    foreach (XmlNode xnf in xnl) {
-                        MainItems.Add(new CustomerData(xnf.Attributes["id"].Value, xnf.Attributes["title"].Value, xnf.Attributes["phone"].Value, xnf.Attributes["address"].Value));
+                    foreach (XmlNode node in xnl) {
+                        MainItems.Add(new CustomerData(node.Attributes["id"].Value, node.Attributes["title"].Value, node.Attributes["phone"].Value, node.Attributes["address"].Value));
                     }
                     CPage.SetItems(new ArrayList(MainItems));
                 }

@@ -39,7 +39,7 @@ public class ItemOrderController : MonoBehaviour
     //产品列表
     private List<string> ProductIds;
     //VIP产品列表
-    private List<VIPShopData> VIPProdctIds;
+    private List<VIPShopData> VIPProducts;
 
     private string OId = string.Empty;  //订单json数据中包含的订单号ID
 
@@ -57,17 +57,17 @@ public class ItemOrderController : MonoBehaviour
 
     static public void Show(List<string> Ids,string url)//显示订
     {
-        GameObject GifObject = Instantiate(Resources.Load("ItemOrderCanvas")) as GameObject;
-        GifObject.GetComponent<ItemOrderController>().ProductIds = Ids;
-        GifObject.GetComponent<ItemOrderController>().NetAddressUrl = url;
+        GameObject orderCanvas = Instantiate(Resources.Load("ItemOrderCanvas")) as GameObject;
+        orderCanvas.GetComponent<ItemOrderController>().ProductIds = Ids;
+        orderCanvas.GetComponent<ItemOrderController>().NetAddressUrl = url;
     }
-    static public void Show(List<VIPShopData> Ids, string url, bool FromShopCar=false)//显示订
+    static public void Show(List<VIPShopData> products, string url, bool FromShopCar=false)//显示订
     {
-        GameObject GifObject = Instantiate(Resources.Load("VIPItemOrderCanvas")) as GameObject;
-        GifObject.GetComponent<ItemOrderController>().VIPProdctIds = Ids;
-        GifObject.GetComponent<ItemOrderController>().NetAddressUrl = url;
-        GifObject.GetComponent<ItemOrderController>().IsVIP = true;
-        GifObject.GetComponent<ItemOrderController>().FromShopCar = FromShopCar;
+        GameObject orderCanvas = Instantiate(Resources.Load("VIPItemOrderCanvas")) as GameObject;
+        orderCanvas.GetComponent<ItemOrderController>().VIPProducts = products;
+        orderCanvas.GetComponent<ItemOrderController>().NetAddressUrl = url;
+        orderCanvas.GetComponent<ItemOrderController>().IsVIP = true;
+        orderCanvas.GetComponent<ItemOrderController>().FromShopCar = FromShopCar;
     }
 
     void Start()
@@ -186,43 +186,43 @@ public class ItemOrderController : MonoBehaviour
             {
                 string Id = ProductIds[i];
                 ProductData Value = GlobalClass.ProductDictionary[Id];
-                Sprite tex = ImageTool.LoadSpritSelfZoomByPath(Value.Image, 200,200,false,true);
-                SceneImage.sprite = tex;
-                GameObject SceneCell = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
-                SceneCell.name = Id;
-                SceneCell.transform.SetParent(ProductList, false);
-                SceneCell.transform.Find("ProductText").GetComponent<Text>().text = "编号：" + Value.Name + "\n尺寸：" + Value.Size;
-                SceneCell.transform.Find("ProductImage").GetComponent<Image>().sprite = tex;
-                SceneCell.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
-                SceneCell.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
-                SceneCell.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
+                Sprite sprite = ImageTool.LoadSpritSelfZoomByPath(Value.Image, 200,200,false,true);
+                SceneImage.sprite = sprite;
+                GameObject productCell = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
+                productCell.name = Id;
+                productCell.transform.SetParent(ProductList, false);
+                productCell.transform.Find("ProductText").GetComponent<Text>().text = "编号：" + Value.Name + "\n尺寸：" + Value.Size;
+                productCell.transform.Find("ProductImage").GetComponent<Image>().sprite = sprite;
+                productCell.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
+                productCell.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
+                productCell.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
                 string Price = Value.Price == string.Empty ? "0" : Value.Price;
-                SceneCell.transform.Find("PriceInputField").GetComponent<InputField>().text = Price;
-                SceneCell.GetComponent<OrderProduct>().Price = float.Parse(Price);
+                productCell.transform.Find("PriceInputField").GetComponent<InputField>().text = Price;
+                productCell.GetComponent<OrderProduct>().Price = float.Parse(Price);
                 CalculateTotal();
             }
         }
         else
         {
-            for (int i = 0; i < VIPProdctIds.Count; i++)
+            for (int i = 0; i < VIPProducts.Count; i++)
             {
-                VIPShopData Value = VIPProdctIds[i];
-                Sprite tex = ImageTool.CreatSprite(Value.Image);
-                SceneImage.sprite = tex;
-                GameObject SceneCell = Instantiate(Resources.Load("Order/VIPOrderProductBase")) as GameObject;
-                SceneCell.name = Value.Id;
-                SceneCell.transform.SetParent(ProductList, false);
-                SceneCell.transform.Find("ProductText").GetComponent<Text>().text = "编号：" + Value.Name;
-                SceneCell.GetComponent<OrderProduct>().SetZengZhi(Value.ZZPrice, Value.ZZText);
-                SceneCell.transform.Find("ProductImage").GetComponent<Image>().sprite = tex;
-                SceneCell.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
-                SceneCell.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
-                SceneCell.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
+                VIPShopData Value = VIPProducts[i];
+                Sprite sprite = ImageTool.CreatSprite(Value.Image);
+                SceneImage.sprite = sprite;
+                GameObject productCell = Instantiate(Resources.Load("Order/VIPOrderProductBase")) as GameObject;
+                productCell.name = Value.Id;
+                productCell.transform.SetParent(ProductList, false);
+                productCell.transform.Find("ProductText").GetComponent<Text>().text = "编号：" + Value.Name;
+                productCell.GetComponent<OrderProduct>().SetZengZhi(Value.ZZPrice, Value.ZZText);
+                productCell.transform.Find("ProductImage").GetComponent<Image>().sprite = sprite;
+                productCell.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
+                productCell.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
+                productCell.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
                 float Price = Value.Price;
-                SceneCell.transform.Find("PriceInputField").GetComponent<InputField>().text = Value.Price.ToString("0.00");
-                SceneCell.GetComponent<OrderProduct>().Price = Price;
-                SceneCell.GetComponent<OrderProduct>().Sum = int.Parse(Value.Sum);
-                SceneCell.transform.Find("SumInputField").GetComponent<InputField>().text = Value.Sum;
+                productCell.transform.Find("PriceInputField").GetComponent<InputField>().text = Value.Price.ToString("0.00");
+                productCell.GetComponent<OrderProduct>().Price = Price;
+                productCell.GetComponent<OrderProduct>().Sum = int.Parse(Value.Sum);
+                productCell.transform.Find("SumInputField").GetComponent<InputField>().text = Value.Sum;
                 CalculateTotal();
             }
         }
@@ -441,23 +441,23 @@ public class ItemOrderController : MonoBehaviour
         string ProductSring = string.Empty;
         for (int i = 0; i < ProductList.childCount; i++)
         {
-            OrderProduct Product = ProductList.GetChild(i).GetComponent<OrderProduct>();
-            string Price = Product.Price.ToString();
-            string Sum = Product.Sum.ToString();
-            string Note = Product.Note;
+            OrderProduct orderProduct = ProductList.GetChild(i).GetComponent<OrderProduct>();
+            string Price = orderProduct.Price.ToString();
+            string Sum = orderProduct.Sum.ToString();
+            string Note = orderProduct.Note;
             string Id = ProductList.GetChild(i).name;
-            ProductSring = ProductSring + Id + '*' + Price + '*' + Sum + '*' + Note + '*' + Product.ZengZhiString;
+            ProductSring = ProductSring + Id + '*' + Price + '*' + Sum + '*' + Note + '*' + orderProduct.ZengZhiString;
             if (i != ProductList.childCount - 1)
             {
                 ProductSring = ProductSring + '$';
             }
         }
-        byte[] ImageStream = SceneImage.sprite.texture.EncodeToPNG();
+        byte[] imageBytes = SceneImage.sprite.texture.EncodeToPNG();
 
         WWWForm message = new WWWForm();
         message.AddField("a", "orderadd");
         message.AddField("type", IsVIP ? "1" : "0");
-        message.AddBinaryData("post", ImageStream);
+        message.AddBinaryData("post", imageBytes);
         message.AddField("pro", ProductSring);
 
         //是否从购物车结算的订单，0=不是，1=是
@@ -472,7 +472,7 @@ public class ItemOrderController : MonoBehaviour
         message.AddField("total", OrderTotal.ToString());
         message.AddField("username", UserDataHelper.User_Name);
 
-        Debug.Log("post:" + ImageStream.Length.ToString() + "\npro:" + ProductSring + "\nshipping:" + Way +
+        Debug.Log("post:" + imageBytes.Length.ToString() + "\npro:" + ProductSring + "\nshipping:" + Way +
                     "\nother:" + OtherExpenses.text + "\nremaks:" + NoteInput.text + "\nsname:" + CustomerName +
                     "\nsaddress:" + CustomerAddress + "\nstel:" + CustomerPhone + "\ntotal:" + OrderTotal.ToString() +
                     "\nusername:" + UserDataHelper.User_Name);
@@ -600,21 +600,21 @@ public class ItemOrderController : MonoBehaviour
             if (GlobalClass.ProductDictionary.ContainsKey(ProductId))
             {
                 ProductData data = GlobalClass.ProductDictionary[ProductId];
-                GameObject SceneCell = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
-                SceneCell.name = ProductId;
-                SceneCell.transform.SetParent(ProductList, false);
-                SceneCell.transform.Find("ProductText").GetComponent<Text>().text = "编号：" + data.Name + "\n尺寸：" + data.Size;
+                GameObject productCell = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
+                productCell.name = ProductId;
+                productCell.transform.SetParent(ProductList, false);
+                productCell.transform.Find("ProductText").GetComponent<Text>().text = "编号：" + data.Name + "\n尺寸：" + data.Size;
                 LoadTexture = new WWW("file://"+GlobalClass.EscapeURL(data.Image));
                 yield return LoadTexture;
                 if (string.IsNullOrEmpty(LoadTexture.error))
                 {
-                    SceneCell.transform.Find("ProductImage").GetComponent<Image>().sprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 60, 60,true,true);
+                    productCell.transform.Find("ProductImage").GetComponent<Image>().sprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 60, 60,true,true);
                 }
-                SceneCell.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
-                SceneCell.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
-                SceneCell.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
-                SceneCell.transform.Find("PriceInputField").GetComponent<InputField>().text = data.Price;
-                SceneCell.GetComponent<OrderProduct>().PriceEndEdit();
+                productCell.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
+                productCell.transform.Find("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
+                productCell.transform.Find("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
+                productCell.transform.Find("PriceInputField").GetComponent<InputField>().text = data.Price;
+                productCell.GetComponent<OrderProduct>().PriceEndEdit();
             }
         }
 

@@ -195,10 +195,10 @@ public class JSQController : MonoBehaviour
                                         AreaSize += WHeight * WWidth * WSum;
                                     }
 
-                                    float Total = (2 * (Long + Width)) * Height;
-                                    if (AreaSize < Total)
+                                    float wallArea = (2 * (Long + Width)) * Height;
+                                    if (AreaSize < wallArea)
                                     {
-                                        float result = (Total - AreaSize) / ((tileHeight / 1000) * (tileWidth / 1000));
+                                        float result = (wallArea - AreaSize) / ((tileHeight / 1000) * (tileWidth / 1000));
                                         //向上取整
                                         if ((result % 1) > 0)
                                         {

@@ -199,29 +199,29 @@ public class OrderController : MonoBehaviour
         yield return LoadTexture;
         if (string.IsNullOrEmpty(LoadTexture.error))
         {
-            int hh = Mathf.FloorToInt(200 * (float)LoadTexture.texture.height / (float)LoadTexture.texture.width);
-            SceneImage.sprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 200, hh);
+            int scaledHeight = Mathf.FloorToInt(200 * (float)LoadTexture.texture.height / LoadTexture.texture.width);
+            SceneImage.sprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 200, scaledHeight);
         }
         ClearList(ProductList);
 
         string xmlpath = planPath + "/ProgramList.xml";
-        WWW LoadXml = new WWW("file://" + GlobalClass.EscapeURL(xmlpath));
-        yield return LoadXml;
-        if (string.IsNullOrEmpty(LoadXml.error))
+        WWW xmlRequest = new WWW("file://" + GlobalClass.EscapeURL(xmlpath));
+        yield return xmlRequest;
+        if (string.IsNullOrEmpty(xmlRequest.error))
         {
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
-            xmldoc.LoadXml(LoadXml.text);
+            xmldoc.LoadXml(xmlRequest.text);
             XmlNodeList nodes = xmldoc.SelectSingleNode("note").ChildNodes;
-            System.Collections.Hashtable Products = new System.Collections.Hashtable();
+            System.Collections.Hashtable seenIds = new System.Collections.Hashtable();
             foreach (XmlNode node in nodes)
             {
                 if (node.Name == "product")
                 {
                     string ProductId = node.Attributes["name"].Value.Split(new char[] { '*' })[0];
-                    if (!Products.Contains(ProductId))
+                    if (!seenIds.Contains(ProductId))
                     {
-                        Products.Add(ProductId, null);
+                        seenIds.Add(ProductId, null);
                         if (GlobalClass.ProductDictionary.ContainsKey(ProductId))
                         {
                             ProductData data = GlobalClass.ProductDictionary[ProductId];
@@ -258,7 +258,7 @@ public class OrderController : MonoBehaviour
         else
         {
             UguiWaitingBox.Close();
-            UguiMessageBox.Show("提示", LoadXml.error, UguiMessageButtonStyle.Ok, (UguiMessageButton MessageButton) =>
+            UguiMessageBox.Show("提示", xmlRequest.error, UguiMessageButtonStyle.Ok, (UguiMessageButton MessageButton) =>
             {
                 UIWindows.gameObject.SetActive(true);
             });
@@ -269,16 +269,16 @@ public class OrderController : MonoBehaviour
     /// </summary>
     public void CalculateTotal()
     {
-        float sm = 0;
+        float total = 0;
         for (int i = 0; i < ProductList.childCount; i++)
         {
             float pPrice = ProductList.GetChild(i).GetComponent<OrderProduct>().Price;
             int pSum = ProductList.GetChild(i).GetComponent<OrderProduct>().Sum;
-            sm = sm + (pPrice * pSum);
+            total = total + (pPrice * pSum);
         }
-        sm += float.Parse(OtherExpenses.text);
-        Total.text = sm.ToString();
-        OrderTotal = sm;
+        total += float.Parse(OtherExpenses.text);
+        Total.text = total.ToString();
+        OrderTotal = total;
     }
 
     /// <summary>
@@ -509,11 +509,11 @@ public class OrderController : MonoBehaviour
             }
         }
         byte[] Img = File.ReadAllBytes(PlanPath + "/SceneImage.jpg");
-        byte[] Card = File.ReadAllBytes(PlanPath + "/ProgramList.xml");
+        byte[] programListBytes = File.ReadAllBytes(PlanPath + "/ProgramList.xml");
         WWWForm message = new WWWForm();
         message.AddField("a", "orderadd");
         message.AddBinaryData("post", Img);
-        message.AddBinaryData("paving", Card, "ProgramList.xml");
+        message.AddBinaryData("paving", programListBytes, "ProgramList.xml");
         message.AddField("pro", pro);
         message.AddField("shipping", Way);
         message.AddField("other", OtherExpenses.text);
@@ -621,12 +621,12 @@ public class OrderController : MonoBehaviour
     /// </summary>
     public void ShowAddProduct()
     {
-        System.Collections.Hashtable List = new System.Collections.Hashtable();
+        System.Collections.Hashtable selectedIds = new System.Collections.Hashtable();
         for (int i = 0; i < ProductList.childCount; i++)
         {
-            List.Add(ProductList.GetChild(i).name, null);
+            selectedIds.Add(ProductList.GetChild(i).name, null);
         }
-        ProductViewer.Show(List, (ArrayList Items) =>
+        ProductViewer.Show(selectedIds, (ArrayList Items) =>
         {
             StartCoroutine(CreatProduct(Items));
         });

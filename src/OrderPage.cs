@@ -181,18 +181,18 @@ public class OrderPage : PageListBase
     /// </summary>
     public override void DeleteUpdateItems(int index, int ItemsIndex)
     {
-        for (int item = index; item < pageItems; item++)
+        for (int slot = index; slot < pageItems; slot++)
         {
             //判断数据库的项目是否已经全部加载到界面
             if (ItemsIndex < Items.Count)
             {
-                if (item < pageItems - 1)
+                if (slot < pageItems - 1)
                 {
                     OrderData OD = (OrderData)Items[ItemsIndex];
-                    GameObjectItems[item].name = OD.OrderId;
-                    Sprite spr = GameObjectItems[item + 1].GetComponent<ManageOrderBase>().MinImage;
-                    GameObjectItems[item].GetComponent<ManageOrderBase>().SetOrderInformation(OD.OrderNumber, OD.OrderTime, OD.OrderWay, OD.OrderTotal, OD.OrderPay, OD.OrderState, OD.CustomerName, OD.CustomerPhone, OD.CustomerAddress, spr, OD.OrderBigImage);
-                    GameObjectItems[item].SetActive(true);
+                    GameObjectItems[slot].name = OD.OrderId;
+                    Sprite spr = GameObjectItems[slot + 1].GetComponent<ManageOrderBase>().MinImage;
+                    GameObjectItems[slot].GetComponent<ManageOrderBase>().SetOrderInformation(OD.OrderNumber, OD.OrderTime, OD.OrderWay, OD.OrderTotal, OD.OrderPay, OD.OrderState, OD.CustomerName, OD.CustomerPhone, OD.CustomerAddress, spr, OD.OrderBigImage);
+                    GameObjectItems[slot].SetActive(true);
                 }
                 else
                 {
@@ -201,7 +201,7 @@ public class OrderPage : PageListBase
             }
             else
             {
-                ClearItem(GameObjectItems[item]);
+                ClearItem(GameObjectItems[slot]);
                 break;
             }
             ItemsIndex++;

@@ -32,9 +32,9 @@ public class PrintProductController : MonoBehaviour
 
     public static void Show(string url, string number, string brand, string size, UnityAction<Texture2D> _callback = null)
     {
-        GameObject TsimpleText = GameObject.Instantiate(Resources.Load("PrientProductCanvas")) as GameObject;
-        TsimpleText.name = "PrientProductCanvas";
-        TsimpleText.GetComponent<PrintProductController>().setInformation(url, number, brand, size, _callback);
+        GameObject canvas = GameObject.Instantiate(Resources.Load("PrientProductCanvas")) as GameObject;
+        canvas.name = "PrientProductCanvas";
+        canvas.GetComponent<PrintProductController>().setInformation(url, number, brand, size, _callback);
     }
 
     public void setInformation(string url, string number, string brand, string size, UnityAction<Texture2D> _callback)

@@ -164,14 +164,14 @@ public class Product : MonoBehaviour {
 			ProductInformation.transform.Find("PricePanel/ProductPrice").GetComponent<Text>().text = "￥"+data.Price;
 			ProductShareUrl	= GlobalClass.NetworkUrl +  "/front/?a=product&id=" + id+"&brandid="+UserDataHelper.Brand;
 			ProductInformation.transform.Find("QrCodeImage").GetComponent<RawImage>().texture = QRTool.CreatQRTextureForString( ProductShareUrl);
-			GameObject powerButton = Instantiate(Resources.Load("Prefabs/ProductMinBtn")) as GameObject;
-			powerButton.name ="product";
-			powerButton.transform.SetParent(MinImageList);
-			powerButton.transform.localScale = new Vector3(1,1,1);
-			powerButton.transform.localPosition = Vector3.zero;
-			powerButton.GetComponent<ProductMinImage>().ImagePath =data.Image;
-			powerButton.GetComponent<Toggle>().group = MinImageList.GetComponent<ToggleGroup>();
-			powerButton.GetComponent<ToggleValueChange>().ValueChange += ChangeImage;
+			GameObject mainImageButton = Instantiate(Resources.Load("Prefabs/ProductMinBtn")) as GameObject;
+			mainImageButton.name ="product";
+			mainImageButton.transform.SetParent(MinImageList);
+			mainImageButton.transform.localScale = new Vector3(1,1,1);
+			mainImageButton.transform.localPosition = Vector3.zero;
+			mainImageButton.GetComponent<ProductMinImage>().ImagePath =data.Image;
+			mainImageButton.GetComponent<Toggle>().group = MinImageList.GetComponent<ToggleGroup>();
+			mainImageButton.GetComponent<ToggleValueChange>().ValueChange += ChangeImage;
 			for(int a =0;a<data.PeiJianList.Count;a++){
 				GameObject btn = Instantiate(Resources.Load("Prefabs/ProductContentBtn")) as GameObject;
 				btn.name ="peijian"+a.ToString();
@@ -194,14 +194,14 @@ public class Product : MonoBehaviour {
 				btn.GetComponent<Toggle>().group = MinImageList.GetComponent<ToggleGroup>();
 				btn.GetComponent<ToggleValueChange>().ValueChange += ChangeImage;
 			}
-			powerButton.GetComponent<Toggle>().isOn = true;
+			mainImageButton.GetComponent<Toggle>().isOn = true;
 		}
 	}
 	public	void	SceneBtn_Click(){
 		ProductController.ProductId = ProductId;
 		MenuController.Init.SelectPeiDeng();
 	}
-	public	void	XiaoGuoShow_Click(Image XG){
+	public	void	XiaoGuoShow_Click(Image effectImage){
 		string ProducnName = ProductInformation.transform.Find("ProducnName").GetComponent<Text>().text;
 		string ProductSize = ProductInformation.transform.Find("ProductSize").GetComponent<Text>().text;
 		string ShowText = string.Empty;
@@ -211,7 +211,7 @@ public class Product : MonoBehaviour {
 		if (!string.IsNullOrEmpty (ProductSize)) {
 			ShowText+= "产品尺寸："+ProductSize;
 		}
-		uguiShowProduct.Show (XG.sprite, ShowText);
+		uguiShowProduct.Show (effectImage.sprite, ShowText);
 	}
 	
 	public	void	ChangeImage(Toggle Tog){
@@ -407,13 +407,13 @@ public class Product : MonoBehaviour {
 			Debug.Log(ResultWWW.text);
 			UguiWaitingBox.Close ();
 			if (string.IsNullOrEmpty (ResultWWW.error)) {
-				string[] Array = ResultWWW.text.Split ('*');
-				switch (Array [0]) {
+				string[] parts = ResultWWW.text.Split ('*');
+				switch (parts [0]) {
 				case "-1":
-					UguiMessageBox.Show("提示",Array [1]);
+					UguiMessageBox.Show("提示",parts [1]);
 					break;
 				case "1":
-						ItemOrderController.Show(Ids,Array [1]);
+						ItemOrderController.Show(Ids,parts [1]);
 					break;
 				}
 			} else {

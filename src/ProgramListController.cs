@@ -26,13 +26,13 @@ public class ProgramListController : MonoBehaviour
 
         ClearList(ProgramList);
         ProgramList.anchoredPosition = new Vector2(0, 0);
-        WWW LoadXml = new WWW("file://" + GlobalClass.EscapeURL(xmlpath));
-        yield return LoadXml;
-        if (string.IsNullOrEmpty(LoadXml.error))
+        WWW xmlRequest = new WWW("file://" + GlobalClass.EscapeURL(xmlpath));
+        yield return xmlRequest;
+        if (string.IsNullOrEmpty(xmlRequest.error))
         {
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
-            xmldoc.LoadXml(LoadXml.text);
+            xmldoc.LoadXml(xmlRequest.text);
             XmlNodeList nodes = xmldoc.SelectSingleNode("note").ChildNodes;
             WWW LoadTexture = null;
             int i = 1;
@@ -53,8 +53,8 @@ public class ProgramListController : MonoBehaviour
                         go.transform.Find("ProductName").GetComponent<Text>().text = data.Name;
                         if (!string.IsNullOrEmpty(data.Price))
                         {
-                            Text priceText = go.transform.Find("ProductSize").GetComponent<Text>();
-                            priceText.text += "\n价格(元)：" + data.Price;
+                            Text sizeText = go.transform.Find("ProductSize").GetComponent<Text>();
+                            sizeText.text += "\n价格(元)：" + data.Price;
                         }
                         LoadTexture = new WWW("file://" + GlobalClass.EscapeURL(data.Image));
                         yield return LoadTexture;
@@ -70,7 +70,7 @@ public class ProgramListController : MonoBehaviour
         }
         else
         {
-            Debug.Log(LoadXml.error);
+            Debug.Log(xmlRequest.error);
         }
         Resources.UnloadUnusedAssets();
         OrderWindows.SetActive(false);

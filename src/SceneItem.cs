@@ -355,7 +355,6 @@ public class ScenePage : PageListBase
         SceneItem TargetItem = Item.GetComponent<SceneItem>();
         string FilePath = GlobalClass.GetApp_FilePath() + "/" + TargetItem.Data.Scene_Path;
         string SceneNumber = TargetItem.Data.Scene_Number;
-        string SceneId = Item.name;
         Texture2D TextureItem = ImageTool.LoadTexture2DByPath(FilePath, true);
         TextureItem.name = SceneNumber;//动态编号，以场景编号为文件空间名
         MainController.DefaultBackGroud = TextureItem;
@@ -372,10 +371,9 @@ public class ScenePage : PageListBase
     private IEnumerator OpenHX(GameObject Item)
     {
         SceneItem TargetItem = Item.GetComponent<SceneItem>();
-        string Path = GlobalClass.GetApp_FilePath() + "/" + TargetItem.Data.Scene_Path;
-        string Name = TargetItem.Data.Scene_Number;
+        string filePath = GlobalClass.GetApp_FilePath() + "/" + TargetItem.Data.Scene_Path;
         string Id = Item.name;
-        string url = "file://" + GlobalClass.EscapeURL(Path);
+        string url = "file://" + GlobalClass.EscapeURL(filePath);
         string HXText = TargetItem.Data.Scene_Text;
         using (WWW LoadFile = new WWW(url))
         {
@@ -383,13 +381,13 @@ public class ScenePage : PageListBase
             if (string.IsNullOrEmpty(LoadFile.error))
             {//没有异常
                 ShowItem = Item;
-                HXFile File = PressData.DescSerialization<HXFile>(LoadFile.bytes);
+                HXFile hxFile = PressData.DescSerialization<HXFile>(LoadFile.bytes);
                 //创建组合数据
                 GameObject NewHx = Instantiate(Resources.Load("HX/HXBase")) as GameObject;
                 NewHx.name = Id;
                 NewHx.transform.SetParent(HXDetail.transform.Find("HXParent"), false);
                 HXDetail.SetActive(true);
-                NewHx.GetComponent<HXBase>().CreatBase(File);
+                NewHx.GetComponent<HXBase>().CreatBase(hxFile);
                 HXDetail.transform.Find("Title").GetComponent<Text>().text = HXText;
                 //通知服务器点击信息
                 SendMessageToServer.SendSceneMessage(ShowItem.GetComponent<SceneItem>());
@@ -417,7 +415,6 @@ public class ScenePage : PageListBase
         {
             if (MessageButton == UguiMessageButton.Ok)
             {
-                int ItemIndex = GetIndexInItems(Item);
                 try
                 {
                     SceneItem TargetItem = Item.GetComponent<SceneItem>();
@@ -486,15 +483,15 @@ public class ScenePage : PageListBase
     {
         string Id = Item.name;
         SceneItem TargetItem = Item.GetComponent<SceneItem>();
-        string Path = GlobalClass.GetApp_Temp() + "/" + Id + ".jpg";
-        if (File.Exists(Path))
+        string filePath = GlobalClass.GetApp_Temp() + "/" + Id + ".jpg";
+        if (File.Exists(filePath))
         {
-            uguiShowProduct.Show("file://" + GlobalClass.EscapeURL(Path), TargetItem.UISceneNumberText.text);
+            uguiShowProduct.Show("file://" + GlobalClass.EscapeURL(filePath), TargetItem.UISceneNumberText.text);
 
         }
         else
         {
-            LoadBigImage(Id, Path, TargetItem.UISceneNumberText.text);
+            LoadBigImage(Id, filePath, TargetItem.UISceneNumberText.text);
         }
         //强制取消Item高亮状态
         ExecuteEvents.Execute<IPointerExitHandler>(Item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);

@@ -210,8 +210,8 @@ public class ShopController : MonoBehaviour
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
                 xmlDoc.LoadXml(wwwResult.text);
-                XmlNode url = xmlDoc.SelectSingleNode("note/url");
-                SrcUrl = url.Attributes["src"].Value;
+                XmlNode urlNode = xmlDoc.SelectSingleNode("note/url");
+                SrcUrl = urlNode.Attributes["src"].Value;
                 Page.ImageNetUrl = SrcUrl;
                 XmlNode Xml = xmlDoc.SelectSingleNode("note");
                 XmlNodeList Xmls = Xml.SelectNodes("xml");
@@ -230,18 +230,18 @@ public class ShopController : MonoBehaviour
         });
     }
 
-    IEnumerator LoadData(XmlNodeList notes)
+    IEnumerator LoadData(XmlNodeList nodes)
     {
         ArrayList Items = new ArrayList();
         yield return new WaitForThreadedTask(() =>
         {
-            foreach (XmlNode Item in notes)
+            foreach (XmlNode node in nodes)
             {
-                string cid = Item.Attributes["cid"].Value;
-                string title = Item.Attributes["title"].Value;
-                string price = Item.Attributes["price"].Value;
-                string favorite = Item.Attributes["favorite"].Value;
-                string src = Item.Attributes["src"].Value;
+                string cid = node.Attributes["cid"].Value;
+                string title = node.Attributes["title"].Value;
+                string price = node.Attributes["price"].Value;
+                string favorite = node.Attributes["favorite"].Value;
+                string src = node.Attributes["src"].Value;
                 Items.Add(new ShopData(cid, title, price, favorite, src));
             }
         }, System.Threading.ThreadPriority.Normal);
@@ -273,8 +273,8 @@ public class ShopController : MonoBehaviour
                     XmlDocument xmlDoc = new XmlDocument();
                     xmlDoc.XmlResolver = null;
                     xmlDoc.LoadXml(wwwResult.text);
-                    XmlNode url = xmlDoc.SelectSingleNode("note/url");
-                    SrcUrl = url.Attributes["src"].Value;
+                    XmlNode urlNode = xmlDoc.SelectSingleNode("note/url");
+                    SrcUrl = urlNode.Attributes["src"].Value;
                     Page.ImageNetUrl = SrcUrl;
                     XmlNode Xml = xmlDoc.SelectSingleNode("note");
                     XmlNodeList Xmls = Xml.SelectNodes("xml");
