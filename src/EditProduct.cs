@@ -182,8 +182,8 @@ public class EditProduct : MonoBehaviour {
                             rootnote.Attributes["version"].Value = ResultData[5];
                         else
                         {
-                            XmlElement xely = (XmlElement)rootnote;
-                            xely.SetAttribute("version", ResultData[5]);
+                            XmlElement rootElement = (XmlElement)rootnote;
+                            rootElement.SetAttribute("version", ResultData[5]);
                         }
 
                         //增加Xml的节点

@@ -86,7 +86,7 @@ public class GlobalClass : MonoBehaviour
 	/// <summary>
 	/// DES加密向量
 	/// </summary>
-	private static byte[] Keys = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08 };
+	private static byte[] DesIV = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08 };
 
 	#endregion
 	static string _persistentDataPath;
@@ -193,7 +193,7 @@ public class GlobalClass : MonoBehaviour
 			{
 				doc.Load(GetXml_Path() + "/products_menu.xml");
 
-				XmlNode node = doc.SelectSingleNode("note") as XmlNode;
+				XmlNode node = doc.SelectSingleNode("note");
 				XmlElement newelement = doc.CreateElement("xml");
 				newelement.SetAttribute("title", "自定义产品");
 				newelement.SetAttribute("parentid", "6");
@@ -216,48 +216,48 @@ public class GlobalClass : MonoBehaviour
 					XmlDocument newdoc = new XmlDocument();
 					newdoc.XmlResolver = null;
 					newdoc.Load(GetUserProduct_Path() + "/products_content.xml");
-					XmlNodeList newnodes = (newdoc.SelectSingleNode("note") as XmlNode).ChildNodes;
+					XmlNodeList newnodes = newdoc.SelectSingleNode("note").ChildNodes;
 					for (int i = newnodes.Count - 1; i >= 0; i--)
 					{
 						XmlNode node = doc.ImportNode(newnodes[i], true);
-						(doc.SelectSingleNode("note") as XmlNode).AppendChild(node);
+						doc.SelectSingleNode("note").AppendChild(node);
 					}
 				}
 
 				//产品
-				XmlNodeList nodes = (doc.SelectSingleNode("note") as XmlNode).ChildNodes;
+				XmlNodeList nodes = doc.SelectSingleNode("note").ChildNodes;
 				ProductDictionary = new Dictionary<string, ProductData>();
 
 				for (int i = 0; i < nodes.Count; i++)
 				{
 					XmlNode node = nodes[i];
-					string cid = (node.Attributes["cid"] as XmlAttribute).Value;
-					string parentid = (node.Attributes["parentid"] as XmlAttribute).Value;
-					string title = (node.Attributes["title"] as XmlAttribute).Value;
-					string ptitle = (node.Attributes["ptitle"] as XmlAttribute).Value;
+					string cid = node.Attributes["cid"].Value;
+					string parentid = node.Attributes["parentid"].Value;
+					string title = node.Attributes["title"].Value;
+					string ptitle = node.Attributes["ptitle"].Value;
 					string path = GetProduct_Path();
 					if (parentid == UserProductPid)
 					{
 						path = GetUserProduct_Path();
 					}
 					Debug.Log(parentid + path);
-					string file = path + "/" + (node.Attributes["file"] as XmlAttribute).Value; //产品线稿
-					string src = path + "/" + (node.Attributes["src"] as XmlAttribute).Value;  //产品缩率图
-					string bigthumb = node.Attributes["bigthumb"] != null ? path + "/" + (node.Attributes["bigthumb"] as XmlAttribute).Value : string.Empty;//产品大图
-					string content = node.Attributes["content"] == null ? string.Empty : (node.Attributes["content"] as XmlAttribute).Value;//产品属性
-					string size = node.Attributes["size"] == null ? string.Empty : (node.Attributes["size"] as XmlAttribute).Value;
-					string weight = node.Attributes["weight"] == null ? string.Empty : (node.Attributes["weight"] as XmlAttribute).Value;
-					string price = node.Attributes["price"] == null || (node.Attributes["price"] as XmlAttribute).Value == "0" ? string.Empty : (node.Attributes["price"] as XmlAttribute).Value;
+					string file = path + "/" + node.Attributes["file"].Value; //产品线稿
+					string src = path + "/" + node.Attributes["src"].Value;  //产品缩率图
+					string bigthumb = node.Attributes["bigthumb"] != null ? path + "/" + node.Attributes["bigthumb"].Value : string.Empty;//产品大图
+					string content = node.Attributes["content"] == null ? string.Empty : node.Attributes["content"].Value;//产品属性
+					string size = node.Attributes["size"] == null ? string.Empty : node.Attributes["size"].Value;
+					string weight = node.Attributes["weight"] == null ? string.Empty : node.Attributes["weight"].Value;
+					string price = node.Attributes["price"] == null || node.Attributes["price"].Value == "0" ? string.Empty : node.Attributes["price"].Value;
 
 
 					ArrayList xiaoguo = new ArrayList();
 					int count = 1;
 					while (count > 0)
 					{
-						if ((node.Attributes["xiaoguo" + count.ToString()] != null) && ((node.Attributes["xiaoguo" + count.ToString()] as XmlAttribute).Value != string.Empty))
+						if ((node.Attributes["xiaoguo" + count.ToString()] != null) && (node.Attributes["xiaoguo" + count.ToString()].Value != string.Empty))
 						{
 							//产品效果图
-							xiaoguo.Add(GetProduct_Path() + "/" + (node.Attributes["xiaoguo" + count.ToString()] as XmlAttribute).Value);
+							xiaoguo.Add(GetProduct_Path() + "/" + node.Attributes["xiaoguo" + count.ToString()].Value);
 							count++;
 						}
 						else
@@ -270,16 +270,16 @@ public class GlobalClass : MonoBehaviour
 					ArrayList peijian = new ArrayList();
 					while (count > 0)
 					{
-						if ((node.Attributes["peijian" + count.ToString()] != null) && ((node.Attributes["peijian" + count.ToString()] as XmlAttribute).Value != string.Empty))
+						if ((node.Attributes["peijian" + count.ToString()] != null) && (node.Attributes["peijian" + count.ToString()].Value != string.Empty))
 						{
 							string pn = node.Attributes["pn" + count.ToString()] != null ?
-								(node.Attributes["pn" + count.ToString()] as XmlAttribute).Value : string.Empty;
+								node.Attributes["pn" + count.ToString()].Value : string.Empty;
 							//配件名称
 
 							string ps = node.Attributes["ps" + count.ToString()] != null ?
-								(node.Attributes["ps" + count.ToString()] as XmlAttribute).Value : string.Empty;
+								node.Attributes["ps" + count.ToString()].Value : string.Empty;
 							//配件价格
-							string url = GetProduct_Path() + "/" + (node.Attributes["peijian" + count.ToString()] as XmlAttribute).Value;
+							string url = GetProduct_Path() + "/" + node.Attributes["peijian" + count.ToString()].Value;
 							//配件路径
 							peijian.Add(new PeiJian(url, pn, ps));
 							count++;
@@ -321,47 +321,47 @@ public class GlobalClass : MonoBehaviour
 			XmlDocument newdoc = new XmlDocument();
 			newdoc.XmlResolver = null;
 			newdoc.Load(GetUserProduct_Path() + "/products_content.xml");
-			XmlNodeList newnodes = (newdoc.SelectSingleNode("note") as XmlNode).ChildNodes;
+			XmlNodeList newnodes = newdoc.SelectSingleNode("note").ChildNodes;
 			for (int i = newnodes.Count - 1; i >= 0; i--)
 			{
 				XmlNode node = doc.ImportNode(newnodes[i], true);
-				(doc.SelectSingleNode("note") as XmlNode).AppendChild(node);
+				doc.SelectSingleNode("note").AppendChild(node);
 			}
 		}
 
 		//产品
-		XmlNodeList nodes = (doc.SelectSingleNode("note") as XmlNode).ChildNodes;
+		XmlNodeList nodes = doc.SelectSingleNode("note").ChildNodes;
 		ProductDictionary = new Dictionary<string, ProductData>();
 
 		for (int i = 0; i < nodes.Count; i++)
 		{
 			XmlNode node = nodes[i];
-			string cid = (node.Attributes["cid"] as XmlAttribute).Value;
-			string parentid = (node.Attributes["parentid"] as XmlAttribute).Value;
-			string title = (node.Attributes["title"] as XmlAttribute).Value;
-			string ptitle = (node.Attributes["ptitle"] as XmlAttribute).Value;
+			string cid = node.Attributes["cid"].Value;
+			string parentid = node.Attributes["parentid"].Value;
+			string title = node.Attributes["title"].Value;
+			string ptitle = node.Attributes["ptitle"].Value;
 			string path = GetProduct_Path();
 			if (parentid == UserProductPid)
 			{
 				path = GetUserProduct_Path();
 			}
-			string file = path + "/" + (node.Attributes["file"] as XmlAttribute).Value; //产品线稿
-			string src = path + "/" + (node.Attributes["src"] as XmlAttribute).Value;  //产品缩率图
-			string bigthumb = node.Attributes["bigthumb"] != null ? path + "/" + (node.Attributes["bigthumb"] as XmlAttribute).Value : string.Empty;//产品大图
-			string content = node.Attributes["content"] == null ? string.Empty : (node.Attributes["content"] as XmlAttribute).Value;//产品属性
-			string size = node.Attributes["size"] == null ? string.Empty : (node.Attributes["size"] as XmlAttribute).Value;
-			string weight = node.Attributes["weight"] == null ? string.Empty : (node.Attributes["weight"] as XmlAttribute).Value;
-			string price = node.Attributes["price"] == null || (node.Attributes["price"] as XmlAttribute).Value == "0" ? string.Empty : (node.Attributes["price"] as XmlAttribute).Value;
+			string file = path + "/" + node.Attributes["file"].Value; //产品线稿
+			string src = path + "/" + node.Attributes["src"].Value;  //产品缩率图
+			string bigthumb = node.Attributes["bigthumb"] != null ? path + "/" + node.Attributes["bigthumb"].Value : string.Empty;//产品大图
+			string content = node.Attributes["content"] == null ? string.Empty : node.Attributes["content"].Value;//产品属性
+			string size = node.Attributes["size"] == null ? string.Empty : node.Attributes["size"].Value;
+			string weight = node.Attributes["weight"] == null ? string.Empty : node.Attributes["weight"].Value;
+			string price = node.Attributes["price"] == null || node.Attributes["price"].Value == "0" ? string.Empty : node.Attributes["price"].Value;
 
 
 			ArrayList xiaoguo = new ArrayList();
 			int count = 1;
 			while (count > 0)
 			{
-				if ((node.Attributes["xiaoguo" + count.ToString()] != null) && ((node.Attributes["xiaoguo" + count.ToString()] as XmlAttribute).Value != string.Empty))
+				if ((node.Attributes["xiaoguo" + count.ToString()] != null) && (node.Attributes["xiaoguo" + count.ToString()].Value != string.Empty))
 				{
 					//产品效果图
-					xiaoguo.Add(GetProduct_Path() + "/" + (node.Attributes["xiaoguo" + count.ToString()] as XmlAttribute).Value);
+					xiaoguo.Add(GetProduct_Path() + "/" + node.Attributes["xiaoguo" + count.ToString()].Value);
 					count++;
 				}
 				else
@@ -374,16 +374,16 @@ public class GlobalClass : MonoBehaviour
 			ArrayList peijian = new ArrayList();
 			while (count > 0)
 			{
-				if ((node.Attributes["peijian" + count.ToString()] != null) && ((node.Attributes["peijian" + count.ToString()] as XmlAttribute).Value != string.Empty))
+				if ((node.Attributes["peijian" + count.ToString()] != null) && (node.Attributes["peijian" + count.ToString()].Value != string.Empty))
 				{
 					string pn = node.Attributes["pn" + count.ToString()] != null ?
-						(node.Attributes["pn" + count.ToString()] as XmlAttribute).Value : string.Empty;
+						node.Attributes["pn" + count.ToString()].Value : string.Empty;
 					//配件名称
 
 					string ps = node.Attributes["ps" + count.ToString()] != null ?
-						(node.Attributes["ps" + count.ToString()] as XmlAttribute).Value : string.Empty;
+						node.Attributes["ps" + count.ToString()].Value : string.Empty;
 					//配件价格
-					string url = GetProduct_Path() + "/" + (node.Attributes["peijian" + count.ToString()] as XmlAttribute).Value;
+					string url = GetProduct_Path() + "/" + node.Attributes["peijian" + count.ToString()].Value;
 					//配件路径
 					peijian.Add(new PeiJian(url, pn, ps));
 					count++;
@@ -415,13 +415,13 @@ public class GlobalClass : MonoBehaviour
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
 				doc.Load(GetXml_Path() + "/zf.xml");
-				XmlNodeList nodes = (doc.SelectSingleNode("note") as XmlNode).ChildNodes;
+				XmlNodeList nodes = doc.SelectSingleNode("note").ChildNodes;
 				foreach (XmlNode node in nodes)
 				{
-					string cid = (node.Attributes["id"] as XmlAttribute).Value;
-					string title = (node.Attributes["title"] as XmlAttribute).Value;
-					string src = GetZF_Path() + "/" + (node.Attributes["src"] as XmlAttribute).Value;
-					string bigimage = GetZF_Path() + "/" + (node.Attributes["bigimage"] as XmlAttribute).Value;
+					string cid = node.Attributes["id"].Value;
+					string title = node.Attributes["title"].Value;
+					string src = GetZF_Path() + "/" + node.Attributes["src"].Value;
+					string bigimage = GetZF_Path() + "/" + node.Attributes["bigimage"].Value;
 
 					ChamferZFList.Add(new ChamferZFData(cid, title, src, bigimage));
 				}
@@ -447,13 +447,13 @@ public class GlobalClass : MonoBehaviour
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
 				doc.Load(GetXml_Path() + "/layout.xml");
-				XmlNodeList nodes = (doc.SelectSingleNode("note") as XmlNode).ChildNodes;
+				XmlNodeList nodes = doc.SelectSingleNode("note").ChildNodes;
 				foreach (XmlNode node in nodes)
 				{
-					string id = (node.Attributes["id"] as XmlAttribute).Value;
+					string id = node.Attributes["id"].Value;
 					if (!HXLayout.Contains(id))
 					{
-						HXLayout.Add((node.Attributes["id"] as XmlAttribute).Value, node);
+						HXLayout.Add(node.Attributes["id"].Value, node);
 					}
 				}
 			}
@@ -478,20 +478,20 @@ public class GlobalClass : MonoBehaviour
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
 				doc.Load(GetXml_Path() + "/layout_move.xml");
-				XmlNodeList nodes = (doc.SelectSingleNode("note") as XmlNode).ChildNodes;
+				XmlNodeList nodes = doc.SelectSingleNode("note").ChildNodes;
 				for (int i = 0; i < nodes.Count; i++)
 				{
 					XmlNode node = nodes[i];
-					string title = (node.Attributes["title"] as XmlAttribute).Value;
+					string title = node.Attributes["title"].Value;
 					XmlNodeList childnodes = node.ChildNodes;
 					List<LMoveData> movedata = new List<LMoveData>();
 					for (int m = 0; m < childnodes.Count; m++)
 					{
 						XmlNode childnode = childnodes[m];
 
-						string childtitle = (childnode.Attributes["title"] as XmlAttribute).Value;
-						Vector3 position = GlobalClass.StringToVector3((childnode.Attributes["position"] as XmlAttribute).Value);
-						string movescene = (childnode.Attributes["movescene"] as XmlAttribute).Value;
+						string childtitle = childnode.Attributes["title"].Value;
+						Vector3 position = GlobalClass.StringToVector3(childnode.Attributes["position"].Value);
+						string movescene = childnode.Attributes["movescene"].Value;
 						movedata.Add(new LMoveData(childtitle, position, movescene));
 					}
 					LayoutMoves.Add(new LayoutMoveData(title, movedata));
@@ -546,8 +546,8 @@ public class GlobalClass : MonoBehaviour
 	/// <param name="text">Text.格式 (213.2,456.5) or 213.2,456.5</param>
 	public static Vector2 StringToVector2(string text)
 	{
-		string[] vector3data = text.Replace("(", string.Empty).Replace(")", string.Empty).Split(',');
-		return new Vector2(float.Parse(vector3data[0]), float.Parse(vector3data[1]));
+		string[] parts = text.Replace("(", string.Empty).Replace(")", string.Empty).Split(',');
+		return new Vector2(float.Parse(parts[0]), float.Parse(parts[1]));
 	}
 
 	/// <summary>
@@ -823,7 +823,7 @@ public class GlobalClass : MonoBehaviour
 		XmlDocument doc = new XmlDocument();
 		doc.XmlResolver = null;
 		doc.Load(GlobalClass.GetBrand_FilePath() + "/xml/typeclass.xml");
-		GlobalClass.SceneTypeNodes = (doc.SelectSingleNode("note") as XmlNode).ChildNodes;
+		GlobalClass.SceneTypeNodes = doc.SelectSingleNode("note").ChildNodes;
 
 	}
 
@@ -833,13 +833,11 @@ public class GlobalClass : MonoBehaviour
 	public static UniWebViewEdgeInsets GetInsetsByHeight(UniWebViewEdgeInsets insets)
 	{
 		float screen_scale = UniWebViewHelper.screenHeight / 768f;
-		UniWebViewEdgeInsets edgeInsets = insets;
-		edgeInsets = new UniWebViewEdgeInsets(Mathf.FloorToInt(insets.top * screen_scale),
+		return new UniWebViewEdgeInsets(Mathf.FloorToInt(insets.top * screen_scale),
 			Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024 * screen_scale) / 2 + insets.left * screen_scale),
 			Mathf.FloorToInt(insets.bottom * screen_scale),
 			Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024 * screen_scale) / 2 + insets.right * screen_scale)
 			);
-		return edgeInsets;
 	}
 	/// <summary>
 	/// 载入页面适应全屏
@@ -847,13 +845,11 @@ public class GlobalClass : MonoBehaviour
 	public static UniWebViewEdgeInsets GetInsetByWidth(UniWebViewEdgeInsets insets)
 	{
 		float screen_scale = UniWebViewHelper.screenWidth / 1024f;
-		UniWebViewEdgeInsets edgeInsets = insets;
-		edgeInsets = new UniWebViewEdgeInsets(Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768 * screen_scale) / 2 + insets.top * screen_scale),
+		return new UniWebViewEdgeInsets(Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768 * screen_scale) / 2 + insets.top * screen_scale),
 			Mathf.FloorToInt(insets.left * screen_scale),
 			Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768 * screen_scale) / 2 + insets.bottom * screen_scale),
 			Mathf.FloorToInt(insets.right * screen_scale)
 			);
-		return edgeInsets;
 	}
 
 
@@ -1003,7 +999,7 @@ public class GlobalClass : MonoBehaviour
 		try
 		{
 			byte[] rgbKey = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
-			byte[] rgbIV = Keys;
+			byte[] rgbIV = DesIV;
 			byte[] inputByteArray = Encoding.UTF8.GetBytes(encryptString);
 			DESCryptoServiceProvider dCSP = new DESCryptoServiceProvider();
 			MemoryStream mStream = new MemoryStream();
@@ -1029,7 +1025,7 @@ public class GlobalClass : MonoBehaviour
 		try
 		{
 			byte[] rgbKey = Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
-			byte[] rgbIV = Keys;
+			byte[] rgbIV = DesIV;
 			byte[] inputByteArray = Convert.FromBase64String(decryptString);
 			DESCryptoServiceProvider dcsp = new DESCryptoServiceProvider();
 			MemoryStream mStream = new MemoryStream();
@@ -1061,7 +1057,6 @@ public class GlobalClass : MonoBehaviour
 		{
 			ret.AppendFormat("{0:X2}", b);
 		}
-		ret.ToString();
 		return ret.ToString();
 
 	}

@@ -51,9 +51,7 @@ public class ListSwitch : MonoBehaviour
         float CellHeight = row * GLG.cellSize.y;
         float PaddingHeight = GLG.padding.top + GLG.padding.bottom;
 
-        float ListHeight = PaddingHeight + SpacingHeight + CellHeight;
-
-        return ListHeight;
+        return PaddingHeight + SpacingHeight + CellHeight;
 
     }
 

@@ -155,22 +155,22 @@ public class ModeBase : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         XmlDocument xml = new XmlDocument();
         xml.XmlResolver = null;
         xml.LoadXml(ModePlans[PlanIndex].PlanDetails);
-        XmlNodeList node = xml.SelectSingleNode("note").ChildNodes;
-        foreach (XmlNode item in node)
+        XmlNodeList lightNodes = xml.SelectSingleNode("note").ChildNodes;
+        foreach (XmlNode lightNode in lightNodes)
         {
-            if (item.Attributes["type"].Value == "Spot")
+            if (lightNode.Attributes["type"].Value == "Spot")
             {
 
                 GameObject go = Instantiate(Resources.Load("Spotlight")) as GameObject;
-                go.name = item.Attributes["name"].Value;
+                go.name = lightNode.Attributes["name"].Value;
                 go.transform.SetParent(ProductImage.transform);
-                go.transform.localPosition = GlobalClass.StringToVector3(item.Attributes["position"].Value);
-                go.transform.localEulerAngles = GlobalClass.StringToVector3(item.Attributes["rotation"].Value);
-                go.transform.localScale = GlobalClass.StringToVector3(item.Attributes["scale"].Value);
-                go.GetComponent<Light>().color = GlobalClass.StringToColor(item.Attributes["color"].Value);
-                go.GetComponent<Light>().intensity = float.Parse(item.Attributes["intensity"].Value);
-                go.GetComponent<Light>().range = float.Parse(item.Attributes["range"].Value);
-                go.GetComponent<Light>().spotAngle = float.Parse(item.Attributes["spotangle"].Value);
+                go.transform.localPosition = GlobalClass.StringToVector3(lightNode.Attributes["position"].Value);
+                go.transform.localEulerAngles = GlobalClass.StringToVector3(lightNode.Attributes["rotation"].Value);
+                go.transform.localScale = GlobalClass.StringToVector3(lightNode.Attributes["scale"].Value);
+                go.GetComponent<Light>().color = GlobalClass.StringToColor(lightNode.Attributes["color"].Value);
+                go.GetComponent<Light>().intensity = float.Parse(lightNode.Attributes["intensity"].Value);
+                go.GetComponent<Light>().range = float.Parse(lightNode.Attributes["range"].Value);
+                go.GetComponent<Light>().spotAngle = float.Parse(lightNode.Attributes["spotangle"].Value);
                 Lights.Add(go.GetComponent<Light>());
                 if (Lights.Count == 1)
                 {
@@ -179,18 +179,18 @@ public class ModeBase : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
                 }
 
             }
-            else if (item.Attributes["type"].Value == "Point")
+            else if (lightNode.Attributes["type"].Value == "Point")
             {
 
                 GameObject go = Instantiate(Resources.Load("Pointlight")) as GameObject;
-                go.name = item.Attributes["name"].Value;
+                go.name = lightNode.Attributes["name"].Value;
                 go.transform.SetParent(ProductImage.transform);
-                go.transform.localPosition = GlobalClass.StringToVector3(item.Attributes["position"].Value);
-                go.transform.localEulerAngles = GlobalClass.StringToVector3(item.Attributes["rotation"].Value);
-                go.transform.localScale = GlobalClass.StringToVector3(item.Attributes["scale"].Value);
-                go.GetComponent<Light>().color = GlobalClass.StringToColor(item.Attributes["color"].Value);
-                go.GetComponent<Light>().intensity = float.Parse(item.Attributes["intensity"].Value);
-                go.GetComponent<Light>().range = float.Parse(item.Attributes["range"].Value);
+                go.transform.localPosition = GlobalClass.StringToVector3(lightNode.Attributes["position"].Value);
+                go.transform.localEulerAngles = GlobalClass.StringToVector3(lightNode.Attributes["rotation"].Value);
+                go.transform.localScale = GlobalClass.StringToVector3(lightNode.Attributes["scale"].Value);
+                go.GetComponent<Light>().color = GlobalClass.StringToColor(lightNode.Attributes["color"].Value);
+                go.GetComponent<Light>().intensity = float.Parse(lightNode.Attributes["intensity"].Value);
+                go.GetComponent<Light>().range = float.Parse(lightNode.Attributes["range"].Value);
                 Lights.Add(go.GetComponent<Light>());
                 if (Lights.Count == 1)
                 {
@@ -389,7 +389,7 @@ public class ModeBase : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
                     Vector2 tempPosition1 = Input.GetTouch(0).position;
                     Vector2 tempPosition2 = Input.GetTouch(1).position;
                     //判断是否处于缩小手势
-                    if (isEnlarge(oldPosition1, oldPosition2, tempPosition1, tempPosition2))
+                    if (isPinchIn(oldPosition1, oldPosition2, tempPosition1, tempPosition2))
                     {
                         //控制最小值
                         if (Scale > MinZoomScale)
@@ -461,12 +461,12 @@ public class ModeBase : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     /// <param name="new1"></param>
     /// <param name="new2"></param>
     /// <returns></returns>
-    private bool isEnlarge(Vector2 old1, Vector2 old2, Vector2 new1, Vector2 new2)
+    private bool isPinchIn(Vector2 old1, Vector2 old2, Vector2 new1, Vector2 new2)
     {
         //通过勾股定理求第一市触碰点和第二市触碰点位置,然后判断是放大还是缩小手势
-        float leng1 = Mathf.Sqrt((old1.x - old2.x) * (old1.x - old2.x) + (old1.y - old2.y) * (old1.y - old2.y));
-        float leng2 = Mathf.Sqrt((new1.x - new2.x) * (new1.x - new2.x) + (new1.y - new2.y) * (new1.y - new2.y));
-        if (leng1 < leng2)
+        float oldDistance = Mathf.Sqrt((old1.x - old2.x) * (old1.x - old2.x) + (old1.y - old2.y) * (old1.y - old2.y));
+        float newDistance = Mathf.Sqrt((new1.x - new2.x) * (new1.x - new2.x) + (new1.y - new2.y) * (new1.y - new2.y));
+        if (oldDistance < newDistance)
         {
             //放大手势
             return false;

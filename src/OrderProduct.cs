@@ -58,7 +58,6 @@ public class OrderProduct : MonoBehaviour
             PriceInput.text = "0";
             Price = 0;
         }
-        Price = float.Parse(PriceInput.text);
         if (PriceChange != null)
         {
             PriceChange();
@@ -92,7 +91,6 @@ public class OrderProduct : MonoBehaviour
             SumInput.text = "1";
             Sum = 1;
         }
-        Sum = int.Parse(SumInput.text);
         if (PriceChange != null)
         {
             PriceChange();

@@ -104,7 +104,7 @@ public class PlanController : MonoBehaviour
     /// 创建方案配置文件
     private void CreatPlanXml(string dirpath)
     {
-        string pathstr = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><note version='4.0'>content</note>";
+        string xmlText = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><note version='4.0'>content</note>";
         StringBuilder strb = new StringBuilder();
         strb.Append("<ambient intensity='" + RenderSettings.ambientSkyColor.r.ToString() + "' />");
         for (int i = 0; i < ProductController.Init.LightPanel.childCount; i++)
@@ -121,8 +121,8 @@ public class PlanController : MonoBehaviour
             strb.Append(" isopenlight='" + Mode.IsOpenLight.ToString() + "'>");
             strb.Append("</product>");
         }
-        pathstr = pathstr.Replace("content", strb.ToString());
-        File.WriteAllText(dirpath + "/ProgramList.xml", pathstr);
+        xmlText = xmlText.Replace("content", strb.ToString());
+        File.WriteAllText(dirpath + "/ProgramList.xml", xmlText);
     }
 
     /// 还原方案

@@ -93,22 +93,22 @@ public class ProductController : MonoBehaviour
         {
             if (node.Attributes["parentid"].Value == XiLie1Pid)
             {
-                GameObject product = Instantiate(Resources.Load("Prefabs/DIYProductXiLieBase")) as GameObject;
-                product.name = node.Attributes["tid"].Value;
-                product.GetComponent<RectTransform>().Find("Label").GetComponent<Text>().text = node.Attributes["title"].Value;
-                product.GetComponent<Toggle>().group = XiLie1List.GetComponent<ToggleGroup>();
-                product.GetComponent<RectTransform>().SetParent(XiLie1List);
-                product.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
-                product.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 0, 0);
-                product.GetComponent<Toggle>().isOn = false;
-                product.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(XiLie1_Click);
+                GameObject menuToggle = Instantiate(Resources.Load("Prefabs/DIYProductXiLieBase")) as GameObject;
+                menuToggle.name = node.Attributes["tid"].Value;
+                menuToggle.GetComponent<RectTransform>().Find("Label").GetComponent<Text>().text = node.Attributes["title"].Value;
+                menuToggle.GetComponent<Toggle>().group = XiLie1List.GetComponent<ToggleGroup>();
+                menuToggle.GetComponent<RectTransform>().SetParent(XiLie1List);
+                menuToggle.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
+                menuToggle.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 0, 0);
+                menuToggle.GetComponent<Toggle>().isOn = false;
+                menuToggle.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(XiLie1_Click);
                 yield return null;
             }
         }
         string id = XiLie1List.GetChild(0).name;
-        string XilieName = GetChildMenu(id);
+        string leafMenuId = GetChildMenu(id);
 
-        yield return StartCoroutine(GetProduct(XilieName));
+        yield return StartCoroutine(GetProduct(leafMenuId));
     }
     /// <summary>
     /// 递归去掉一级菜单下的二级菜单以及其他集合
@@ -197,14 +197,14 @@ public class ProductController : MonoBehaviour
         {
             if (node.Attributes["parentid"].Value == id)
             {
-                GameObject product = Instantiate(Resources.Load("Prefabs/DIYProductXiLieBase")) as GameObject;
-                product.name = node.Attributes["tid"].Value;
-                product.GetComponent<RectTransform>().Find("Label").GetComponent<Text>().text = node.Attributes["title"].Value;
-                product.GetComponent<Toggle>().group = XiLie2List.GetComponent<ToggleGroup>();
-                product.GetComponent<RectTransform>().SetParent(XiLie2List);
-                product.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
-                product.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 0, 0);
-                product.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(XiLie2_Click);
+                GameObject menuToggle = Instantiate(Resources.Load("Prefabs/DIYProductXiLieBase")) as GameObject;
+                menuToggle.name = node.Attributes["tid"].Value;
+                menuToggle.GetComponent<RectTransform>().Find("Label").GetComponent<Text>().text = node.Attributes["title"].Value;
+                menuToggle.GetComponent<Toggle>().group = XiLie2List.GetComponent<ToggleGroup>();
+                menuToggle.GetComponent<RectTransform>().SetParent(XiLie2List);
+                menuToggle.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
+                menuToggle.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 0, 0);
+                menuToggle.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(XiLie2_Click);
                 yield return null;
             }
         }
@@ -464,8 +464,7 @@ public class ProductController : MonoBehaviour
     /// <returns></returns>
     string GetXiliePid(string id)
     {
-        string result = string.Empty;
-        result = XiLie1Pid;
+        string result = XiLie1Pid;
         foreach (XmlNode node in GlobalClass.ProductMenuNodes)
         {
             if (node.Attributes["tid"].Value == id)

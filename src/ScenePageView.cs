@@ -146,7 +146,6 @@ public class ScenePageView : PageListBase
         SceneItem _Item = Item.GetComponent<SceneItem>();
         string filePath = GlobalClass.GetApp_FilePath() + "/" + _Item.Data.Scene_Path;
         string Number = _Item.Data.Scene_Number;
-        string Id = Item.name;
         // The texture is named after the scene number, so the receiver of CallBack can read it.
         Texture2D texture2d = ImageTool.LoadTexture2DByPath(filePath, true);
         texture2d.name = Number;

@@ -53,9 +53,9 @@ public class SceneViewer : MonoBehaviour
     {
         // Instantiates the "SceneView" prefab from Resources and sets the callback right away,
         // before the new object's Start runs.
-        GameObject _Cls = Instantiate(Resources.Load("SceneView")) as GameObject;
-        _Cls.name = "SceneView";
-        _Cls.GetComponent<SceneViewer>().SPage.CallBack = _CallBack;
+        GameObject sceneView = Instantiate(Resources.Load("SceneView")) as GameObject;
+        sceneView.name = "SceneView";
+        sceneView.GetComponent<SceneViewer>().SPage.CallBack = _CallBack;
     }
 
     void Start()
@@ -92,7 +92,7 @@ public class SceneViewer : MonoBehaviour
             // Only nodes with parentid 0, 1 or 2 become toggles; all other nodes are skipped.
             if (temp.Attributes["parentid"].Value == "0" || temp.Attributes["parentid"].Value == "1" || temp.Attributes["parentid"].Value == "2")
             {
-                GameObject Box = Instantiate(SceneTypeBox) as GameObject;
+                GameObject Box = Instantiate(SceneTypeBox);
                 // The toggle is named after the node id, and that name becomes the SpaceType or
                 // SpaceStyle filter value when the toggle is selected.
                 Box.name = temp.Attributes["id"].Value;

@@ -166,34 +166,34 @@ public class ShareController : MonoBehaviour
 
     public static void CreatShare(string path)
     {
-        GameObject _Cls = Instantiate(Resources.Load("ShareCanvas")) as GameObject;
-        _Cls.name = "ShareCanvas";
+        GameObject shareCanvas = Instantiate(Resources.Load("ShareCanvas")) as GameObject;
+        shareCanvas.name = "ShareCanvas";
         // Fields are set after Instantiate, so for an active prefab Awake has already run and
         // Start has not.
-        _Cls.GetComponent<ShareController>().ShareImagePath = path;
-        _Cls.GetComponent<ShareController>()._ShareType=ShareType.Image;
+        shareCanvas.GetComponent<ShareController>().ShareImagePath = path;
+        shareCanvas.GetComponent<ShareController>()._ShareType=ShareType.Image;
     }
 
     public static void CreatShare(string Url, string ImagePath,string SceneNumber)
     {
-        GameObject _Cls = Instantiate(Resources.Load("DIYShareCanvas")) as GameObject;
-        _Cls.name="ShareCanvas";
-        _Cls.GetComponent<ShareController>()._ShareType = ShareType.VR;
-        _Cls.GetComponent<ShareController>().ShareImagePath = ImagePath;
-        _Cls.GetComponent<ShareController>().Url = Url;
-        _Cls.GetComponent<ShareController>().SceneNumber=SceneNumber;
+        GameObject shareCanvas = Instantiate(Resources.Load("DIYShareCanvas")) as GameObject;
+        shareCanvas.name="ShareCanvas";
+        shareCanvas.GetComponent<ShareController>()._ShareType = ShareType.VR;
+        shareCanvas.GetComponent<ShareController>().ShareImagePath = ImagePath;
+        shareCanvas.GetComponent<ShareController>().Url = Url;
+        shareCanvas.GetComponent<ShareController>().SceneNumber=SceneNumber;
         // SetUI runs right after Url is set, so the QR code and URL are filled in before the
         // window first draws.
-        _Cls.GetComponent<ShareController>().SetUI();
+        shareCanvas.GetComponent<ShareController>().SetUI();
     }
 
     public static void CreatShare(string Url, string ImagePath)
     {
-        GameObject _Cls = Instantiate(Resources.Load("ShareProductCanvas")) as GameObject;
-        _Cls.name = "ShareProductCanvas";
-        _Cls.GetComponent<ShareController>()._ShareType = ShareType.Product;
-        _Cls.GetComponent<ShareController>().ShareImagePath = ImagePath;
-        _Cls.GetComponent<ShareController>().Url = Url;
+        GameObject shareCanvas = Instantiate(Resources.Load("ShareProductCanvas")) as GameObject;
+        shareCanvas.name = "ShareProductCanvas";
+        shareCanvas.GetComponent<ShareController>()._ShareType = ShareType.Product;
+        shareCanvas.GetComponent<ShareController>().ShareImagePath = ImagePath;
+        shareCanvas.GetComponent<ShareController>().Url = Url;
     }
     #endregion
 
@@ -203,8 +203,8 @@ public class ShareController : MonoBehaviour
     {
         // The id is the last '/' segment of Url; for example, ".../room/123" gives "123", and a
         // trailing slash gives an empty id.
-        string[] Urls = Url.Split(new char[] { '/' });
-        string Id = Urls[Urls.Length-1];
+        string[] urlParts = Url.Split(new char[] { '/' });
+        string Id = urlParts[urlParts.Length-1];
         // Regenerates the QR texture and opens an image view. Saving happens only in its callback.
         CreateImageView.Creat(QRTool.CreatQRTextureForString(Url, false), UserDataHelper.Brand_Name + "--VR分享" + Id, (Texture2D texture) =>
         {
