@@ -95,7 +95,7 @@ public class MainJobTests : EngineTest
         Frames(3);
     }
 
-    // ---- 13. Main menu ----
+    // ---- Main menu ----
 
     [Fact]
     public void MainSectionsOpenTheirTabAndLogoutReturnsToLogin()
@@ -119,7 +119,7 @@ public class MainJobTests : EngineTest
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Login"));
     }
 
-    // ---- 14. User profile ----
+    // ---- User profile ----
 
     [Fact]
     public void ProfileChangesReachTheServerAndTheScreen()
@@ -193,7 +193,7 @@ public class MainJobTests : EngineTest
         Assert.Equal(new Vector2(480, 480), Find("ShowProductCanvas/ProductImage").GetComponent<Image>().sprite.rect.size);
     }
 
-    // ---- 15. VR records ----
+    // ---- VR records ----
 
     /// <summary>VR records as the backend serves them: src has no writer, so they are made by hand.</summary>
     void MakeVRRecords(string user)
@@ -250,7 +250,7 @@ public class MainJobTests : EngineTest
         Assert.DoesNotContain("7002", File.ReadAllText(Path.Combine(Data, "User", name, "VR", "VRList.xml")));
     }
 
-    // ---- 16. Menu ----
+    // ---- Menu ----
 
     [Fact]
     public void MenuTabsOpenTheirPanelsBackAndLogout()
@@ -307,7 +307,7 @@ public class MainJobTests : EngineTest
         Assert.Equal("file://" + Path.Combine(Data, "Files/help/PeiDengHelp.html"), Page());
     }
 
-    // ---- 17. Scene library ----
+    // ---- Scene library ----
 
     const string L = S + "/SPage/List";
     static SceneItem Item(string id) => Find(L + "/" + id).GetComponent<SceneItem>();
@@ -467,7 +467,7 @@ public class MainJobTests : EngineTest
         Assert.Equal(("S102", "102"), (MainController.DefaultBackGroud.name, MainController.SceneId));
     }
 
-    // ---- 22. Manage ----
+    // ---- Manage ----
 
     static void Menu(string id) { Run($"click {M}/TreeViewMenu/{id}"); Frames(2); }
     static string Shown => Find(M + "/ContentPanel").transform.children.LastOrDefault()?.name;
